@@ -1,0 +1,222 @@
+using System;
+using System.Text;
+using System.Runtime.InteropServices;
+using System.Windows.Forms;
+
+/// <summary>
+/// Drives one media file through MCI string commands addressed by an alias; m_bIsOpen gates every
+/// command except Status and GetVolume.
+/// </summary>
+internal sealed class AudioPlayer : PlayerBase {
+    // Attributes -------------
+    private string m_sCommand;
+    private string m_sPlayerName;
+    private bool m_bIsOpen;
+    private bool m_bMixerOff;
+    private string m_sCurrentApplication;
+    private int m_iInstanceNumber;
+
+    [DllImport("winmm.dll", EntryPoint = "mciSendString")]
+    private static extern long mciSendString(string p_sCommand, StringBuilder p_oReturn, int p_iReturnLength, IntPtr p_hCallback);
+
+    private StringBuilder m_oStringBuilder = new StringBuilder(128);
+
+    // --------------------------
+    internal AudioPlayer()
+        : base() {
+        // The counter is per instance and starts at 0, so every instance gets alias "MediaFile1".
+        m_iInstanceNumber++;
+    }
+
+    internal override void Close() {
+        if (!this.m_bIsOpen) {
+            MessageBox.Show("Open a file first");
+            return;
+        }
+        m_sCommand = "close " + this.m_sPlayerName;
+        mciSendString(m_sCommand, null, 0, IntPtr.Zero);
+        this.PollTimer.Enabled = false;
+        m_bIsOpen = false;
+    }
+
+    internal override void Stop() {
+        if (!this.m_bIsOpen) {
+            MessageBox.Show("Open a file first");
+            return;
+        }
+        // Stop seeks to 0 through a "play ... to 0" command and then resumes, instead of sending
+        // an MCI stop.
+        this.SetPosition(0.0);
+        m_sCommand = "resume " + this.m_sPlayerName;
+        mciSendString(m_sCommand, null, 0, IntPtr.Zero);
+        this.PollTimer.Enabled = false;
+    }
+
+    internal override void Pause() {
+        if (!this.m_bIsOpen) {
+            MessageBox.Show("Open a file first");
+            return;
+        }
+        m_sCommand = "pause " + this.m_sPlayerName;
+        this.PollTimer.Enabled = false;
+        mciSendString(m_sCommand, null, 0, IntPtr.Zero);
+    }
+
+    internal override void Open(string p_sPath) {
+        // An alias still playing is released first so it can be reopened under the same alias.
+        if (this.Status() == PlaybackState.Playing) {
+            this.ReleaseAll();
+        }
+
+        this.m_sPlayerName = "MediaFile" + m_iInstanceNumber.ToString();
+
+        String l_sType;
+        // Extension2 is tested before Extension1, so a path matching both opens as mpegvideo.
+        if (p_sPath.ToLower().EndsWith(Extension2)) {
+            l_sType = "mpegvideo";
+        } else if (p_sPath.ToLower().EndsWith(Extension1)) {
+            l_sType = "MPEGAudio";
+        } else {
+            Logger.logMessage("The given MediaExtension: " + p_sPath, string.Empty);
+            throw new FormatException("Media format not recognised: " + p_sPath);
+        }
+
+        // The path is quoted so MCI accepts paths with spaces; the return code of the open is not
+        // checked, so m_bIsOpen becomes true even when MCI rejected the file.
+        this.m_sCommand = "open \"" + p_sPath + "\" type " + l_sType + " alias " + this.m_sPlayerName;
+        mciSendString(this.m_sCommand, null, 0, IntPtr.Zero);
+
+        this.m_bIsOpen = true;
+        this.m_sCurrentApplication = p_sPath;
+    }
+
+    internal override void Start() {
+        if (this.m_bIsOpen) {
+            // A paused alias must be resumed; a fresh play would restart from the current
+            // position.
+            if (this.Status() != PlaybackState.Paused) {
+                this.m_sCommand = "play " + this.m_sPlayerName;
+                // The notify flag is added only when m_bMixerOff is set; no callback window is
+                // passed.
+                if (this.m_bMixerOff) {
+                    this.m_sCommand += " notify";
+                }
+                mciSendString(this.m_sCommand, null, 0, IntPtr.Zero);
+                this.PollTimer.Enabled = true;
+            } else {
+                this.m_sCommand = "resume " + this.m_sPlayerName;
+                mciSendString(this.m_sCommand, null, 0, IntPtr.Zero);
+                this.PollTimer.Enabled = true;
+            }
+        } else {
+            MessageBox.Show("Open a file first");
+        }
+    }
+
+    internal override void SetPosition(double Pos) {
+        if (!this.m_bIsOpen) {
+            MessageBox.Show("Open a file first");
+            return;
+        }
+
+        // MCI positions here are milliseconds: 12.5 s becomes 12500.
+        int l_iPosition = (int)(Pos * 1000);
+
+        // This is a play command, so seeking also starts playback up to that point.
+        this.m_sCommand = "play " + this.m_sPlayerName + " to " + l_iPosition.ToString();
+        mciSendString(this.m_sCommand, null, 0, IntPtr.Zero);
+    }
+
+    internal override double Get_Current_Position() {
+        double l_dPosition = -1;
+        try {
+            if (!this.m_bIsOpen) {
+                MessageBox.Show("Open a file first");
+                return 0.0;
+            }
+            this.m_sCommand = "status " + this.m_sPlayerName + " position";
+            mciSendString(this.m_sCommand, this.m_oStringBuilder, this.m_oStringBuilder.Capacity, IntPtr.Zero);
+
+            // MCI returns milliseconds as text: "12500" becomes 12.5 seconds. A parse failure is
+            // logged and reported as 0.0.
+            l_dPosition = int.Parse(this.m_oStringBuilder.ToString()) / 1000.0;
+            return l_dPosition;
+        } catch (Exception e) {
+            Logger.logMessage(Logger.CATASTROPHIC, e);
+
+            LogWriter.WriteLog("" + this.m_sPlayerName + " : " + this.m_sCommand + " : " +
+                                this.m_oStringBuilder.ToString() + "" + l_dPosition);
+            LogWriter.WriteLog(e.StackTrace);
+        }
+        return 0.0;
+    }
+
+    internal override double Get_Length() {
+        if (!this.m_bIsOpen) {
+            MessageBox.Show("Open a file first");
+            return 0.0;
+        }
+        this.m_sCommand = "status " + this.m_sPlayerName + " length";
+        mciSendString(this.m_sCommand, this.m_oStringBuilder, 128, IntPtr.Zero);
+        int l_iPosition = 0;
+        try {
+            // An empty reply is turned into an exception that the FormatException handler does not
+            // catch, so it reaches the caller.
+            if (this.m_oStringBuilder == null || this.m_oStringBuilder.Length == 0) {
+                throw new NullReferenceException(this.m_oStringBuilder.ToString());
+            }
+            l_iPosition = int.Parse(this.m_oStringBuilder.ToString());
+        } catch (FormatException) {
+            LogWriter.WriteLog("### Wrong converting Int:" + this.m_oStringBuilder.ToString() + ":Still Loading " + this.m_sCurrentApplication);
+            return 0.0;
+        }
+
+        return (l_iPosition / 1000.0);
+    }
+
+    internal String GetAlias() {
+        return (this.m_sPlayerName);
+    }
+
+    internal override PlaybackState Status() {
+        // Compares the reply case-insensitively; any other mode, including an empty reply, maps to
+        // Undefined.
+        mciSendString("status " + this.m_sPlayerName + " mode", this.m_oStringBuilder, this.m_oStringBuilder.Capacity, IntPtr.Zero);
+        String l_iPosition = this.m_oStringBuilder.ToString().ToUpper();
+
+        if (l_iPosition.Equals("PAUSED")) {
+            return PlaybackState.Paused;
+        } else if (l_iPosition.Equals("STOPPED")) {
+            return PlaybackState.Stopped;
+        } else if (l_iPosition.Equals("PLAYING")) {
+            return PlaybackState.Playing;
+        } else {
+            return PlaybackState.Undefined;
+        }
+    }
+
+    internal override String Get_Current_Media_URL() {
+        return this.m_sCurrentApplication;
+    }
+
+    internal override int GetVolume() {
+        mciSendString("status " + this.m_sPlayerName + " volume", this.m_oStringBuilder, this.m_oStringBuilder.Capacity, IntPtr.Zero);
+
+        // Throws a FormatException if MCI returned non-numeric text, for example when no file is
+        // open.
+        return int.Parse(this.m_oStringBuilder.ToString());
+    }
+
+    internal override void SetVolume(int iVolume) {
+        if (!this.m_bIsOpen) {
+            MessageBox.Show("Open a file first");
+            return;
+        }
+        // Values above 1000 are refused; no lower bound is checked.
+        if (iVolume <= 1000) {
+            mciSendString("setaudio " + this.m_sPlayerName + " volume to " + iVolume.ToString(), null, 0, IntPtr.Zero);
+        } else {
+            MessageBox.Show("The mixer is off! The volume can not be changed!");
+        }
+    }
+}

@@ -1,0 +1,1 @@
+using System;using System.Text;internal abstract class BackgroundJob{protected TaskState state;internal abstract void Run();protected BackgroundJob(){}}

@@ -1,0 +1,193 @@
+using System;
+using System.Collections.Generic;
+using System.Threading;
+using System.IO;
+using System.Windows.Forms;
+using System.Diagnostics;
+using System.Net;
+
+/// <summary>
+/// 用于写数据的工作线程。
+/// </summary>
+internal sealed class RangeDownloader : ByteRange
+{
+    private DownloadSession taskFile;
+    private int tempPos;
+    private bool finished;
+    private bool shouldStop;
+    private bool hasWorks;
+
+    internal RangeDownloader(DownloadSession fd, ByteRange e) : base(e)
+    {
+        this.taskFile = fd;
+        // Writing begins at Start. This field advances as data is written and never goes past End.
+        this.tempPos = Start;
+    }
+
+    internal void Cancel()
+    {
+        shouldStop = true;
+    }
+
+    internal bool HasReceivedData()
+    {
+        return hasWorks;
+    }
+
+    internal void Download()
+    {
+        Stream stream = null;
+        HttpWebRequest wreq1 = null;
+        FtpWebRequest wreq = null;
+        // 一个完整的请求应该包含起始点信息。
+        try
+        {
+            // A range already at End makes no request at all, so finished stays false.
+            if (tempPos < End)
+            {
+                if (this.taskFile.TargetFileUrl.ToLower().StartsWith(@"http://"))
+                {
+                    int slash = this.taskFile.TargetFileUrl.LastIndexOf('/');
+                    string temp = this.taskFile.TargetFileUrl.Substring(0, slash + 1) + this.taskFile.TargetFileUrl.Substring(slash + 1);
+                    wreq1 = (HttpWebRequest)WebRequest.Create(temp);
+                    // The HTTP request asks only for this range, inclusive at both ends.
+                    wreq1.AddRange(Start, End);
+                    stream = wreq1.GetResponse().GetResponseStream();
+                }
+                else if (this.taskFile.TargetFileUrl.ToLower().StartsWith(@"ftp://"))
+                {
+                    // ftp 协议的支持。
+                    wreq = (FtpWebRequest)WebRequest.Create(this.taskFile.TargetFileUrl);
+                    wreq.Method = WebRequestMethods.Ftp.DownloadFile;
+                    wreq.UseBinary = true;
+                    // The FTP request sets no start offset, so the stream starts at byte 0 of the
+                    // file, not at Start.
+                    stream = wreq.GetResponse().GetResponseStream();
+                }
+                byte[] buffer = new byte[1024 * 4];
+                int offset = 0;
+                int written = 0;
+                int temp1 = 0;
+                while (true)
+                {
+                    if (tempPos >= End)
+                    {
+                        finished = true;
+                        break;
+                    }
+                    if (shouldStop)
+                    {
+                        break;
+                    }
+                    offset = stream.Read(buffer, 0, buffer.Length);
+                    if (offset <= 0 || shouldStop)
+                    {
+                        break;
+                    }
+                    // 只复制下载段的数据到下载文件中。
+                    temp1 = offset;
+                    // A read that runs past End is cut so that no byte beyond End is written. For
+                    // example, with tempPos 90, End 99 and 4096 bytes read, only 10 bytes are
+                    // written.
+                    if (tempPos + offset > End)
+                    {
+                        temp1 = End - tempPos + 1;
+                    }
+                    taskFile.WriteData(tempPos, buffer, 0, temp1);
+                    this.hasWorks = true;
+                    tempPos += temp1;
+                    written += temp1;
+                    // After a cut, tempPos would be End + 1. Holding it at End makes the loop's
+                    // exit test pass on the next pass.
+                    if (tempPos > End)
+                    {
+                        // 可能出现死循环！tempPos超过包长的情形。
+                        tempPos = End;
+                    }
+                }
+            }
+        }
+        catch (ThreadAbortException)
+        {
+            LogWriter.WriteLog("收到独占线程##" + Index + "##的退出请求。");
+        }
+        catch (Exception e)
+        {
+            Logger.Debug("由于网页正在发生变化，无法继续下载文件。" + Path.GetFileName(taskFile.DownloadFilePath), e);
+            // Any other error sets this flag, which IsFailed reports. The same flag is set on
+            // normal completion, so IsFailed cannot tell the two apart.
+            finished = true;
+        }
+        finally
+        {
+            // Each cleanup step swallows its own errors so a failure to close never stops the
+            // aborts that follow.
+            if (stream != null)
+            {
+                try
+                {
+                    stream.Close();
+                }
+                catch (Exception)
+                {
+                }
+            }
+            if (wreq1 != null)
+            {
+                try
+                {
+                    wreq1.Abort();
+                }
+                catch (Exception)
+                {
+                }
+            }
+            if (wreq != null)
+            {
+                try
+                {
+                    wreq.Abort();
+                }
+                catch (Exception)
+                {
+                }
+            }
+        }
+    }
+
+    internal bool IsFailed()
+    {
+        return finished;
+    }
+
+    internal int GetPosition()
+    {
+        return tempPos;
+    }
+
+    internal int GetProgressPercent()
+    {
+        int fullsize = End - Start + 1;
+        // fullsize cannot be 0 for a valid range, because End is at least Start.
+        if (fullsize == 0) return 0;
+
+        // The cast to long keeps the multiplication by 100 from overflowing for large ranges.
+        return (int)(((long)tempPos - (long)Start) * 100 / fullsize);
+    }
+
+    internal int GetBytesDone()
+    {
+        // This counts inclusive of tempPos, so right at the start it returns 1, not 0.
+        return tempPos - Start + 1;
+    }
+
+    /// <summary>
+    /// 返回已完成的数据段。
+    /// </summary>
+    internal ByteRange GetCompletedRange()
+    {
+        // The end of the returned range is the current write position, so it covers Start up to
+        // tempPos.
+        return new ByteRange(this.Start, this.tempPos, this.Index);
+    }
+}

@@ -1,0 +1,9 @@
+/// <summary>
+/// No members.
+/// </summary>
+internal sealed class TextMatcher
+{
+    public TextMatcher()
+    {
+    }
+}

@@ -1,0 +1,2 @@
+using System;using System.Collections.Generic;using System.IO;using System.Security.Cryptography;internal sealed class WriteBuffer{private int available;private byte[]rawData;private int rawLength;private byte[]clearText;private byte[]decryptBuffer;private int clearTextLength;private ICryptoTransform cryptoTransform;private Stream inputStream;internal WriteBuffer(Stream stream):this(stream,4096){}internal WriteBuffer(Stream stream,int bufferSize){inputStream=stream;if(bufferSize<1024){bufferSize=1024;}rawData=new byte[bufferSize];clearText=rawData;}
+}
