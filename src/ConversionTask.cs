@@ -115,7 +115,7 @@ internal sealed class ConversionTask : BackgroundJob
             // Other failures are logged and shown, and the task state is Aborted with newFileName
             // possibly left unset.
             state = TaskState.Aborted;
-            Logger.ayc(@"
+            Logger.LogError(@"
 
 产生异常的函数:ConversionTask.Run
 原始音频的

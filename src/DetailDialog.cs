@@ -215,7 +215,7 @@ using System.Xml;
 			}
 			catch(Exception e2)
 			{
-				Logger.ayc(StringResources.LookupString(1782701141), e2);
+				Logger.LogError(StringResources.LookupString(1782701141), e2);
 				MessageBox.Show(e2.Message);
                 return;
 			}
@@ -526,7 +526,7 @@ using System.Xml;
 			}
 			catch (Exception e2)
 			{
-				Logger.ayc(StringResources.LookupString(1782701141), e2);
+				Logger.LogError(StringResources.LookupString(1782701141), e2);
 				MessageBox.Show(e2.Message);
 			}
 		}

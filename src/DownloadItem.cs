@@ -109,7 +109,7 @@ internal sealed class DownloadItem
       } 
       catch (System.Exception e) 
       {
-        Logger.ayc("FileDownloader.shouldLimitNumberOfConnections() exc", e);
+        Logger.LogError("FileDownloader.shouldLimitNumberOfConnections() exc", e);
         return false;
       } 
       finally 
@@ -372,12 +372,12 @@ internal sealed class DownloadItem
     } 
     catch (CodecException e) 
     {
-      Logger.ayc("", "Unable to download ["+e.Message+"] at "+e.StackTrace);
+      Logger.LogError("", "Unable to download ["+e.Message+"] at "+e.StackTrace);
       MessageBox.Show("Unable to download file!", "File Transfer Agent :: Error");
     } 
     catch (System.Exception e) 
     {
-      Logger.ayc("FileDownloader.shouldLimitNumberOfConnections() exc", e + " - Downloading " +session.aps());
+      Logger.LogError("FileDownloader.shouldLimitNumberOfConnections() exc", e + " - Downloading " +session.aps());
     } 
     finally 
     {

@@ -70,7 +70,7 @@ using System.IO;
             } 
             catch (Exception ex)
             {
-                Logger.ayc(StringResources.LookupString(1782676043) + filepath, ex);
+                Logger.LogError(StringResources.LookupString(1782676043) + filepath, ex);
                 throw ex;
             }
             finally

@@ -835,7 +835,7 @@ internal sealed class LyricsDocument
 											i, nextNonNullSentence, lines.Length, testerIndex,
 											lastIndex, ntns_char_index, lines[i].ReferenceText(),
 											lowercased_input_string.Substring (lastIndex + 1));
-							Logger.ayc (StringResources.LookupString (1782670729), elitst);
+							Logger.LogError (StringResources.LookupString (1782670729), elitst);
 
 							lines[i].Annotation(string.Empty);
 						}

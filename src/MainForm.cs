@@ -955,7 +955,7 @@ internal sealed class MainForm : Form
 		}
 		catch (System.Xml.XmlException xe)
 		{
-			Logger.ayc(StringResources.LookupString(1782695312) + fileName + StringResources.LookupString(1782664290) + useHighestScore, xe);
+			Logger.LogError(StringResources.LookupString(1782695312) + fileName + StringResources.LookupString(1782664290) + useHighestScore, xe);
 			MessageBox.Show(StringResources.LookupString(1782664284));
 			return false;
 		}
@@ -1155,7 +1155,7 @@ internal sealed class MainForm : Form
 		}
 		catch (Exception ex)
 		{
-			Logger.ayc(StringResources.LookupString(1782665023), ex);
+			Logger.LogError(StringResources.LookupString(1782665023), ex);
 			MessageBox.Show(StringResources.LookupString(1782664992));
 			
 			System.Windows.Forms.Application.Exit();
@@ -1280,7 +1280,7 @@ internal sealed class MainForm : Form
 		}
 		catch (System.Exception e1)
 		{
-			Logger.ayc(string.Empty, e1);
+			Logger.LogError(string.Empty, e1);
 			System.Windows.Forms.MessageBox.Show(e1.Message);
 		}
 	}
@@ -1535,7 +1535,7 @@ internal sealed class MainForm : Form
 		}
 		catch (System.Xml.XmlException we1)
 		{
-			Logger.ayc(StringResources.LookupString(1782664053) + filename, we1);
+			Logger.LogError(StringResources.LookupString(1782664053) + filename, we1);
 			MessageBox.Show(StringResources.LookupString(1782664038) + filename +
 							StringResources.LookupString(1782664007));
 		}

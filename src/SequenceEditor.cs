@@ -748,7 +748,7 @@ internal sealed class SequenceEditor
         }
         catch (FormatException ex)
         {
-            Logger.ayc("Set_Zero_Base_Tag: id_index value= " + start, "FormatException Exception: " + ex.Message + " StackTrace: " + ex.StackTrace);
+            Logger.LogError("Set_Zero_Base_Tag: id_index value= " + start, "FormatException Exception: " + ex.Message + " StackTrace: " + ex.StackTrace);
             MessageBox.Show("Illegal deleted constant id");
             return;
         }

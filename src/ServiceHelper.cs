@@ -212,7 +212,7 @@ internal sealed class ServiceHelper
         }
         catch (Exception ex)
         {
-            Logger.ayc(@"发生异常的函数:ServiceHelper.UploadFileToService", ex.StackTrace);
+            Logger.LogError(@"发生异常的函数:ServiceHelper.UploadFileToService", ex.StackTrace);
             ExportTask.ShowError(ex, isSilent);
             return false;
         }

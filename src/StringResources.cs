@@ -50,6 +50,9 @@ internal static class StringResources
 
                     _InitKeyD = 1610370;
                     Stream resStream = thisAssembly.GetManifestResourceStream("\u2001\u200B\u2006\u2000\u2008\u200A\u200B\u2002\u2003\u2004\u2000\u2000\u200A");
+                    // Without the embedded table every text is the placeholder "_<id>"; nothing is cached.
+                    if (resStream == null)
+                        return "_" + id;
 
                     int n = 1;
                     var stackTrace = new StackTrace(n, false);

@@ -17,7 +17,7 @@ sealed internal class TempFileReaderTests {
 
         // Creates the temporary files before each test.
         [SetUpAttribute()]
-        internal void CreateTempFiles() {
+        public void CreateTempFiles() {
             tempFiles = new List<String>();
             for(int i = 0; i < 10; i++) {
                 // GetTempFileName creates an empty file, so AppendText writes the content at its
@@ -35,7 +35,7 @@ sealed internal class TempFileReaderTests {
         }
 
         [TestAttribute]
-        internal void ReadsAllChunks() {
+        public void ReadsAllChunks() {
             ChainedFileReader aa = new ChainedFileReader(tempFiles);
             // The buffer is sized in characters while the reader returns bytes, so this holds only
             // for single-byte content. Each read is expected to return exactly one file.
@@ -52,7 +52,7 @@ sealed internal class TempFileReaderTests {
         /// Exact same amount.
         /// </summary>
         [TestAttribute]
-        internal void ReadsWithLargeBuffer() {
+        public void ReadsWithLargeBuffer() {
             ChainedFileReader fis = new ChainedFileReader(singleFile);
             // The buffer has room for two files, but a one-file reader must return only that
             // file's bytes.
@@ -67,7 +67,7 @@ sealed internal class TempFileReaderTests {
         /// less than the whole file.
         /// </summary>
         [TestAttribute]
-        internal void ReadsWithHalfSizedBuffer() {
+        public void ReadsWithHalfSizedBuffer() {
             ChainedFileReader fis = new ChainedFileReader(singleFile);
             byte[] buffer = new byte[StringResources.LookupString(1782648560).Length/2];
             int readed = fis.Read(buffer, 0, buffer.Length);
@@ -80,7 +80,7 @@ sealed internal class TempFileReaderTests {
         /// Multiple files read.
         /// </summary>
         [TestAttribute]
-        internal void ReadsAcrossFiles() {
+        public void ReadsAcrossFiles() {
             // One read of one and a half files must cross the file boundary: all of the first
             // file, then the first half of the second.
             String str = StringResources.LookupString(1782648560)+StringResources.LookupString(1782648560).Substring(0, StringResources.LookupString(1782648560).Length/2);
@@ -91,7 +91,7 @@ sealed internal class TempFileReaderTests {
             Assert.AreEqual(str, System.Text.Encoding.ASCII.GetString(buffer, 0, readed));
         }
 
-        internal void ReadsConcatenatedContent() {
+        public void ReadsConcatenatedContent() {
             StringBuilder sb = new StringBuilder(StringResources.LookupString(1782648560).Length*10);
             for(int i = 0; i < 10; i++) {
                 sb.Append(StringResources.LookupString(1782648560));
@@ -103,7 +103,7 @@ sealed internal class TempFileReaderTests {
         }
 
         [TearDownAttribute()]
-        internal void DeleteTempFiles() {
+        public void DeleteTempFiles() {
             foreach(String f in tempFiles) {
                 // File.Delete does not throw for a path that no longer exists.
                 File.Delete(f);
