@@ -82,11 +82,11 @@ sealed internal class BufferReader {
         mode = noHeader ? 2 : 0;
         totalIn = totalOut = 0;
         bitInput.Reset();
-        outputWindow.dvq();
+        outputWindow.Reset();
         dynHeader = null;
         litlenTree = distTree = null;
         isLastBlock = false;
-        adler.__nffec56d75dbe6f6939990a26();
+        adler.Reset();
     }
 
     /// <summary>
@@ -146,7 +146,7 @@ sealed internal class BufferReader {
     private bool DecodeHuffman() {
         // resultLength drops by one per literal and by the copy length per back-reference. The
         // loop keeps at least 258 in hand, the longest copy the length table allows.
-        int resultLength = outputWindow.rs();
+        int resultLength = outputWindow.GetFreeSpace();
         while(resultLength>=258) {
             switch(mode) {
             case 7: {
@@ -156,8 +156,8 @@ sealed internal class BufferReader {
                     // Decode the literal, either from the sliding window
                     // or from the given input buffer.
                     // 
-                    if(((result = litlenTree.zm(bitInput))&(~0xff))==0) { // literal
-                        outputWindow.rs(result);
+                    if(((result = litlenTree.Decode(bitInput))&(~0xff))==0) { // literal
+                        outputWindow.Write(result);
                         if(--resultLength<258)
                             return true;
                     }
@@ -209,7 +209,7 @@ sealed internal class BufferReader {
                 // Decode a distance code from the compressed data
                 // and get the actual distance value from the look up table.
                 //
-                int distCode = distTree.zm(bitInput);
+                int distCode = distTree.Decode(bitInput);
                 if(distCode<0)
                     return false;
                 try {
@@ -238,7 +238,7 @@ sealed internal class BufferReader {
                 //
                 // Repeat at least 3 length and at least 1 distance.
                 //
-                outputWindow.rs(repLength, repDist);
+                outputWindow.Repeat(repLength, repDist);
                 resultLength -= repLength;
                 mode = 7; // huffman code
                 // This leaves the switch, so the room check runs again before the next symbol.
@@ -271,8 +271,8 @@ sealed internal class BufferReader {
         }
         // This is compared with the checksum accumulated over every byte copied out in
         // InflateInto.
-        if((int)adler.__nffec56d75dbe6f6939990a26()!=readAdler) {
-            throw new DecoderException(StringResources.LookupString(1782643586)+(int)adler.__nffec56d75dbe6f6939990a26()+StringResources.LookupString(1782643687)+readAdler);
+        if((int)adler.Value!=readAdler) {
+            throw new DecoderException(StringResources.LookupString(1782643586)+(int)adler.Value+StringResources.LookupString(1782643687)+readAdler);
         }
         // The finished state; returning false ends the InflateInto loop.
         mode = 12;
@@ -326,8 +326,8 @@ sealed internal class BufferReader {
                 break;
             }
             case 1: { // Fixed Huffman block.
-                litlenTree = HuffmanTable.zk;
-                distTree = HuffmanTable.zl;
+                litlenTree = HuffmanTable.FixedLiterals;
+                distTree = HuffmanTable.FixedDistances;
                 mode = 7;
                 break;
             }
@@ -372,7 +372,7 @@ sealed internal class BufferReader {
             goto case 5;
         }
         case 5: {
-            int bufSize = outputWindow.rs(bitInput, uncomprLen);
+            int bufSize = outputWindow.CopyStored(bitInput, uncomprLen);
             // Whatever is not copied yet stays in uncomprLen across calls.
             uncomprLen -= bufSize;
             if(uncomprLen==0) {
@@ -387,11 +387,11 @@ sealed internal class BufferReader {
             // huffman table from the compressed source.
             // If it read the table successfully, then build the decoder and.
             //
-            if(!dynHeader.re(bitInput)) {
+            if(!dynHeader.Decode(bitInput)) {
                 return false;
             }
-            litlenTree = dynHeader.re();
-            distTree = dynHeader.rf();
+            litlenTree = dynHeader.BuildLiteralTable();
+            distTree = dynHeader.BuildDistanceTable();
             mode = 7; // Decompress the blocks by using these 2 trees.
             goto case 7;
         }
@@ -441,17 +441,17 @@ sealed internal class BufferReader {
         if(!NeedsDictionary()) {
             throw new InvalidOperationException(StringResources.LookupString(1782643562));
         }
-        adler.__nffec56d75dbe6f6939990a26(input, index, length); // Add current byte to checksum.
+        adler.Update(input, index, length); // Add current byte to checksum.
         // The given dictionary must produce the same checksum as the ID read from the stream.
-        if((int)adler.__nffec56d75dbe6f6939990a26()!=readAdler) {
-            throw new DecoderException(StringResources.LookupString(1782643531)+(int)adler.__nffec56d75dbe6f6939990a26()+StringResources.LookupString(1782643687)+readAdler);
+        if((int)adler.Value!=readAdler) {
+            throw new DecoderException(StringResources.LookupString(1782643531)+(int)adler.Value+StringResources.LookupString(1782643687)+readAdler);
         }
         //
         // This also makes sure current adler checksum object varaince is
         // the Adler32 rather than adler32 checksum result.
         //
-        adler.__nffec56d75dbe6f6939990a26();
-        outputWindow.rs(input, index, length); // Feed the data into the sliding window.
+        adler.Reset();
+        outputWindow.CopyDictionary(input, index, length); // Feed the data into the sliding window.
         // Decoding resumes at the first block header.
         mode = 2; // Go back to decompress mode.
     }
@@ -542,10 +542,10 @@ sealed internal class BufferReader {
         do {
             // Nothing is copied out while the trailing checksum is being read.
             if(mode!=11) { // not checksum stage
-                int more = outputWindow.dvp(output, index, length);
+                int more = outputWindow.CopyOutput(output, index, length);
                 if(more>0) {
                     // The checksum covers exactly the bytes delivered to the caller, in order.
-                    adler.__nffec56d75dbe6f6939990a26(output, index, more);
+                    adler.Update(output, index, more);
                     index += more;
                     copied += more;
                     totalOut += more;
@@ -555,7 +555,7 @@ sealed internal class BufferReader {
                     }
                 }
             }
-        } while(Decode()||(outputWindow.rt()>0&&mode!=11));
+        } while(Decode()||(outputWindow.GetAvailable()>0&&mode!=11));
 
         return copied;
     }
@@ -583,7 +583,7 @@ sealed internal class BufferReader {
     /// </summary>
     /// <returns></returns>
     internal bool IsFinished() {
-        return mode==12&&outputWindow.rt()==0;
+        return mode==12&&outputWindow.GetAvailable()==0;
     }
 
     /// <summary>
@@ -591,7 +591,7 @@ sealed internal class BufferReader {
     /// </summary>
     internal int GetAdler() {
         if(!NeedsDictionary()) {
-            return (int)adler.__nffec56d75dbe6f6939990a26();
+            return (int)adler.Value;
         }
         // While a dictionary is needed, this returns the ID from the stream so the caller can
         // choose the matching dictionary.

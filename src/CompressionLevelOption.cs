@@ -23,7 +23,7 @@ sealed internal class CompressionLevelOption {
     /// <summary>
     /// The buffer holding the compressed output.
     /// </summary>
-    private OutputBuffer pending;
+    private BitWriter pending;
     /// <summary>
     /// The compressor engine wrapper where the actual
     /// work is done.
@@ -58,7 +58,7 @@ sealed internal class CompressionLevelOption {
         else if(level<0||level>9) {
             throw new ArgumentOutOfRangeException(StringResources.LookupString(1782657254));
         }
-        pending = new OutputBuffer();
+        pending = new BitWriter();
         engine = new DeflateEngine(pending);
         noHeader = noWrap;
         SetStrategy(FlushMode.Default);
@@ -74,22 +74,22 @@ sealed internal class CompressionLevelOption {
         // A raw stream starts with the header step already done, so DeflateInto writes no header.
         state = noHeader ? 16 : 0;
         totalOut = 0;
-        pending.uj();
-        engine.eor();
+        pending.Reset();
+        engine.Reset();
     }
 
     /// <summary>
     /// Returns the adler32 checksum of the input.
     /// </summary>
     internal int GetAdler() {
-        return engine.eos();
+        return engine.GetAdler();
     }
 
     /// <summary>
     /// Returns the total bytes of output which is compressed.
     /// </summary>
     internal long TotalOutput() {
-        return engine.eot();
+        return engine.GetTotalIn();
     }
 
     /// <summary>
@@ -120,14 +120,14 @@ sealed internal class CompressionLevelOption {
     /// </summary>
     internal bool IsFinished() {
         // State 30 is reached only after the end of the stream has been written.
-        return ((state==30)&&pending.dvu());
+        return ((state==30)&&pending.IsEmpty());
     }
 
     /// <summary>
     /// Test if the compressor has consumed all the input.
     /// </summary>
     internal bool NeedsInput() {
-        return engine.dmf();
+        return engine.NeedsInput();
     }
 
     /// <summary>
@@ -149,7 +149,7 @@ sealed internal class CompressionLevelOption {
         if((state&8)!=0) {
             throw new InvalidOperationException(StringResources.LookupString(1782643415));
         }
-        engine.dmf(input, index, length);
+        engine.SetInput(input, index, length);
     }
 
     /// <summary>
@@ -166,7 +166,7 @@ sealed internal class CompressionLevelOption {
         // The engine is told only when the level actually changes.
         if(compressionLevel!=newLevel) {
             compressionLevel = newLevel;
-            engine.dmf(newLevel);
+            engine.SetLevel(newLevel);
         }
     }
 
@@ -182,7 +182,7 @@ sealed internal class CompressionLevelOption {
     /// </summary>
     /// <param name="newse">The new strategy to set.</param>
     internal void SetStrategy(FlushMode newse) {
-        engine.dmf(newse);
+        engine.SetStrategy(newse);
     }
 
     /// <summary>
@@ -224,13 +224,13 @@ sealed internal class CompressionLevelOption {
             // This rounds the header up to a multiple of 31. For example, at level 6: 0x7880 =
             // 30848, remainder 3, so 28 is added to give 0x789C.
             header += 31-header%31;
-            pending.um(header);
+            pending.WriteUInt16BigEndian(header);
             if((state&1)!=0) {
-                int adler = engine.eos();
-                engine.dmg();
+                int adler = engine.GetAdler();
+                engine.ResetAdler();
                 // The dictionary checksum follows, high half first.
-                pending.um(adler>>16);
-                pending.um(adler&0xffff);
+                pending.WriteUInt16BigEndian(adler>>16);
+                pending.WriteUInt16BigEndian(adler&0xffff);
             }
             // Any flush or finish request is kept, and bit 16 marks the header as written.
             state = 16|(state&12);
@@ -238,7 +238,7 @@ sealed internal class CompressionLevelOption {
 
         for(;;) {
             // Still some input available.
-            int count = pending.dvw(output, index, bufLen);
+            int count = pending.ReadBytes(output, index, bufLen);
             index += count;
             totalOut += count;
             bufLen -= count;
@@ -247,7 +247,7 @@ sealed internal class CompressionLevelOption {
             if(bufLen==0||state==30)
                 break;
 
-            if(!engine.dmf((state&4)!=0, (state&8)!=0)) {
+            if(!engine.Deflate((state&4)!=0, (state&8)!=0)) {
                 // With no flush or finish pending, the engine needs more input before it can
                 // produce output.
                 if(state==16) {
@@ -266,12 +266,12 @@ sealed internal class CompressionLevelOption {
                         //
                         // Compute the number of header bits
                         //
-                        int tempBound = 8+((-pending.dvt())&7);
+                        int tempBound = 8+((-pending.GetBitCount())&7);
                         //
                         // Empty Block
                         //
                         for(; tempBound>0; tempBound -= 10)
-                            pending.uj(2, 10);
+                            pending.WriteBits(2, 10);
                     }
                     // After a flush, the state returns to 16 so further input is accepted.
                     state = 16;
@@ -279,14 +279,14 @@ sealed internal class CompressionLevelOption {
                 else if(state==28) {
                     // State 28 means a finish was requested. The checksum is appended only to
                     // wrapped streams.
-                    pending.uk();
+                    pending.FlushBits();
                     //
                     // output the adler32 checksum data only when desired.
                     //
                     if(!noHeader) {
-                        int adler = engine.eos();
-                        pending.um(adler>>16);
-                        pending.um(adler&0xffff);
+                        int adler = engine.GetAdler();
+                        pending.WriteUInt16BigEndian(adler>>16);
+                        pending.WriteUInt16BigEndian(adler&0xffff);
                     }
                     state = 30;
                 }
@@ -321,6 +321,6 @@ sealed internal class CompressionLevelOption {
         }
         // Bit 1 makes the header carry the dictionary flag and checksum.
         state = 1;
-        engine.dmg(input, bufIndex, bufLen);
+        engine.SetDictionary(input, bufIndex, bufLen);
     }
 }

@@ -322,7 +322,7 @@ sealed class DatabaseAccess {
         System.Data.Odbc.OdbcConnection conn = null;
         System.Data.Odbc.OdbcCommand odbcCommand = null;
         try {
-            String encryptString = Cipher.Encrypt(text);
+            String encryptString = new Cipher().Encrypt(text);
             conn = OpenConnection();
             string cmdText = StringResources.LookupString(1782627783) + EscapeSqlText(key) +
                              StringResources.LookupString(1782627620) + EscapeSqlText(encryptString) +
@@ -386,7 +386,7 @@ sealed class DatabaseAccess {
                         sensitiveWord = String.Empty;
                     }
                     else {
-                        sensitiveWord = Cipher.Decrypt(encryptString);
+                        sensitiveWord = new Cipher().Decrypt(encryptString);
                     }
                 }
                 else {

@@ -111,7 +111,7 @@ using System.Security.Cryptography;
         protected void InitializeEncryptor(string key)
         {
 			SymmetricCipher96 cipher = new SymmetricCipher96();
-			byte [] keyBytes = KeyDerivation.adj(CodePageEncoding.EncodeText(key));
+			byte [] keyBytes = KeyDerivation.DeriveKey(CodePageEncoding.EncodeText(key));
 
 			encryptor = cipher.CreateEncryptor(keyBytes, null);
         }

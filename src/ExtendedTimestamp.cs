@@ -47,17 +47,17 @@ internal sealed class ExtendedTimestamp : ExtraField {
          // The flags byte is read first; the modification time is read only when the field is long
          // enough, because a short field can carry the flag without the value.
          if ((flags & TimestampFlags.ModificationTime) != 0 && count >= 5) {
-            int seconds = br.cod();
+            int seconds = br.ReadInt32();
             // Seconds are counted from 1970-01-01 UTC and shown in local time, so 86400 gives
             // 1970-01-02 00:00 UTC.
             modifiedTime = (new DateTime(1970, 1, 1, 0, 0, 0).ToUniversalTime() + new TimeSpan(0, 0, 0, seconds, 0)).ToLocalTime();
          }
          if ((flags & TimestampFlags.AccessTime) != 0) {
-            int seconds = br.cod();
+            int seconds = br.ReadInt32();
             accessedTime = (new DateTime(1970, 1, 1, 0, 0, 0).ToUniversalTime() + new TimeSpan(0, 0, 0, seconds, 0)).ToLocalTime();
          }
          if ((flags & TimestampFlags.CreateTime) != 0) {
-            int seconds = br.cod();
+            int seconds = br.ReadInt32();
             createdTime = (new DateTime(1970, 1, 1, 0, 0, 0).ToUniversalTime() + new TimeSpan(0, 0, 0, seconds, 0)).ToLocalTime();
          }
       }
@@ -70,24 +70,24 @@ internal sealed class ExtendedTimestamp : ExtraField {
    public byte[] Export() {
       using (MemoryStream memory = new MemoryStream())
       using (LittleEndianStream bw = new LittleEndianStream(memory)) {
-         bw.coc(false);
+         bw.SetOwnsStream(false);
          bw.WriteByte((byte)flags);
          if ((flags & TimestampFlags.ModificationTime) != 0) {
             TimeSpan span = modifiedTime.ToUniversalTime() - new DateTime(1970, 1, 1, 0, 0, 0).ToUniversalTime();
             // The cast to int truncates fractional seconds, so a round trip loses sub-second
             // precision.
             int seconds = (int)span.TotalSeconds;
-            bw.cod(seconds);
+            bw.WriteInt32(seconds);
          }
          if ((flags & TimestampFlags.AccessTime) != 0) {
             TimeSpan span = accessedTime.ToUniversalTime() - new DateTime(1970, 1, 1, 0, 0, 0).ToUniversalTime();
             int seconds = (int)span.TotalSeconds;
-            bw.cod(seconds);
+            bw.WriteInt32(seconds);
          }
          if ((flags & TimestampFlags.CreateTime) != 0) {
             TimeSpan span = createdTime.ToUniversalTime() - new DateTime(1970, 1, 1, 0, 0, 0).ToUniversalTime();
             int seconds = (int)span.TotalSeconds;
-            bw.cod(seconds);
+            bw.WriteInt32(seconds);
          }
          return memory.ToArray();
       }

@@ -92,7 +92,7 @@ internal sealed class ExtraFieldBuffer : IDisposable
                 adn = new GenericExtraField(type);
                 break;
         }
-        adn.SetData(array, pos, de);
+        adn.Import(array, pos, de);
         return adn;
     }
 
@@ -155,7 +155,7 @@ internal sealed class ExtraFieldBuffer : IDisposable
         {
             throw new ArgumentNullException(StringResources.LookupString(1782674777));
         }
-        this.AddField((int)erx.GetTagId(), erx.GetData());
+        this.AddField((int)erx.ID, erx.Export());
     }
 
     internal void AddField(int type, byte[] daArray)

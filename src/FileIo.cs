@@ -35,7 +35,7 @@ using System.IO;
 			Cipher cipher = new Cipher(Cipher.KeySize.CR16bit);
             ApplyKey(cipher);
 
-			return cipher.__ndeca3e3d9ff65cc19840e3f5(data);
+			return cipher.Encrypt(data);
         }
 
         internal static byte [] ReadProtectedFile(string filepath)
@@ -60,7 +60,7 @@ using System.IO;
                     }
                 } while (n > 0);
 
-				byte [] data = cipher.__n990a235dba83b06ae7dd000f(baos.ToArray());
+				byte [] data = cipher.Decrypt(baos.ToArray());
                 if (data == null)
                 {
                     throw new NullReferenceException(filepath + StringResources.LookupString(1782599672));
@@ -85,7 +85,7 @@ using System.IO;
         private static void ApplyKey(Cipher cipher)
         {
             byte[] key = System.Text.Encoding.ASCII.GetBytes("CIPHER_KEY_PLACEHOLDER");
-			cipher.eqy(System.Text.Encoding.ASCII.GetString(key));
+			cipher.SetKey(System.Text.Encoding.ASCII.GetString(key));
         }
 
 		internal static String ProtectString(String input)
@@ -93,7 +93,7 @@ using System.IO;
 			Cipher cipher = new Cipher();
             ApplyKey(cipher);
 
-			return cipher.__ndeca3e3d9ff65cc19840e3f5(input);
+			return cipher.Encrypt(input);
 		}
 
 		internal static String UnprotectString(String input)
@@ -101,6 +101,6 @@ using System.IO;
 			Cipher cipher = new Cipher();
             ApplyKey(cipher);
 
-			return cipher.__n990a235dba83b06ae7dd000f(input);
+			return cipher.Decrypt(input);
         }
     }

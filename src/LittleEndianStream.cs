@@ -258,21 +258,21 @@ internal sealed class LittleEndianStream : Stream
 
     int numBytesWritten = 0;
 
-    if ((fileEntry.egn() & 8) != 0) 
+    if ((fileEntry.GetFlags() & 8) != 0) 
     {
       this.WriteInt32(134695760);
-      this.WriteInt32((int)fileEntry.ehe());
+      this.WriteInt32((int)fileEntry.GetCrc());
       numBytesWritten += 8;
-      if (fileEntry.cld()) 
+      if (fileEntry.RequiresZip64()) 
       {
-        this.WriteInt64(fileEntry.ehd());
-        this.WriteInt64(fileEntry.ehb());
+        this.WriteInt64(fileEntry.GetCompressedSize());
+        this.WriteInt64(fileEntry.GetSize());
         numBytesWritten += 16;
       }
       else 
       {
-        this.WriteInt32((int)fileEntry.ehd());
-        this.WriteInt32((int)fileEntry.ehb());
+        this.WriteInt32((int)fileEntry.GetCompressedSize());
+        this.WriteInt32((int)fileEntry.GetSize());
         numBytesWritten += 8;
       }
     }

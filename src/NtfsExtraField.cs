@@ -32,22 +32,22 @@ internal sealed class NtfsExtraField : ExtraField {
       using (System.IO.MemoryStream memory = new MemoryStream(buffer, index, count, false))
       using (LittleEndianStream br = new LittleEndianStream(memory)) {
          // Skips the leading 4-byte value before the attributes.
-         br.cod();
+         br.ReadInt32();
          // Walks the tag/length records; only tag 1 is read, and every other record is skipped by
          // its length.
          while (br.Position < br.Length) {
-            int tag = br.eis();
-            int length = br.eis();
+            int tag = br.ReadUInt16();
+            int length = br.ReadUInt16();
             if (tag == 1) {
                // Tag 1 needs three 8-byte times (24 bytes), so a shorter record ends parsing and
                // leaves the defaults in place.
                if (length < 24)
                   break;
-               long fileTime = br.eit();
+               long fileTime = br.ReadInt64();
                modifiedTime = DateTime.FromFileTime(fileTime);
-               long fileTime1 = br.eit();
+               long fileTime1 = br.ReadInt64();
                accessedTime = DateTime.FromFileTime(fileTime1);
-               long fileTime3 = br.eit();
+               long fileTime3 = br.ReadInt64();
                createdTime = DateTime.FromFileTime(fileTime3);
                break;
             }
@@ -60,15 +60,15 @@ internal sealed class NtfsExtraField : ExtraField {
    public byte[] Export() {
       using (System.IO.MemoryStream memory = new System.IO.MemoryStream())
       using (LittleEndianStream bw = new LittleEndianStream(memory)) {
-         bw.coc(false);
+         bw.SetOwnsStream(false);
          // Writes the zero prefix that Import skips, then one tag-1 record of 24 bytes:
          // modification, access and creation times in that order.
-         bw.cod(0);
-         bw.coc(1);
-         bw.coc(24);
-         bw.coc(modifiedTime.ToFileTime());
-         bw.coc(accessedTime.ToFileTime());
-         bw.coc(createdTime.ToFileTime());
+         bw.WriteInt32(0);
+         bw.WriteInt16(1);
+         bw.WriteInt16(24);
+         bw.WriteInt64(modifiedTime.ToFileTime());
+         bw.WriteInt64(accessedTime.ToFileTime());
+         bw.WriteInt64(createdTime.ToFileTime());
          return memory.ToArray();
       }
    }

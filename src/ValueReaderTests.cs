@@ -65,7 +65,7 @@ sealed class ValueReaderTests
 	/// 建立測試用的封存檔
 	/// </summary>
 	[SetUp]
-	internal void SetUp()
+	public void SetUp()
 	{
 		// This sends Debug output to the console so it shows in the test log.
 		System.Diagnostics.Debug.Listeners.Add( new System.Diagnostics.TextWriterTraceListener( System.Console.Out ) );
@@ -93,7 +93,7 @@ sealed class ValueReaderTests
 	/// 測試名稱
 	/// </summary>
 	[Test]
-	internal void VerifyName()
+	public void VerifyName()
 	{
 		Assert.AreEqual( "FileManager", archive.GetDescription(), "測試1" );
 	}
@@ -101,7 +101,7 @@ sealed class ValueReaderTests
 	/// 測試文字
 	/// </summary>
 	[Test]
-	internal void VerifyText()
+	public void VerifyText()
 	{
 		Console.WriteLine( archive.GetComment() );
 		Assert.AreEqual( "Text", archive.GetComment(), "測試2" );
@@ -110,7 +110,7 @@ sealed class ValueReaderTests
 	/// 測試第一個
 	/// </summary>
 	[Test]
-	internal void VerifyFirstItem()
+	public void VerifyFirstItem()
 	{
 		Assert.AreEqual( "apple.txt", archive.GetFileNames()[0], "測試3" );
 	}
@@ -118,7 +118,7 @@ sealed class ValueReaderTests
 	/// 測試檔案數量
 	/// </summary>
 	[Test]
-	internal void VerifyCount()
+	public void VerifyCount()
 	{
 		// There are three entries, one per file made by createDirectoryAndFiles. The next tests
 		// rely on the order data, ndb, pic.
@@ -128,7 +128,7 @@ sealed class ValueReaderTests
 	/// 測試第一個檔案
 	/// </summary>
 	[Test]
-	internal void VerifyFirstFile()
+	public void VerifyFirstFile()
 	{
 		ArchiveEntry file_info = archive.GetEntries()[0];
 		FileInfo fi = new FileInfo(GetWorkDirectory() + Path.DirectorySeparatorChar + "data" + Path.DirectorySeparatorChar + "1.txt");
@@ -139,7 +139,7 @@ sealed class ValueReaderTests
 	/// 測試第二個檔案
 	/// </summary>
 	[Test]
-	internal void VerifySecondFile()
+	public void VerifySecondFile()
 	{
 		ArchiveEntry file_info = archive.GetEntries()[1];
 		FileInfo fi = new FileInfo(GetWorkDirectory() + Path.DirectorySeparatorChar + "ndb" + Path.DirectorySeparatorChar + "1.txt");
@@ -150,7 +150,7 @@ sealed class ValueReaderTests
 	/// 測試第三個檔案
 	/// </summary>
 	[Test]
-	internal void VerifyThirdFile()
+	public void VerifyThirdFile()
 	{
 		ArchiveEntry file_info = archive.GetEntries()[2];
 		FileInfo fi = new FileInfo(GetWorkDirectory() + Path.DirectorySeparatorChar + "pic" + Path.DirectorySeparatorChar + "1.txt");
@@ -161,7 +161,7 @@ sealed class ValueReaderTests
 	/// 測試檔案，是否能取得正確大小
 	/// </summary>
 	[Test]
-	internal void VerifyFileSize()
+	public void VerifyFileSize()
 	{
 		FileInfo fi = new FileInfo( "new" );
 		Assert.AreEqual( fi.Length, (long)archive_size, "測試7" );
@@ -170,7 +170,7 @@ sealed class ValueReaderTests
 	/// 顯示測試資料夾
 	/// </summary>
 	[TearDown]
-	internal void TearDown()
+	public void TearDown()
 	{
 		// Nothing is removed here, so TestData and the archive stay at the printed path.
 		Console.WriteLine( "testdirectory: " + GetWorkDirectory() );

@@ -367,7 +367,7 @@ internal sealed class ZipHelper
 
             zipOutput.Finish();
 
-            FileIo.Save(cachedDataInMemory.ToArray(), compressedFile);
+            FileIo.WriteProtectedFile(cachedDataInMemory.ToArray(), compressedFile);
         }
         catch (System.Exception e)
         {

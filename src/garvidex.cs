@@ -216,7 +216,7 @@ internal sealed class DecodingStream : System.IO.Stream {
     }
 
     private void EndBlock() {
-        computedBlockCrc = (int)crc.GetValue();
+        computedBlockCrc = (int)crc.Value;
         if (storedBlockCrc != computedBlockCrc) {
             ThrowCrcError();
         }
@@ -1017,6 +1017,8 @@ internal sealed class Converter {
 
     private void CollectEntries(string directory, NodeList content, System.Collections.Generic.List<string> files) {
         string[] entries = System.IO.Directory.GetFileSystemEntries(directory);
+        // Sorted, so that the entries come in one order on every file system.
+        System.Array.Sort(entries, System.StringComparer.Ordinal);
         foreach (string entry in entries) {
             if (System.IO.Directory.Exists(entry)) {
                 if (!skipHidden || System.IO.Path.GetFileName(entry)[0] != '.') {
@@ -1178,7 +1180,7 @@ internal sealed class Converter {
     }
 }
 
-internal sealed class ActivityKind {
+internal sealed partial class ActivityKind {
     public ActivityKind() {
     }
 
