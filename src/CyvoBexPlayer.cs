@@ -1226,7 +1226,7 @@ internal sealed partial class CyvoBexPlayer : UserControl
             toolTip1.SetToolTip(btnPlayer, StringResources.LookupString(1782687363));
             btnPlayer.Enabled = true;
 
-            CyvoBex.FileSL.FileSL logService = new CyvoBex.FileSL.FileSL();
+            AudioText.FileSL.FileSL logService = new AudioText.FileSL.FileSL();
             logService.LogPlayHistoryAsync(AppState.selectedIndex, GetCurrentIndex(), StringResources.LookupString(1782687487), StringResources.LookupString(1782687469));
             return;
         }
@@ -1819,9 +1819,9 @@ internal sealed partial class CyvoBexPlayer : UserControl
             return;
         }
 
-        CyvoBex.FileVersionService.FileVersionService ws = new CyvoBex.FileVersionService.FileVersionService();
+        AudioText.FileVersionService.FileVersionService ws = new AudioText.FileVersionService.FileVersionService();
         ws.CookieContainer = AppState.cookieJar;
-        CyvoBex.FileVersionService.VoteResult result = null;
+        AudioText.FileVersionService.VoteResult result = null;
         try
         {
             result = ws.GetVoteResult(AppState.selectedIndex, versionSelector.GetSelectedVersion());

@@ -204,7 +204,7 @@ internal sealed class ExportTask : BackgroundJob
           AppState.sourceReferer = HashHelper.ComputeFileHash(AppState.sourceOrigin);
           try
           {
-            CyvoBex.FileService.FileService fileService = new CyvoBex.FileService.FileService();
+            AudioText.FileService.FileService fileService = new AudioText.FileService.FileService();
             fileService.CookieContainer = AppState.cookieJar;
             AppState.selectedIndex = fileService.GetNewFileID();
           }
@@ -367,7 +367,7 @@ internal sealed class ExportTask : BackgroundJob
       XmlElement node = PatchXmlCodec.FindPatchNode(document, ref names, ref nodes);
       byte[] packed = FileCodec.DecodeBytes(Encoding.UTF8.GetBytes(node.OuterXml));
 
-      CyvoBex.FileVersionService.FileVersionService service = new CyvoBex.FileVersionService.FileVersionService();
+      AudioText.FileVersionService.FileVersionService service = new AudioText.FileVersionService.FileVersionService();
       service.CookieContainer = AppState.cookieJar;
       service.SaveJst(packed, fileId, version, Path.GetFileName(path));
     }

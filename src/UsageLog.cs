@@ -4,7 +4,7 @@ using System.Text;
 using System.Windows.Forms;
 using System.Xml;
 using System.IO;
-using CyvoBex;
+using AudioText;
 
 /// <summary>
 /// Every public method reloads the whole log, edits the in-memory document and rewrites the entire
@@ -428,7 +428,7 @@ sealed class UsageLog
                             {
                                 try
                                 {
-                                    CyvoBex.OtherService.OtherWS sr = new CyvoBex.OtherService.OtherWS();
+                                    AudioText.OtherService.OtherWS sr = new AudioText.OtherService.OtherWS();
                                     sr.CookieContainer = AppState.cookieJar;
                                     sr.RegisterSN(dw);
 
@@ -457,7 +457,7 @@ sealed class UsageLog
                             {
                                 try
                                 {
-                                    CyvoBex.OtherService.OtherWS sr = new CyvoBex.OtherService.OtherWS();
+                                    AudioText.OtherService.OtherWS sr = new AudioText.OtherService.OtherWS();
                                     sr.CookieContainer = AppState.cookieJar;
                                     sr.RegisterSN(dw);
 
@@ -483,7 +483,7 @@ sealed class UsageLog
                         string sn = FileCopier.GetSerialNumber();
                         try
                         {
-                            CyvoBex.OtherService.OtherWS sr = new CyvoBex.OtherService.OtherWS();
+                            AudioText.OtherService.OtherWS sr = new AudioText.OtherService.OtherWS();
                             sr.CookieContainer = AppState.cookieJar;
                             sr.RegisterSN(sn);
 
@@ -515,7 +515,7 @@ sealed class UsageLog
 
             try
             {
-                CyvoBex.OtherService.OtherWS sr = new CyvoBex.OtherService.OtherWS();
+                AudioText.OtherService.OtherWS sr = new AudioText.OtherService.OtherWS();
                 sr.CookieContainer = AppState.cookieJar;
                 sr.RegisterSN(ss);
 
