@@ -18,6 +18,11 @@ internal sealed class AppSettings
     internal bool isEnabled = true;
     internal uint port = 6881;
     internal bool verboseLogging = true;
+    internal bool ShowNoticeAtStartup = true;
+    internal bool RememberLogin;
+    internal double MinSilenceLength = 0.5;
+    internal bool UseFixedPort;
+    internal string tempDir = Path.GetTempPath();
 
     /// <summary>
     /// The unused argument is accepted but never stored, and ratio and threshold keep their field
@@ -104,7 +109,32 @@ internal sealed class AppSettings
 
 
 
-        return new AppSettings(folder, tempServers, intervalValue, retryCount, enabled, portValue, secure, unused, verbose);
+        AppSettings loaded = new AppSettings(folder, tempServers, intervalValue, retryCount, enabled, portValue, secure, unused, verbose);
+        string value;
+        if ((value = ReadElement(doc, "ShowNoticeAtStartup")) != null)
+            loaded.ShowNoticeAtStartup = bool.Parse(value);
+        if ((value = ReadElement(doc, "RememberLogin")) != null)
+            loaded.RememberLogin = bool.Parse(value);
+        if ((value = ReadElement(doc, "MinSilenceLength")) != null)
+            loaded.MinSilenceLength = double.Parse(value, System.Globalization.CultureInfo.InvariantCulture);
+        if ((value = ReadElement(doc, "UseFixedPort")) != null)
+            loaded.UseFixedPort = bool.Parse(value);
+        if ((value = ReadElement(doc, "TempDir")) != null)
+            loaded.tempDir = value;
+        return loaded;
+    }
+
+    private static string ReadElement(XmlDocument doc, string name)
+    {
+        XmlNode node = doc.SelectSingleNode("//" + name);
+        return node == null ? null : node.InnerText;
+    }
+
+    private static void AppendElement(XmlElement root, string name, string value)
+    {
+        XmlElement element = root.OwnerDocument.CreateElement(name);
+        element.InnerText = value;
+        root.AppendChild(element);
 
     }
 
@@ -151,6 +181,12 @@ internal sealed class AppSettings
         XmlElement els = doc.CreateElement(StringResources.LookupString(1782673676));
         els.InnerText = storageFolder.ToString();
         root.AppendChild(els);
+
+        AppendElement(root, "ShowNoticeAtStartup", ShowNoticeAtStartup.ToString());
+        AppendElement(root, "RememberLogin", RememberLogin.ToString());
+        AppendElement(root, "MinSilenceLength", MinSilenceLength.ToString(System.Globalization.CultureInfo.InvariantCulture));
+        AppendElement(root, "UseFixedPort", UseFixedPort.ToString());
+        AppendElement(root, "TempDir", tempDir);
 
         File.WriteAllText(settingsFilePath, doc.OuterXml);
 

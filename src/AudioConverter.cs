@@ -507,7 +507,7 @@ internal sealed partial class AudioConverter
 		// Realign must run before InsertSilentGaps, which reads the start and end times;
 		// validation and merging then see the inserted gap lines too.
 		lyrics.Realign();
-		InsertSilentGaps(AppState.settings.MinSilenceLength, AppState.settings.SilenceThreshold, 0, (double)Samples().Length / (double)RateHz());
+		InsertSilentGaps(AppState.settings.MinSilenceLength, AppState.settings.threshold, 0, (double)Samples().Length / (double)RateHz());
 		ValidateSegments();
 		MergeCloseLines();
 		return lyrics;

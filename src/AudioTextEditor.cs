@@ -907,7 +907,7 @@ internal sealed partial class AudioTextEditor : System.Windows.Forms.UserControl
 		// The audio length in seconds is the data bytes divided by bytes per second; for example,
 		// 3,200,000 bytes at 32,000 B/s gives 100 s.
 		double audioLength = (double)audio.GetData().Length / (double)audio.GetByteRate();
-		SubtitleLine[] lines = AudioConverter.DetectSegments(0.5, AppState.settings.SplitThreshold, 0d, audioLength, audio);
+		SubtitleLine[] lines = AudioConverter.DetectSegments(0.5, AppState.settings.threshold, 0d, audioLength, audio);
 
 		// No segment, including its trailing gap, may exceed 120 seconds. Detection runs first
 		// with the configured threshold, then again with tighter fixed parameters.
@@ -1103,7 +1103,7 @@ internal sealed partial class AudioTextEditor : System.Windows.Forms.UserControl
 	{
 		try
 		{
-			LyricsDocument document = ((AudioConverter)AppState.cachedValue).Align(AppState.settings.SplitThreshold, archiveSession.GetResult());
+			LyricsDocument document = ((AudioConverter)AppState.cachedValue).Align(AppState.settings.threshold, archiveSession.GetResult());
 
 			for (int i = 0; i < document.GetLines().Length; i++)
 			{
@@ -1409,7 +1409,7 @@ internal sealed partial class AudioTextEditor : System.Windows.Forms.UserControl
 				AppState.versionNames = PatchXmlCodec.SplitIntoLines(editedAudioXml);
 				try
 				{
-					AppState.sourceHash = TempFileEncoder.ReadEncodedFileAsBase64(AppState.settings.EncoderArguments, AppState.sourceOrigin);
+					AppState.sourceHash = TempFileEncoder.ReadEncodedFileAsBase64(AppState.settings.servers, AppState.sourceOrigin);
 				}
 				catch (Exception er)
 				{
@@ -1445,7 +1445,7 @@ internal sealed partial class AudioTextEditor : System.Windows.Forms.UserControl
 			// The audio path is stored relative to the working directory, without a leading
 			// backslash. This assumes sourceOrigin starts with WorkingDirectory; otherwise
 			// Substring gives a wrong path or throws.
-			string relativePath = AppState.sourceOrigin.Substring(AppState.settings.WorkingDirectory.Length);
+			string relativePath = AppState.sourceOrigin.Substring(AppState.settings.storageFolder.Length);
 			if (relativePath[0] == '\\')
 				relativePath = relativePath.Substring(1);
 			writer.WriteAttributeString(StringResources.LookupString(1782695162), relativePath);
@@ -1510,11 +1510,11 @@ internal sealed partial class AudioTextEditor : System.Windows.Forms.UserControl
 				ratio = FileCopier.ComputeSizeRatio(AppState.versionNodes);
 				PackageVersion sourceVersion = PackageVersion.Parse(AppState.sourceName);
 				PackageVersion newVersion = new PackageVersion(sourceVersion.GetName(), AppState.currentVersion, versionNumber);
-				outputPath = AppState.settings.WorkingDirectory + StringResources.LookupString(1782700581) + Path.GetFileName(newVersion.ToKey());
+				outputPath = AppState.settings.storageFolder + StringResources.LookupString(1782700581) + Path.GetFileName(newVersion.ToKey());
 			}
 			else
 			{
-				outputPath = AppState.settings.WorkingDirectory + StringResources.LookupString(1782700581) +
+				outputPath = AppState.settings.storageFolder + StringResources.LookupString(1782700581) +
 					Path.GetFileNameWithoutExtension(AppState.sourceOrigin) + StringResources.LookupString(1782647210) +
 					AppState.currentVersion + StringResources.LookupString(1782647204);
 			}
@@ -1942,7 +1942,7 @@ internal sealed partial class AudioTextEditor : System.Windows.Forms.UserControl
 					else
 						LoadFile(wizard.GetContentText(), wizard.GetSelectedOption());
 
-					string audioPath = AppState.settings.WorkingDirectory + StringResources.LookupString(1782700581) +
+					string audioPath = AppState.settings.storageFolder + StringResources.LookupString(1782700581) +
 						Path.GetFileName(conversion.GetOutputPath());
 					// The converted file is moved into the working directory only if no file of
 					// that name exists there yet. A staged copy inside the working directory is
@@ -1951,7 +1951,7 @@ internal sealed partial class AudioTextEditor : System.Windows.Forms.UserControl
 					if (!File.Exists(audioPath))
 					{
 						File.Move(conversion.GetOutputPath(), audioPath);
-						if (wizard.GetStagedFilePath().StartsWith(AppState.settings.WorkingDirectory))
+						if (wizard.GetStagedFilePath().StartsWith(AppState.settings.storageFolder))
 						{
 							File.SetAttributes(wizard.GetStagedFilePath(), FileAttributes.Normal);
 							File.Delete(wizard.GetStagedFilePath());

@@ -1,1 +1,1 @@
-using System;using System.Text;internal abstract class BackgroundJob{protected TaskState state;internal abstract void Run();protected BackgroundJob(){}}
+using System;using System.Text;internal abstract class BackgroundJob{protected TaskState state;internal TaskState GetState(){return state;}internal abstract void Run();protected BackgroundJob(){}}

@@ -5,6 +5,11 @@ using System.Windows.Forms;
 
 #pragma warning disable 1591
 
+/// <summary>
+/// Called when a download has completed, with the path of the downloaded file.
+/// </summary>
+internal delegate void CompletionCallback(object sender, FileEntry e);
+
 //
 // FileDownloader
 //
@@ -88,16 +93,16 @@ internal sealed class DownloadItem
     // Probes with a 10-byte range request (bytes 10 to 19). A reply of exactly 10 bytes means the
     // server honours ranges. Any exception gives false, and ftp URLs always give false.
     System.Net.WebResponse resp = null;
-    if (session.apr().ToLower().StartsWith("http")) 
+    if (session.GetSourcePath().ToLower().StartsWith("http")) 
     {
       //multiple downloaders use the same connection multiply times, therefore open and close connection quickly
       System.Net.HttpWebRequest request = null;
       try 
       {
         //attempt for multiple downloads per one connection
-        int lastIndexOfSlash = session.apr().LastIndexOf('/');
-        string url4ConnTest = session.apr().Substring(0, lastIndexOfSlash+1) + 
-          session.apr().Substring(lastIndexOfSlash+1);
+        int lastIndexOfSlash = session.GetSourcePath().LastIndexOf('/');
+        string url4ConnTest = session.GetSourcePath().Substring(0, lastIndexOfSlash+1) + 
+          session.GetSourcePath().Substring(lastIndexOfSlash+1);
         request = (System.Net.HttpWebRequest)System.Net.WebRequest.Create (url4ConnTest);
             request.AddRange(10, 19);
             resp = request.GetResponse();
@@ -137,7 +142,7 @@ internal sealed class DownloadItem
         }
       }
     } 
-    else if (session.apr().ToLower().StartsWith("ftp")) 
+    else if (session.GetSourcePath().ToLower().StartsWith("ftp")) 
     {
       //theoretically if ftp is being used most likely multiple connections will be establishd successfully
       return false;
@@ -189,18 +194,18 @@ internal sealed class DownloadItem
       // the target path plus the suffix, and null from Load starts a fresh manifest.
       if (manifest == null) 
       {
-        string rsrcFilePath = session.aps() + stateFileSuffix;
+        string rsrcFilePath = session.GetHiddenPath() + stateFileSuffix;
         this.manifest = SegmentFile.Load(rsrcFilePath);
         if (manifest == null) 
         {
           //new download, so create new resource file
-          manifest = new SegmentFile(fileSize, session.apr(), rsrcFilePath, connectionCount, session.app());
+          manifest = new SegmentFile(fileSize, session.GetSourcePath(), rsrcFilePath, connectionCount, session.GetTag());
         }
       }
       SupportsRangeRequests();
       // Speed is measured from here, the start of this run.
       startTicks = DateTime.Now.Ticks;
-      this.session.apq();
+      this.session.Open();
       while (true) 
       {
         if (stopRequested) 
@@ -242,16 +247,16 @@ internal sealed class DownloadItem
           // The state file is removed before the checksum runs. On a mismatch the in-memory ranges
           // are cleared instead, so the retry starts from zero.
           System.IO.File.Delete(manifest.GetFilePath());
-          this.session.dzd();
-          this.session.dzf();
+          this.session.CloseStream();
+          this.session.MakeVisible();
           System.Threading.Thread.Sleep(100); //give ffa time to close the file
-          if (session.app() != null && session.app().Length > 0) 
+          if (session.GetTag() != null && session.GetTag().Length > 0) 
           { //check if md5ums are the same
-            string md5sum = HashHelper.ComputeFileHash(session.aps());
-            if (md5sum != session.app()) 
+            string md5sum = HashHelper.ComputeFileHash(session.GetHiddenPath());
+            if (md5sum != session.GetTag()) 
             {
-              LogWriter.WriteLog("Downloaded wrong file, got md5sum " + session.app() + ", but should be " + md5sum);
-              System.IO.File.Delete(session.aps());
+              LogWriter.WriteLog("Downloaded wrong file, got md5sum " + session.GetTag() + ", but should be " + md5sum);
+              System.IO.File.Delete(session.GetHiddenPath());
               numberOfSlowRunsInRow++;
               if (numberOfSlowRunsInRow >= 3) 
               {
@@ -260,11 +265,11 @@ internal sealed class DownloadItem
               }
               else
               {
-                LogWriter.WriteLog("Trying to re-download file: " + session.aps());
+                LogWriter.WriteLog("Trying to re-download file: " + session.GetHiddenPath());
                 // An empty range list drops all progress before the next pass. startTicks is reset
                 // so the speed restarts too.
                 manifest.SetRanges(new System.Collections.Generic.List<ByteRange>());
-                session.apq();
+                session.Open();
                 startTicks = DateTime.Now.Ticks;
                 continue;
               }
@@ -275,7 +280,7 @@ internal sealed class DownloadItem
           finished = true;
           if (completed != null) 
           {
-            completed(this, new FileEntry(session.aps()));
+            completed(this, new FileEntry(session.GetHiddenPath()));
           }
           finishTicks = DateTime.Now.Ticks;
           manifest.CheckRanges();
@@ -310,7 +315,7 @@ internal sealed class DownloadItem
             monitorCycles++;
             if ((monitorCycles % 5) == 0) 
             { //write log message every 5 seconds
-              LogWriter.WriteLog("Downloaded " + Path.GetFileName(session.aps()) + ": "+ GetPercentComplete().ToString ("#.##%") );
+              LogWriter.WriteLog("Downloaded " + Path.GetFileName(session.GetHiddenPath()) + ": "+ GetPercentComplete().ToString ("#.##%") );
             }
 
             if (stopRequested) 
@@ -377,7 +382,7 @@ internal sealed class DownloadItem
     } 
     catch (System.Exception e) 
     {
-      Logger.LogError("FileDownloader.shouldLimitNumberOfConnections() exc", e + " - Downloading " +session.aps());
+      Logger.LogError("FileDownloader.shouldLimitNumberOfConnections() exc", e + " - Downloading " +session.GetHiddenPath());
     } 
     finally 
     {
@@ -400,7 +405,7 @@ internal sealed class DownloadItem
       }
       try
       {
-        this.session.dzd(); //release lock of file
+        this.session.CloseStream(); //release lock of file
       }
       catch (System.Exception) 
       {
@@ -473,17 +478,17 @@ internal sealed class DownloadItem
     
     try 
     {
-      if (session.apr().ToLower().StartsWith("http")) 
+      if (session.GetSourcePath().ToLower().StartsWith("http")) 
       {
-        int lastIndexOfSlash = session.apr().LastIndexOf('/');
-        string url4SizeTest = session.apr().Substring(0, lastIndexOfSlash+1) + 
-          session.apr().Substring(lastIndexOfSlash+1);
+        int lastIndexOfSlash = session.GetSourcePath().LastIndexOf('/');
+        string url4SizeTest = session.GetSourcePath().Substring(0, lastIndexOfSlash+1) + 
+          session.GetSourcePath().Substring(lastIndexOfSlash+1);
         request = System.Net.WebRequest.Create(url4SizeTest);
         response = request.GetResponse();
       }
-      else if (session.apr().ToLower().StartsWith("ftp"))
+      else if (session.GetSourcePath().ToLower().StartsWith("ftp"))
       {
-        ftpsRequest = (System.Net.FtpWebRequest)System.Net.WebRequest.Create(session.apr());
+        ftpsRequest = (System.Net.FtpWebRequest)System.Net.WebRequest.Create(session.GetSourcePath());
         ftpsRequest.Method = WebRequestMethods.Ftp.GetFileSize;
         response = ftpsRequest.GetResponse();
       }
@@ -498,14 +503,14 @@ internal sealed class DownloadItem
       // "unknown".
       foreach (string key in AppState.replacementTable.Keys) 
       { //got file download site we know about
-        if (session.apr().StartsWith(AppState.replacementTable[key])) 
+        if (session.GetSourcePath().StartsWith(AppState.replacementTable[key])) 
         {
           site = key;
           break;
         }
       }
       throw new CodecException("Failed to get correct download size for "+ 
-        Path.GetFileNameWithoutExtension(session.aps())+
+        Path.GetFileNameWithoutExtension(session.GetHiddenPath())+
         ". Probably because I"+
         " couldn't open a connection to the server "+site+"."+
         " Here is the exact error: "+e.Message);
@@ -686,6 +691,19 @@ internal sealed class DownloadItem
       return bufStateString.ToString();
     }
   }
+  internal string GetStatus()
+  {
+    return finished ? "Finished" : stopRequested ? "Stopped" : "Downloading";
+  }
+
+  /// <summary>
+  /// The file's name, the share done and the time left.
+  /// </summary>
+  internal string GetInfo()
+  {
+    return Path.GetFileName(session.GetHiddenPath()) + ": " + GetPercentComplete().ToString("0.#") + "%, " + GetEstimatedTimeRemaining();
+  }
+
   internal string GetEstimatedTimeRemaining () 
   {
     double spd = GetBytesPerSecond();

@@ -104,7 +104,7 @@ internal sealed class DownloadPanel : System.Windows.Forms.UserControl
 		}
 		hostDownloadItemList.Add(hostDownloadItem);
 
-		hostDownloadItem.SetCompletionCallback(new CompletionCallback(ProcessDownloadedFile));
+		hostDownloadItem.AddCompletedHandler(new CompletionCallback(ProcessDownloadedFile));
 
 		
 		DataGridViewRow dataGridViewRow = new DataGridViewRow();
@@ -123,7 +123,7 @@ internal sealed class DownloadPanel : System.Windows.Forms.UserControl
         dataGridViewRow.Cells[6].Value = string.Empty;
 		NeedFileComplete.Rows.Add(dataGridViewRow);
 
-		hostDownloadItem.StartDownload();
+		hostDownloadItem.EnsureWorkerStarted();
 		if (isAllDownLoadComplete)
 		{
 			isAllDownLoadComplete = false;
@@ -168,13 +168,13 @@ internal sealed class DownloadPanel : System.Windows.Forms.UserControl
                     DownloadItem item = hostDownloadItemList[i];
 
                     //获取下载进度
-                    NeedFileComplete.Rows[i].Cells[4].Value = item.DownloadedPercent.ToString("0");
-                    NeedFileComplete.Rows[i].Cells[8].Value = item.DownloadedPercent.ToString("0");
-                    NeedFileComplete.Rows[i].Cells[5].Value = (item.WebFileLength / 1024d).ToString("0");
-                    NeedFileComplete.Rows[i].Cells[6].Value = item.DownloadFileSize;
+                    NeedFileComplete.Rows[i].Cells[4].Value = item.GetPercentComplete().ToString("0");
+                    NeedFileComplete.Rows[i].Cells[8].Value = item.GetPercentComplete().ToString("0");
+                    NeedFileComplete.Rows[i].Cells[5].Value = (item.GetTotalSize() / 1024d).ToString("0");
+                    NeedFileComplete.Rows[i].Cells[6].Value = item.GetCompletedBytes();
 
 
-                    String partfilename = AppState.settings.DataBasePath+@"\" + NeedFileComplete.Rows[i].Cells[0].Value;
+                    String partfilename = AppState.settings.storageFolder+@"\" + NeedFileComplete.Rows[i].Cells[0].Value;
                     if (System.IO.File.Exists(partfilename))
                     {
                         NeedFileComplete.Rows[i].Cells[1].Value = 100;
@@ -200,9 +200,9 @@ internal sealed class DownloadPanel : System.Windows.Forms.UserControl
         int index = 0;
         try
         {
-            string fileName = Path.GetFileName(e.DestFilePath);
+            string fileName = Path.GetFileName(e.GetText());
 
-            FileInfo fi = new FileInfo(e.DestFilePath);
+            FileInfo fi = new FileInfo(e.GetText());
 
             UsageLog.UpdateOrAddRecord((int)fi.Length, AppState.userAgent);
             index = 1;
@@ -219,7 +219,7 @@ internal sealed class DownloadPanel : System.Windows.Forms.UserControl
                     {
 
                         MemoryStream ms = new MemoryStream(16448);
-                        byte[] buf = FileIo.GetFileByURL(e.DestFilePath);
+                        byte[] buf = FileIo.ReadProtectedFile(e.GetText());
                         ms = new MemoryStream(buf);
                         ZipHelper.ReadZipEntries(ms, byteList, fileNameList);
                         index = 3;
@@ -227,7 +227,7 @@ internal sealed class DownloadPanel : System.Windows.Forms.UserControl
                     else
                     {
                         //解压字打的东西
-                        ZipHelper.ReadZipEntriesFromPath(e.DestFilePath, byteList, fileNameList);
+                        ZipHelper.ReadZipEntriesFromPath(e.GetText(), byteList, fileNameList);
                         index = 4;
                     }
                     //将所有名字都设置为没有.frm 结尾
@@ -267,8 +267,8 @@ internal sealed class DownloadPanel : System.Windows.Forms.UserControl
                             if (FileNameTemp.EndsWith(".dll") || FileNameTemp.EndsWith(".ar"))
                             {
                                 LogWriter.WriteLog("写文件" + fileNameList[i]);
-                                string fullpath = AppState.settings.DataBasePath + @"\" + fileNameList[i];
-                                if (!IsUnderFolder(AppState.settings.DataBasePath, fullpath))
+                                string fullpath = AppState.settings.storageFolder + @"\" + fileNameList[i];
+                                if (!IsUnderFolder(AppState.settings.storageFolder, fullpath))
                                 {
                                     Logger.Warn("文件路径超出数据目录", fileNameList[i]);
                                     continue;
@@ -285,7 +285,7 @@ internal sealed class DownloadPanel : System.Windows.Forms.UserControl
                                         index = 9;
                                         PackageVersion be = PackageVersion.Parse(fileNameList[i]);
                                         index = 10;
-                                        string[] fs2 = Directory.GetFiles(AppState.settings.DataBasePath, Path.GetFileName(be.GetName()) + ".*");
+                                        string[] fs2 = Directory.GetFiles(AppState.settings.storageFolder, Path.GetFileName(be.GetName()) + ".*");
                                         if (fs2.Length > 0)
                                         {
                                             foreach (string sVal in fs2)
@@ -357,7 +357,7 @@ internal sealed class DownloadPanel : System.Windows.Forms.UserControl
                                     index = 16;
                                     if (mainServiceFormUpdator == null)
                                     {
-                                        Logger.Warn("主窗口未准备好,使用下载完成后更新界面", "主窗口=null 加载解析完成文件" + e.DestFilePath);
+                                        Logger.Warn("主窗口未准备好,使用下载完成后更新界面", "主窗口=null 加载解析完成文件" + e.GetText());
                                         mainServiceFormUpdator = (MainForm)this.FindForm();
                                     }
                                     PackageVersion.RemoveOlderVersions(fullpath, mainServiceFormUpdator);
@@ -371,7 +371,7 @@ internal sealed class DownloadPanel : System.Windows.Forms.UserControl
                         }
                         catch (Exception ex)
                         {
-                            Logger.Warn("处理文件出错-" + index, ex + "teststackerror:" + e.DestFilePath);
+                            Logger.Warn("处理文件出错-" + index, ex + "teststackerror:" + e.GetText());
                             MessageBox.Show(ex.Message);
                         }
                         finally
@@ -389,7 +389,7 @@ internal sealed class DownloadPanel : System.Windows.Forms.UserControl
                             }
                         }
                     }
-                    File.Delete(e.DestFilePath);
+                    File.Delete(e.GetText());
                     index = 17;
                 }
                 else
@@ -430,7 +430,7 @@ internal sealed class DownloadPanel : System.Windows.Forms.UserControl
         }
         catch (Exception ex)
         {
-            Logger.Warn("处理文件出错-" + index, ex + "teststackerror:" + e.DestFilePath);
+            Logger.Warn("处理文件出错-" + index, ex + "teststackerror:" + e.GetText());
             MessageBox.Show(ex.Message);
         }
     }
@@ -455,7 +455,7 @@ internal sealed class DownloadPanel : System.Windows.Forms.UserControl
         XmlDocument xd = PatchXmlCodec.ReadDocument(reader);
 
         int fileversion = int.Parse(xd.GetElementsByTagName("ZipRelativePathHashHostCode")[0].Attributes["FileVersion"].Value);
-        string hostExtractedFolderName = AppState.settings.DataBasePath + @"\" + xd.GetElementsByTagName("ZipRelativePathHashHostCode")[0].Attributes["LocalFileName"].Value;
+        string hostExtractedFolderName = AppState.settings.storageFolder + @"\" + xd.GetElementsByTagName("ZipRelativePathHashHostCode")[0].Attributes["LocalFileName"].Value;
         PackageVersion packageVersion = PackageVersion.Parse(System.IO.Path.GetFileName(destFilePath));
 
         if (File.Exists(hostExtractedFolderName))
@@ -499,7 +499,7 @@ internal sealed class DownloadPanel : System.Windows.Forms.UserControl
         }
         foreach (DownloadItem hostDownloadItem in hostDownloadItemList)
         {
-            hostDownloadItem.StopDownload();
+            hostDownloadItem.Cancel();
         }
         downLoadRecord2012.StopAllJobs();
     }
@@ -670,7 +670,7 @@ internal sealed class DownloadPanel : System.Windows.Forms.UserControl
 		{
             if (NeedFileComplete.Rows[i] == NeedFileComplete.CurrentRow)
 			{
-                hostDownloadItemList[i].StartDownload();
+                hostDownloadItemList[i].EnsureWorkerStarted();
 			}
 		}
 	}

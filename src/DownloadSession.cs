@@ -29,11 +29,15 @@ internal sealed class DownloadSession
 			throw new NullReferenceException(message);
 		}
 
-		// Open must run first. The byte range is locked only while it is written.
-		stream.Lock(pos, bufferlen);
-		stream.Seek(pos, SeekOrigin.Begin);
-		stream.Write(buffer, offset, bufferlen);
-		stream.Unlock(pos, bufferlen);
+		// Open must run first. The byte range is locked only while it is written; the downloader
+		// threads share the stream, so each seek and its write go together.
+		lock (stream)
+		{
+			stream.Lock(pos, bufferlen);
+			stream.Seek(pos, SeekOrigin.Begin);
+			stream.Write(buffer, offset, bufferlen);
+			stream.Unlock(pos, bufferlen);
+		}
 
 		return bufferlen;
 	}

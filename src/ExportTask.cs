@@ -192,7 +192,7 @@ internal sealed class ExportTask : BackgroundJob
           AppState.versionNames = PatchXmlCodec.SplitLines(elem);
           try
           {
-            AppState.sourceHash = TempFileEncoder.ReadEncodedFileAsBase64(AppState.settings.EncoderArguments, AppState.sourceOrigin);
+            AppState.sourceHash = TempFileEncoder.ReadEncodedFileAsBase64(AppState.settings.servers, AppState.sourceOrigin);
           }
           catch(Exception ex)
           {
@@ -228,7 +228,7 @@ internal sealed class ExportTask : BackgroundJob
         jst_writer.WriteAttributeString(StringResources.LookupString(1782665735), AppState.sourceReferer);
         // This assumes sourceOrigin begins with BaseDirectory. A separator left at the start is
         // stripped so that the path stays relative.
-        string relativePath = AppState.sourceOrigin.Substring(AppState.settings.BaseDirectory.Length);
+        string relativePath = AppState.sourceOrigin.Substring(AppState.settings.storageFolder.Length);
         if(relativePath[0] == '\\')
         {
           relativePath = relativePath.Substring(1);
@@ -291,14 +291,14 @@ internal sealed class ExportTask : BackgroundJob
         // version added.
         if(numbVersion != 1)
         {
-          result_file_size = FileCopier.GetTotalSize(AppState.versionNodes);
+          result_file_size = FileCopier.ComputeSizeRatio(AppState.versionNodes);
           PackageVersion sourceVersion = PackageVersion.Parse(AppState.sourceName);
           PackageVersion targetVersion = new PackageVersion(sourceVersion.GetName(), AppState.currentVersion, numbVersion);
-          jstUrl_ = AppState.settings.BaseDirectory + StringResources.LookupString(1782700581) + Path.GetFileName(targetVersion.ToKey());
+          jstUrl_ = AppState.settings.storageFolder + StringResources.LookupString(1782700581) + Path.GetFileName(targetVersion.ToKey());
         }
         else
         {
-          jstUrl_ = AppState.settings.BaseDirectory + StringResources.LookupString(1782700581) + Path.GetFileNameWithoutExtension(AppState.sourceOrigin) + StringResources.LookupString(1782647210) + AppState.currentVersion + StringResources.LookupString(1782647204);
+          jstUrl_ = AppState.settings.storageFolder + StringResources.LookupString(1782700581) + Path.GetFileNameWithoutExtension(AppState.sourceOrigin) + StringResources.LookupString(1782647210) + AppState.currentVersion + StringResources.LookupString(1782647204);
         }
 
         FileCodec.WriteDecodedFile(memory_stream.ToArray(), jstUrl_);

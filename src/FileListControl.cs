@@ -129,7 +129,7 @@ internal sealed class FileListControl : UserControl {
             return;
         }
         string fileName = (string)filesDataGridView.CurrentRow.Cells[0].Value;
-        string fullfilePath = AppState.settings.downloadDir + "\\" + fileName;
+        string fullfilePath = AppState.settings.storageFolder + "\\" + fileName;
 
         if(!File.Exists(fullfilePath)) {
             MessageBox.Show(StringResources.LookupString(1782640966), StringResources.LookupString(1782640791),MessageBoxButtons.OK, MessageBoxIcon.Error);
@@ -259,7 +259,7 @@ internal sealed class FileListControl : UserControl {
             string sqlDelFile = StringResources.LookupString(1782640037)+voNo;
             DatabaseAccess.ExecuteCommand(sqlDelFile);
             try {
-                String targetPath = AppState.settings.downloadDir +"\\"+ (string)filesDataGridView.CurrentRow.Cells[0].Value;
+                String targetPath = AppState.settings.storageFolder +"\\"+ (string)filesDataGridView.CurrentRow.Cells[0].Value;
                 if(File.Exists(targetPath)) File.Delete(targetPath);
             }
             catch(Exception ex) {
@@ -274,7 +274,7 @@ internal sealed class FileListControl : UserControl {
     private static void warnDuplicateVersion(string fileName) {
         try {
             int version = PatchXmlCodec.ReadVersionNumber(fileName);
-            string[] files = Directory.GetFiles(AppState.settings.downloadDir, StringResources.LookupString(1782640124));
+            string[] files = Directory.GetFiles(AppState.settings.storageFolder, StringResources.LookupString(1782640124));
             if(files.Length > 0) {
                 foreach(string file in files) {
                     if(version == PatchXmlCodec.ReadVersionNumber(file) && !file.Equals(fileName)) {
@@ -295,7 +295,7 @@ internal sealed class FileListControl : UserControl {
         this.Cursor = Cursors.WaitCursor;
         DatabaseAccess.ExecuteCommand(StringResources.LookupString(1782639896));
         LoadGrid();
-        string[] files = Directory.GetFiles(AppState.settings.downloadDir, StringResources.LookupString(1782640124));
+        string[] files = Directory.GetFiles(AppState.settings.storageFolder, StringResources.LookupString(1782640124));
         foreach(string file in files) {
             if(ValidateFile(file, false, false) != FileStatus.NEW) {
                 warnDuplicateVersion(file);
@@ -358,7 +358,7 @@ internal sealed class FileListControl : UserControl {
 
     internal void CheckForUpdates() {
         int count = DatabaseAccess.QueryCount();
-        string[] files = Directory.GetFiles(AppState.settings.downloadDir, StringResources.LookupString(1782640124));
+        string[] files = Directory.GetFiles(AppState.settings.storageFolder, StringResources.LookupString(1782640124));
         if(files.Length == 1 && count == 0) {
             refreshToolStripMenuItem_Click(null, null);
             return;
@@ -436,7 +436,7 @@ internal sealed class FileListControl : UserControl {
                 List<XmlElement> l = new List<XmlElement>(vidList.Count);
                 phase = 3;
                 foreach(XmlNode node in vidList) l.Add((XmlElement)node);
-                score = FileCopier.getScore(l);
+                score = FileCopier.ComputeSizeRatio(l);
             }
             string descpt = String.Empty;
             if(vidList.Count == 0) descpt = playLength;
@@ -571,9 +571,9 @@ internal sealed class FileListControl : UserControl {
             DatabaseAccess.ExecuteCommand(sqlDelFile);
 
             try {
-                String targetPath = AppState.settings.downloadDir +"\\"+ fileName;
+                String targetPath = AppState.settings.storageFolder +"\\"+ fileName;
                 if(File.Exists(targetPath)) File.Delete(targetPath);
-                textFullname =   AppState.settings.downloadDir +"\\"+ textFullname;
+                textFullname =   AppState.settings.storageFolder +"\\"+ textFullname;
                 if(File.Exists(textFullname)) {
                     File.SetAttributes(textFullname, FileAttributes.Normal);
                     File.Delete(textFullname);
@@ -683,7 +683,7 @@ internal sealed class FileListControl : UserControl {
         if(_main == null) _main = (MainForm)this.FindForm();
         if(filesDataGridView.CurrentRow == null) return;
         string fN = (string)filesDataGridView.CurrentRow.Cells[0].Value;
-        string cfilePath = AppState.settings.downloadDir + "\\" + fN;
+        string cfilePath = AppState.settings.storageFolder + "\\" + fN;
         if(!File.Exists(cfilePath)) {
             MessageBox.Show(StringResources.LookupString(1782639019), StringResources.LookupString(1782639096), MessageBoxButtons.OK, MessageBoxIcon.Error);
             refreshToolStripMenuItem_Click(null, null);
@@ -691,7 +691,7 @@ internal sealed class FileListControl : UserControl {
         }
 
         string fN2 = (string)filesDataGridView.CurrentRow.Cells[12].Value;
-        string targetfilePath = AppState.settings.downloadDir + "\\" + fN2;
+        string targetfilePath = AppState.settings.storageFolder + "\\" + fN2;
         if(!File.Exists(targetfilePath)) {
             MessageBox.Show(StringResources.LookupString(1782639073)+fN2+ StringResources.LookupString(1782639053));
             return;
@@ -779,7 +779,7 @@ internal sealed class FileListControl : UserControl {
     private void redownloadToolStripMenuItem_Click(object sender, EventArgs e) {
         if(filesDataGridView.SelectedRows.Count == 0) return;
         this.Cursor = Cursors.WaitCursor;
-        string fileName = AppState.settings.downloadDir + "\\" + filesDataGridView.CurrentRow.Cells[0].Value.ToString();
+        string fileName = AppState.settings.storageFolder + "\\" + filesDataGridView.CurrentRow.Cells[0].Value.ToString();
         ValidateFile(fileName, true, true);
         this.Cursor = Cursors.Default;
     }
@@ -795,7 +795,7 @@ internal sealed class FileListControl : UserControl {
         try {
             Process p = new Process();
             p.StartInfo.FileName = "explorer.exe";
-            p.StartInfo.Arguments = AppState.settings.downloadDir;
+            p.StartInfo.Arguments = AppState.settings.storageFolder;
             p.Start();
         }
         catch(Exception er) {

@@ -130,7 +130,7 @@ internal sealed class MainForm : Form
 		{
 			for (int index = AppState.queuedJobs.Count - 1; index >= 0; index--)
 			{
-				AppState.queuedJobs[index].cnk();
+				AppState.queuedJobs[index].Cancel();
 			}
 		}
 
@@ -838,11 +838,11 @@ internal sealed class MainForm : Form
 		{
 			// Transcripts are always read from a copy in the working directory. An existing copy
 			// there is kept and not overwritten from the chosen file.
-			string localPath = AppState.settings.axn + StringResources.LookupString(1782700581) + System.IO.Path.GetFileName(fileName);
+			string localPath = AppState.settings.storageFolder + StringResources.LookupString(1782700581) + System.IO.Path.GetFileName(fileName);
 			if (!System.IO.File.Exists(localPath))
 			{
 				LogWriter.WriteLog(StringResources.LookupString(1782665761) + fileName);
-				FileCopier.apu(fileName, localPath, false);
+				FileCopier.CopyFile(fileName, localPath, false);
 			}
 
 			statusLabel.Text = StringResources.LookupString(1782665754);
@@ -854,7 +854,7 @@ internal sealed class MainForm : Form
 
 			XmlElement source = (XmlElement)document.GetElementsByTagName(StringResources.LookupString(1782695055))[0];
 			AppState.sourceReferer = source.Attributes[StringResources.LookupString(1782665735)].Value;
-			AppState.sourceOrigin = AppState.settings.axn + StringResources.LookupString(1782700581) + source.Attributes[StringResources.LookupString(1782695162)].Value;
+			AppState.sourceOrigin = AppState.settings.storageFolder + StringResources.LookupString(1782700581) + source.Attributes[StringResources.LookupString(1782695162)].Value;
 			// If the audio is missing from the working directory, a file with the same name beside
 			// the transcript is copied in. If neither exists, loading stops.
 			if (!System.IO.File.Exists(AppState.sourceOrigin))
@@ -868,7 +868,7 @@ internal sealed class MainForm : Form
 				}
 
 				LogWriter.WriteLog(StringResources.LookupString(1782665761) + candidate);
-				FileCopier.apu(candidate, AppState.sourceOrigin, false);
+				FileCopier.CopyFile(candidate, AppState.sourceOrigin, false);
 			}
 
 			AppState.sourceUrl = ((XmlElement)document.GetElementsByTagName(StringResources.LookupString(1782665814))[0]).Attributes[StringResources.LookupString(1782665792)].Value;
@@ -937,7 +937,7 @@ internal sealed class MainForm : Form
 				string selectedHash = HashHelper.ComputeFileHash(openFileDialog.FileName);
 				if (selectedHash.Equals(AppState.sourceReferer))
 				{
-					if (!FileCopier.apu(openFileDialog.FileName, AppState.sourceOrigin, true))
+					if (!FileCopier.CopyFile(openFileDialog.FileName, AppState.sourceOrigin, true))
 					{
 						return false;
 					}
@@ -1097,7 +1097,7 @@ internal sealed class MainForm : Form
 	/// <summary>
 	/// Startup order matters. The data and temp directories are created, a relative working
 	/// directory is made absolute, and then settings are applied. Bundled files are copied and the
-	/// temp files are cleared only after FileCopier.apw has run.
+	/// temp files are cleared only after the registration sync has run.
 	/// </summary>
 	private void OnFormLoad(object sender, EventArgs e)
 	{
@@ -1105,7 +1105,7 @@ internal sealed class MainForm : Form
 		AppState.sessionData = this;
 		if (startupFile == null)
 		{
-			if (AppState.settings.axw)
+			if (AppState.settings.ShowNoticeAtStartup)
 			{
                 NoticeDialog notice =  new NoticeDialog();
 				notice.Location = new System.Drawing.Point(300, 300);
@@ -1142,16 +1142,16 @@ internal sealed class MainForm : Form
 
 		// A working directory without a backslash counts as relative and is placed under the
 		// user's local application data folder.
-		if (AppState.settings.axn.IndexOf('\\') < 0)
+		if (AppState.settings.storageFolder.IndexOf('\\') < 0)
 		{
-			AppState.settings.axn = System.IO.Path.GetDirectoryName(Application.LocalUserAppDataPath) + StringResources.LookupString(1782700581) + AppState.settings.axn;
+			AppState.settings.storageFolder = System.IO.Path.GetDirectoryName(Application.LocalUserAppDataPath) + StringResources.LookupString(1782700581) + AppState.settings.storageFolder;
 		}
 
 		// If applying settings fails, the application is asked to exit. Application.Exit does not
 		// return at once, so the rest of this handler still runs.
 		try
 		{
-			AppState.settings.eax();
+			AppState.settings.EnsureFolder();
 		}
 		catch (Exception ex)
 		{
@@ -1161,7 +1161,7 @@ internal sealed class MainForm : Form
 			System.Windows.Forms.Application.Exit();
 		}
 
-		if (System.IO.Directory.Exists(AppState.settings.axn))
+		if (System.IO.Directory.Exists(AppState.settings.storageFolder))
 		{
 			string firstSource = System.IO.Path.GetDirectoryName(Application.LocalUserAppDataPath) + StringResources.LookupString(1782665082);
 			string secondSource = System.IO.Path.GetDirectoryName(Application.LocalUserAppDataPath) + StringResources.LookupString(1782665061);
@@ -1169,8 +1169,8 @@ internal sealed class MainForm : Form
 			// target already exists, so user copies are never overwritten.
 			if (System.IO.File.Exists(firstSource) && System.IO.File.Exists (secondSource))
 			{
-				string firstTarget = AppState.settings.axn + StringResources.LookupString(1782700581) + System.IO.Path.GetFileName(firstSource);
-				string secondTarget = AppState.settings.axn + StringResources.LookupString(1782700581) + System.IO.Path.GetFileName(secondSource);
+				string firstTarget = AppState.settings.storageFolder + StringResources.LookupString(1782700581) + System.IO.Path.GetFileName(firstSource);
+				string secondTarget = AppState.settings.storageFolder + StringResources.LookupString(1782700581) + System.IO.Path.GetFileName(secondSource);
 				if (!System.IO.File.Exists(firstTarget))
 				{
 					System.IO.File.Copy(firstSource, firstTarget);
@@ -1189,7 +1189,7 @@ internal sealed class MainForm : Form
 			fileList.CheckForUpdates();
 		}
 
-		FileCopier.apw();
+		UsageLog.SyncRegistration();
 
 		tempDirectory = AppState.appDataDirectory + StringResources.LookupString(1782665155);
 
@@ -1210,7 +1210,7 @@ internal sealed class MainForm : Form
 		string localFile = StringResources.LookupString(1782665026);
 		if (System.IO.File.Exists(localFile))
 		{
-			string targetFile = System.IO.Path.Combine(AppState.settings.axn, localFile);
+			string targetFile = System.IO.Path.Combine(AppState.settings.storageFolder, localFile);
 
 			if (!System.IO.File.Exists(targetFile))
 			{
@@ -1292,7 +1292,7 @@ internal sealed class MainForm : Form
 	private void UploadClick(object sender, EventArgs e)
 	{
 		openFileDialog.Filter = StringResources.LookupString(1782664906);
-		openFileDialog.InitialDirectory = AppState.settings.axn;
+		openFileDialog.InitialDirectory = AppState.settings.storageFolder;
 		if (openFileDialog.ShowDialog() != DialogResult.OK)
 		{
 			return;
@@ -1317,7 +1317,7 @@ internal sealed class MainForm : Form
 
 		// The file is copied into the working directory unless a file of that name is already
 		// there. In that case the existing copy, not the chosen file, is uploaded.
-		string dest = AppState.settings.axn + StringResources.LookupString(1782700581) + System.IO.Path.GetFileName(filename);
+		string dest = AppState.settings.storageFolder + StringResources.LookupString(1782700581) + System.IO.Path.GetFileName(filename);
 		if (!System.IO.File.Exists(dest))
 		{
 			System.IO.File.Copy(filename, dest);
@@ -1357,7 +1357,7 @@ internal sealed class MainForm : Form
 			{
 				versionFromClipboard = int.Parse(ys[ys.Count - 1].Attributes[StringResources.LookupString(1782687552)].Value);
 				updateStartColumn = int.Parse(ys[ys.Count - 1].Attributes[StringResources.LookupString(1782663675)].Value);
-				playbackScale = FileCopier.apu(ys);
+				playbackScale = FileCopier.ComputeSizeRatio(ys);
 				useridFromClipboard = ys[ys.Count - 1].Attributes[StringResources.LookupString(1782685885)].Value;
 			}
 			else
@@ -1448,7 +1448,7 @@ internal sealed class MainForm : Form
 					fileService.CookieContainer = AppState.cookieJar;
 					fileService.LockFile(idFromClipboard);
 
-					UsageLog.AppendLogEntry(ActivityKind.auu, idFromClipboard, versionFromClipboard, AppState.userAgent);
+					UsageLog.AppendLogEntry(ActivityKind.LockFile, idFromClipboard, versionFromClipboard, AppState.userAgent);
 				}
 				catch (System.Web.Services.Protocols.SoapException sc)
 				{
@@ -1513,11 +1513,11 @@ internal sealed class MainForm : Form
 			System.Threading.Thread.Sleep(200);
 			if(ServiceHelper.UploadFileToService(filename, rate, idFromClipboard, profileId, versionFromClipboard, playbackScale, description, isPlaybackToSather, updateStartColumn, profileCategory, profileMode, profileOption, false))
 			{
-				string code = ActivityKind.aut;
+				string code = ActivityKind.SaveVersion;
 
 				if (versionFromClipboard == 1)
 				{
-					code = ActivityKind.auv;
+					code = ActivityKind.CreateFile;
 				}
 
 				UsageLog.AppendLogEntry(code, idFromClipboard, versionFromClipboard, AppState.userAgent);

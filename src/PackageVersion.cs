@@ -124,14 +124,14 @@ internal sealed class PackageVersion
     internal static void RemoveOlderVersions(string macroName, MainForm awe)
     {
         // Case-insensitive prefix check; the package must sit under the macro folder.
-        if (!macroName.ToLower().StartsWith(AppState.settings.MacroFolder.ToLower()))
-            throw new ApplicationException(StringResources.LookupString(1782653157) + AppState.settings.MacroFolder + StringResources.LookupString(1782653130));
+        if (!macroName.ToLower().StartsWith(AppState.settings.storageFolder.ToLower()))
+            throw new ApplicationException(StringResources.LookupString(1782653157) + AppState.settings.storageFolder + StringResources.LookupString(1782653130));
 
         if (awe == null)
             throw new ArgumentNullException(StringResources.LookupString(1782652989));
 
         PackageVersion verToBackup = Parse(macroName);
-        string[] filesMatchingNamePattern = Directory.GetFiles(AppState.settings.MacroFolder, Path.GetFileName(verToBackup.GetName()) + StringResources.LookupString(1782644885));
+        string[] filesMatchingNamePattern = Directory.GetFiles(AppState.settings.storageFolder, Path.GetFileName(verToBackup.GetName()) + StringResources.LookupString(1782644885));
 
         // A single match can only be the file itself, so nothing needs moving.
         if (filesMatchingNamePattern.Length > 1)

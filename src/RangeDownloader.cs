@@ -45,19 +45,19 @@ internal sealed class RangeDownloader : ByteRange
             // A range already at End makes no request at all, so finished stays false.
             if (tempPos < End)
             {
-                if (this.taskFile.TargetFileUrl.ToLower().StartsWith(@"http://"))
+                if (this.taskFile.GetSourcePath().ToLower().StartsWith(@"http://"))
                 {
-                    int slash = this.taskFile.TargetFileUrl.LastIndexOf('/');
-                    string temp = this.taskFile.TargetFileUrl.Substring(0, slash + 1) + this.taskFile.TargetFileUrl.Substring(slash + 1);
+                    int slash = this.taskFile.GetSourcePath().LastIndexOf('/');
+                    string temp = this.taskFile.GetSourcePath().Substring(0, slash + 1) + this.taskFile.GetSourcePath().Substring(slash + 1);
                     wreq1 = (HttpWebRequest)WebRequest.Create(temp);
                     // The HTTP request asks only for this range, inclusive at both ends.
                     wreq1.AddRange(Start, End);
                     stream = wreq1.GetResponse().GetResponseStream();
                 }
-                else if (this.taskFile.TargetFileUrl.ToLower().StartsWith(@"ftp://"))
+                else if (this.taskFile.GetSourcePath().ToLower().StartsWith(@"ftp://"))
                 {
                     // ftp 协议的支持。
-                    wreq = (FtpWebRequest)WebRequest.Create(this.taskFile.TargetFileUrl);
+                    wreq = (FtpWebRequest)WebRequest.Create(this.taskFile.GetSourcePath());
                     wreq.Method = WebRequestMethods.Ftp.DownloadFile;
                     wreq.UseBinary = true;
                     // The FTP request sets no start offset, so the stream starts at byte 0 of the
@@ -93,7 +93,7 @@ internal sealed class RangeDownloader : ByteRange
                     {
                         temp1 = End - tempPos + 1;
                     }
-                    taskFile.WriteData(tempPos, buffer, 0, temp1);
+                    taskFile.WriteAt(tempPos, buffer, 0, temp1);
                     this.hasWorks = true;
                     tempPos += temp1;
                     written += temp1;
@@ -113,7 +113,7 @@ internal sealed class RangeDownloader : ByteRange
         }
         catch (Exception e)
         {
-            Logger.Debug("由于网页正在发生变化，无法继续下载文件。" + Path.GetFileName(taskFile.DownloadFilePath), e);
+            Logger.Debug("由于网页正在发生变化，无法继续下载文件。" + Path.GetFileName(taskFile.GetHiddenPath()), e);
             // Any other error sets this flag, which IsFailed reports. The same flag is set on
             // normal completion, so IsFailed cannot tell the two apart.
             finished = true;

@@ -70,7 +70,7 @@ internal sealed class SegmentFile {
     try
     {
       if (!System.IO.File.Exists(fileName)) return null;
-      byte[] fileContent = FileIo.ReadAllBytes(fileName);
+      byte[] fileContent = FileIo.ReadProtectedFile(fileName);
       if (fileContent == null) return null;
       string jstContent_str = Encoding.UTF8.GetString(fileContent);
       System.IO.StringReader str_reader = new System.IO.StringReader(jstContent_str);
@@ -379,7 +379,7 @@ internal sealed class SegmentFile {
     {
       content.Append(StringResources.LookupString(1782620818) + slices[i].GetIndex() + fieldDelim + slices[i].GetStart() + fieldDelim + slices[i].GetEnd() + lineEnd);
     }
-    FileIo.WriteAllBytes(Encoding.UTF8.GetBytes(content.ToString()), filePath);
+    FileIo.WriteProtectedFile(Encoding.UTF8.GetBytes(content.ToString()), filePath);
   }
 
   #endregion

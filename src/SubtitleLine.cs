@@ -527,7 +527,7 @@ internal sealed class SubtitleLine
 		// find silence at the beginning
 		for (int i = start; i <= terminus; i++)
 		{
-			if (audio.Samples()[i] > AppState.settings.SilenceThreshold || audio.Samples()[i] < - AppState.settings.SilenceThreshold)
+			if (audio.Samples()[i] > AppState.settings.threshold || audio.Samples()[i] < - AppState.settings.threshold)
 			{
 				start = i;
 				break;
@@ -540,7 +540,7 @@ internal sealed class SubtitleLine
 		// loud sample.
 		for (int i = terminus; i >= start; i--)
 		{
-			if (audio.Samples()[i] > AppState.settings.SilenceThreshold || audio.Samples()[i] < - AppState.settings.SilenceThreshold)
+			if (audio.Samples()[i] > AppState.settings.threshold || audio.Samples()[i] < - AppState.settings.threshold)
 			{
 				origEnd = i;
 				madeEndChange = true;

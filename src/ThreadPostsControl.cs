@@ -186,7 +186,7 @@ internal sealed class ThreadPostsControl : UserControl
             {
                 writeSvc.CookieContainer = AppState.cookieJar;
                 int verify = writeSvc.InsertPost(parentForumId, newNodeForm.GetBody(), newNodeForm.GetSubject());
-                UsageLog.LogActivity(ActivityKind.NewPost, verify, AppState.userAgent);
+                UsageLog.AppendRecord(ActivityKind.NewPost, verify, AppState.userAgent);
                 if (parentNode == null)
                 {
                     PostData temp = new PostData(verify, AppState.selectedIndex, newNodeForm.GetSubject(), newNodeForm.GetBody(), AppState.userAgent, DateTime.Now, 0, 0);

@@ -208,7 +208,7 @@ internal sealed class TransferListControl : UserControl
             return;
         }
 
-        if (!OpenDownloader(localCopy, AppState.settings.DownloadFolder, ref handle, ref infoHash, ref name, ref size))
+        if (!OpenDownloader(localCopy, AppState.settings.storageFolder, ref handle, ref infoHash, ref name, ref size))
         {
             MessageBox.Show(StringResources.LookupString(1782697160) + Path.GetFileName(localCopy) + StringResources.LookupString(1782697001));
             LogWriter.WriteLog(StringResources.LookupString(1782697160) + Path.GetFileName(localCopy) + StringResources.LookupString(1782697001));
@@ -255,7 +255,7 @@ internal sealed class TransferListControl : UserControl
         // opened by path.
         if (torrentFile.ToLower().EndsWith(StringResources.LookupString(1782701144)))
         {
-            byte[] content = FileIo.ReadBytes(torrentFile);
+            byte[] content = FileIo.ReadProtectedFile(torrentFile);
             if (content == null)
                 throw new ApplicationException(StringResources.LookupString(1782696975) + torrentFile + StringResources.LookupString(1782697080));
 
@@ -365,7 +365,7 @@ internal sealed class TransferListControl : UserControl
                 {
                     if (name.ToLower().EndsWith(StringResources.LookupString(1782700739)))
                     {
-                        string downloadedFile = AppState.settings.DownloadFolder + StringResources.LookupString(1782700581) + name;
+                        string downloadedFile = AppState.settings.storageFolder + StringResources.LookupString(1782700581) + name;
                         if (File.Exists(downloadedFile))
                             mainForm.GetScorePanel().LoadFile(downloadedFile, true, true);
                     }
@@ -539,7 +539,7 @@ internal sealed class TransferListControl : UserControl
             ulong size = 0ul;
             string name = null;
 
-            if (!OpenDownloader(torrentFiles[selected], AppState.settings.DownloadFolder, ref newHandle, ref infoHash, ref name, ref size))
+            if (!OpenDownloader(torrentFiles[selected], AppState.settings.storageFolder, ref newHandle, ref infoHash, ref name, ref size))
             {
                 MessageBox.Show(StringResources.LookupString(1782697160) + Path.GetFileName(torrentFiles[selected]) + StringResources.LookupString(1782697001));
                 return;
@@ -584,7 +584,7 @@ internal sealed class TransferListControl : UserControl
         ulong size = 0ul;
         string name = null;
 
-        if (!OpenDownloader(torrentFiles[index], AppState.settings.DownloadFolder, ref handle, ref infoHash, ref name, ref size))
+        if (!OpenDownloader(torrentFiles[index], AppState.settings.storageFolder, ref handle, ref infoHash, ref name, ref size))
         {
             MessageBox.Show(StringResources.LookupString(1782697160) + Path.GetFileName(torrentFiles[index]) + StringResources.LookupString(1782697001));
             return;
@@ -694,7 +694,7 @@ internal sealed class TransferListControl : UserControl
         if (AppState.settings.UseFixedPort)
         {
             KernelApi.FtkConfigSetInt(config, StringResources.LookupString(1782696888), 1ul);
-            KernelApi.FtkConfigSetInt(config, StringResources.LookupString(1782696873), (ulong)AppState.settings.ListenPort);
+            KernelApi.FtkConfigSetInt(config, StringResources.LookupString(1782696873), (ulong)AppState.settings.port);
         }
         else
         {
@@ -717,7 +717,7 @@ internal sealed class TransferListControl : UserControl
 
         ushort port = KernelApi.FtkContextGetListenPort();
         // The port actually bound is written back to the settings.
-        AppState.settings.ListenPort = port;
+        AppState.settings.port = port;
         LogWriter.WriteLog(StringResources.LookupString(1782696846) + port + StringResources.LookupString(1782696950) + KernelApi.FtkContextGetBindIp());
 
         if (KernelApi.FtkWinAddUpnpPortMapping(port, (byte)1, (string)null))
@@ -824,7 +824,7 @@ internal sealed class TransferListControl : UserControl
 
         if (isCipher)
         {
-            content = FileIo.ReadBytes(torrentFile);
+            content = FileIo.ReadProtectedFile(torrentFile);
             if (content == null)
                 throw new ApplicationException(StringResources.LookupString(1782696975) + torrentFile + StringResources.LookupString(1782697080));
 
@@ -1036,8 +1036,8 @@ internal sealed class TransferListControl : UserControl
 
             // The name is read before torrentNames is cleared below. IsInsideFolder keeps the
             // delete inside the download folder.
-            string downloadedFile = AppState.settings.DownloadFolder + StringResources.LookupString(1782700581) + torrentNames[index];
-            if (IsInsideFolder(AppState.settings.DownloadFolder + StringResources.LookupString(1782700581), downloadedFile) && File.Exists(downloadedFile))
+            string downloadedFile = AppState.settings.storageFolder + StringResources.LookupString(1782700581) + torrentNames[index];
+            if (IsInsideFolder(AppState.settings.storageFolder + StringResources.LookupString(1782700581), downloadedFile) && File.Exists(downloadedFile))
             {
                 File.Delete(downloadedFile);
                 LogWriter.WriteLog(downloadedFile + StringResources.LookupString(1782696513));
@@ -1136,7 +1136,7 @@ internal sealed class TransferListControl : UserControl
             }
         }
 
-        string question = AppState.settings.DownloadFolder + StringResources.LookupString(1782700581) + torrentNames[selected] +
+        string question = AppState.settings.storageFolder + StringResources.LookupString(1782700581) + torrentNames[selected] +
             StringResources.LookupString(1782695199) + torrentFiles[selected] + StringResources.LookupString(1782695387);
         if (MessageBox.Show(question, StringResources.LookupString(1782695208), MessageBoxButtons.YesNo) == DialogResult.No)
             return;
@@ -1303,7 +1303,7 @@ internal sealed class TransferListControl : UserControl
                 reader.XmlResolver = null;
                 XmlDocument doc = PatchXmlCodec.ReadDocument(reader);
 
-                string downloadedFile = AppState.settings.DownloadFolder + StringResources.LookupString(1782700581) +
+                string downloadedFile = AppState.settings.storageFolder + StringResources.LookupString(1782700581) +
                     doc.GetElementsByTagName(StringResources.LookupString(1782695055))[0].Attributes[StringResources.LookupString(1782695162)].Value;
 
                 // Import acts only when the downloaded file is not there yet. It removes any entry

@@ -84,27 +84,27 @@ sealed class TransferPanel : UserControl {
 				return;
 			}
 		} else {
-			session = item.GetSession();
+			session = item.GetOwner();
 		}
 		// jobCompleted is registered before any caller callback, so the panel's own handling is
 		// added first.
-		item.AddCompletionCallback(new CompletionCallback(jobCompleted));
+		item.AddCompletedHandler(new CompletionCallback(jobCompleted));
 		if (refresh != null) {
-			item.AddCompletionCallback(new CompletionCallback(refresh.Invoke));
+			item.AddCompletedHandler(new CompletionCallback(refresh.Invoke));
 		}
 		// The job is added to playerArrayList before its list row, preserving the index pairing.
 		playerArrayList.Add(item);
-		ListViewItem li = new ListViewItem(Path.GetFileName(session.GetFilePath()));
+		ListViewItem li = new ListViewItem(Path.GetFileName(session.GetHiddenPath()));
 		li.SubItems.Add(StringResources.LookupString(1782701009));
 		// With showSizes off, a fixed text is shown in place of the URL.
 		if (!showSizes) li.SubItems.Add(StringResources.LookupString(1782701001));
-		else li.SubItems.Add(session.GetUrl());
+		else li.SubItems.Add(session.GetSourcePath());
 		li.SubItems.Add(StringResources.LookupString(1782701009));
 		li.SubItems.Add(StringResources.LookupString(1782701009));
 		li.SubItems.Add(StringResources.LookupString(1782700997));
-		li.SubItems.Add(Path.GetDirectoryName(session.GetFilePath()));
+		li.SubItems.Add(Path.GetDirectoryName(session.GetHiddenPath()));
 		listView1.Items.Add(li);
-		item.Start();
+		item.EnsureWorkerStarted();
 		// Only one polling thread is started; later jobs rely on the running one until it exits.
 		if (bExit) {
 			bExit = false;
@@ -124,24 +124,24 @@ sealed class TransferPanel : UserControl {
 	private void jobCompleted(object sender, FileEntry entry) {
 		if (mainForm != null) {
 			mainForm.GetTrayIcon().ShowBalloonTip(1500, StringResources.LookupString(1782700672),
-				StringResources.LookupString(1782700777) + entry.GetFullPath() + StringResources.LookupString(1782700755), ToolTipIcon.Info);
+				StringResources.LookupString(1782700777) + entry.GetText() + StringResources.LookupString(1782700755), ToolTipIcon.Info);
 		}
-		string fileName = Path.GetFileName(entry.GetFullPath());
+		string fileName = Path.GetFileName(entry.GetText());
 		if (fileName.ToLower().EndsWith(StringResources.LookupString(1782700739))) {
-			PackageVersion.RemoveOlderVersions(entry.GetFullPath(), mainForm);
+			PackageVersion.RemoveOlderVersions(entry.GetText(), mainForm);
 		} else if (fileName.ToLower().EndsWith(StringResources.LookupString(1782700604))
 			|| fileName.ToLower().EndsWith(StringResources.LookupString(1782700584))) {
 			// Archive entries are written in two passes, one per target folder and entry
 			// extension.
 			List<byte[]> contents = new List<byte[]>(2);
 			List<string> names = new List<string>(2);
-			ZipHelper.ReadZipEntriesFromPath(entry.GetFullPath(), contents, names);
+			ZipHelper.ReadZipEntriesFromPath(entry.GetText(), contents, names);
 			for (int i = 0; i < contents.Count; i++) {
 				string entryName = names[i].ToLower();
 				FileStream fs = null;
 				try {
 					if (entryName.EndsWith(StringResources.LookupString(1782700739))) {
-						string prefix = AppState.settings.downloadDirectory + StringResources.LookupString(1782700581);
+						string prefix = AppState.settings.storageFolder + StringResources.LookupString(1782700581);
 						string target = prefix + names[i];
 						// Entries whose names would resolve outside the target folder are skipped.
 						if (!IsWithinFolder(prefix, names[i])) {
@@ -200,9 +200,9 @@ sealed class TransferPanel : UserControl {
 		foreach (ListViewItem item in listView1.Items) {
 			if (item != null && item.SubItems[0].Text.Equals(fileName)) {
 				DownloadItem job = (DownloadItem)sender;
-				item.SubItems[1].Text = job.GetFileSize().ToString();
+				item.SubItems[1].Text = job.GetTotalSize().ToString();
 				item.SubItems[3].Text = StringResources.LookupString(1782700557);
-				item.SubItems[4].Text = (job.GetSpeed() / 1000d).ToString(StringResources.LookupString(1782700551));
+				item.SubItems[4].Text = (job.GetBytesPerSecond() / 1000d).ToString(StringResources.LookupString(1782700551));
 				item.SubItems[5].Text = job.GetStatus();
 			}
 		}
@@ -256,10 +256,10 @@ sealed class TransferPanel : UserControl {
 					// loop.
 					ListViewItem li = listView1.Items[i];
 					if (li != null && li.SubItems.Count != 0) {
-						li.SubItems[3].Text = job.GetProgress().ToString(StringResources.LookupString(1782699442));
+						li.SubItems[3].Text = job.GetPercentComplete().ToString(StringResources.LookupString(1782699442));
 						// The speed column here is divided by 1024, while jobCompleted divides by
 						// 1000.
-						li.SubItems[4].Text = (job.GetSpeed() / 1024d).ToString(StringResources.LookupString(1782699442));
+						li.SubItems[4].Text = (job.GetBytesPerSecond() / 1024d).ToString(StringResources.LookupString(1782699442));
 						LogWriter.WriteLog(string.Concat(StringResources.LookupString(1782699437), i,
 							StringResources.LookupString(1782699430), li.SubItems[4].Text));
 						li.SubItems[5].Text = job.GetStatus();
@@ -295,7 +295,7 @@ sealed class TransferPanel : UserControl {
 		if (playerArrayList == null) return;
 		foreach (DownloadItem box in playerArrayList) {
 			if (box != null)
-				box.Stop();
+				box.Cancel();
 		}
 	}
 
@@ -313,7 +313,7 @@ sealed class TransferPanel : UserControl {
 					MessageBox.Show(ex.Message);
 					return;
 				}
-				AddFile(url, AppState.settings.downloadDirectory);
+				AddFile(url, AppState.settings.storageFolder);
 				return;
 			}
 			MessageBox.Show(StringResources.LookupString(1782699490));
@@ -334,7 +334,7 @@ sealed class TransferPanel : UserControl {
 		// playState is one flag for the whole panel, so toggling one job follows the last state
 		// set by any job.
 		if (playState == PlayState.Running) {
-			item.Stop();
+			item.Cancel();
 			playMenuItem.Text = StringResources.LookupString(1782699459);
 			playState = PlayState.Paused;
 			return;
@@ -348,7 +348,7 @@ sealed class TransferPanel : UserControl {
 		playingSelectIndex = listView1.SelectedIndices[0];
 		DownloadItem box = (DownloadItem)playerArrayList[playingSelectIndex];
 		if (box != null) {
-			box.Stop();
+			box.Cancel();
 			// Waits one second after Stop before the entry is removed.
 			System.Threading.Thread.Sleep(1000);
 		}
@@ -358,8 +358,8 @@ sealed class TransferPanel : UserControl {
 		msgLabel.Text = string.Empty;
 	}
 	internal void LoadExistingJobs(int reqType) {
-		if (System.IO.Directory.Exists(AppState.settings.downloadDirectory)) {
-			string[] files = System.IO.Directory.GetFiles(AppState.settings.downloadDirectory, StringResources.LookupString(1782699304));
+		if (System.IO.Directory.Exists(AppState.settings.storageFolder)) {
+			string[] files = System.IO.Directory.GetFiles(AppState.settings.storageFolder, StringResources.LookupString(1782699304));
 			if (playerArrayList == null) {
 				playerArrayList = new ArrayList();
 			}
@@ -370,10 +370,10 @@ sealed class TransferPanel : UserControl {
 					System.IO.File.Delete(file);
 					continue;
 				}
-				DownloadSession session = new DownloadSession(segment.GetName(), AppState.settings.downloadDirectory, segment.GetLabel());
+				DownloadSession session = new DownloadSession(segment.GetName(), AppState.settings.storageFolder, segment.GetLabel());
 				DownloadItem player = new DownloadItem(session, reqType);
-				player.SetSegmentFile(segment);
-				AddJob(session.GetUrl(), AppState.settings.downloadDirectory, segment.GetLabel(), reqType, player);
+				player.SetManifest(segment);
+				AddJob(session.GetSourcePath(), AppState.settings.storageFolder, segment.GetLabel(), reqType, player);
 			}
 		}
 	}
@@ -441,16 +441,16 @@ sealed class TransferPanel : UserControl {
 		playingSelectIndex = listView1.SelectedIndices[0];
 		DownloadItem box = (DownloadItem)playerArrayList[playingSelectIndex];
 		if (box != null) {
-			box.Stop();
+			box.Cancel();
 			System.Threading.Thread.Sleep(1000);
 		}
 		msgLabel.Text = string.Empty;
 		try {
-			if (File.Exists(box.GetSession().GetFilePath())) {
-				File.Delete(box.GetSession().GetFilePath());
+			if (File.Exists(box.GetOwner().GetHiddenPath())) {
+				File.Delete(box.GetOwner().GetHiddenPath());
 			}
-			if (File.Exists(box.GetSegmentFile().GetFilePath())) {
-				File.Delete(box.GetSegmentFile().GetFilePath());
+			if (File.Exists(box.GetManifest().GetFilePath())) {
+				File.Delete(box.GetManifest().GetFilePath());
 			}
 		}
 		catch (Exception me) {

@@ -40,9 +40,9 @@ internal sealed class DownloadTasks
                     DownloadItem df = new DownloadItem(tf, tsThreadCountLimit);
                     // Saved settings are applied before Open so the item starts from the stored
                     // state rather than from scratch.
-                    df.LoadConfig(cf);
+                    df.SetManifest(cf);
                     dfs.Add(df);
-                    df.Open();
+                    df.EnsureWorkerStarted();
                 }
             }
             return dfs;
@@ -61,9 +61,9 @@ internal sealed class DownloadTasks
     {
         foreach (DownloadItem df in downloadFiles)
         {
-            if (Path.GetFileName(filePath).ToLower().Equals(Path.GetFileName(df.TaskFile.DownloadFilePath).ToLower()))
+            if (Path.GetFileName(filePath).ToLower().Equals(Path.GetFileName(df.GetOwner().GetHiddenPath()).ToLower()))
             {
-                LogWriter.WriteLog(Path.GetFileName(df.TaskFile.DownloadFilePath) + "已经在列表中。");
+                LogWriter.WriteLog(Path.GetFileName(df.GetOwner().GetHiddenPath()) + "已经在列表中。");
                 return;
             }
         }
@@ -75,8 +75,8 @@ internal sealed class DownloadTasks
                 // the caller's limit.
                 DownloadItem df = new DownloadItem(tf, 1);
                 downloadFiles.Add(df);
-                LogWriter.WriteLog("自动开始下载 " + Path.GetFileName(df.TaskFile.DownloadFilePath));
-                df.Open();
+                LogWriter.WriteLog("自动开始下载 " + Path.GetFileName(df.GetOwner().GetHiddenPath()));
+                df.EnsureWorkerStarted();
             }
         }
     }
@@ -96,9 +96,9 @@ internal sealed class DownloadTasks
         {
             // The duplicate check uses the file path stored in the loaded job, not the path passed
             // in.
-            if (Path.GetFileName(cf.GetFilePath()).ToLower().Equals(Path.GetFileName(df.TaskFile.DownloadFilePath).ToLower()))
+            if (Path.GetFileName(cf.GetFilePath()).ToLower().Equals(Path.GetFileName(df.GetOwner().GetHiddenPath()).ToLower()))
             {
-                LogWriter.WriteLog(Path.GetFileName(df.TaskFile.DownloadFilePath) + "已经在列表中。");
+                LogWriter.WriteLog(Path.GetFileName(df.GetOwner().GetHiddenPath()) + "已经在列表中。");
                 return;
             }
         }
@@ -109,9 +109,9 @@ internal sealed class DownloadTasks
             DownloadSession tf = new DownloadSession(cf.GetName(), System.IO.Path.GetDirectoryName(cf.GetFilePath()), cf.GetLabel());
             {
                 DownloadItem df = new DownloadItem(tf, 1);
-                df.LoadConfig(cf);
+                df.SetManifest(cf);
                 downloadFiles.Add(df);
-                df.Open();
+                df.EnsureWorkerStarted();
             }
         }
     }

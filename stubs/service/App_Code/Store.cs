@@ -141,8 +141,9 @@ namespace AudioText
             record.Parent = file.LatestVersion;
             record.Userid = user;
             record.Path = path;
-            using (MD5 md5 = MD5.Create())
-                record.Hash = BitConverter.ToString(md5.ComputeHash(data)).Replace("-", string.Empty).ToLower();
+            // The client's HashHelper checks a download against this: SHA-1, upper-case hex.
+            using (SHA1 sha1 = SHA1.Create())
+                record.Hash = BitConverter.ToString(sha1.ComputeHash(data)).Replace("-", string.Empty);
             file.Versions.Add(record);
         }
 

@@ -1,0 +1,109 @@
+using System;
+using System.IO;
+using System.Threading;
+using System.Windows.Forms;
+using System.Xml;
+using NUnit.Framework;
+
+[TestFixture]
+public class StateTests
+{
+    private static readonly string Files = Path.Combine(TestContext.CurrentContext.TestDirectory, "../../../../stubs/service/files");
+    private string folder;
+
+    [SetUp]
+    public void MakeFolder()
+    {
+        folder = Path.Combine(Path.GetTempPath(), "avt-" + Guid.NewGuid());
+        Directory.CreateDirectory(folder);
+    }
+
+    [TearDown]
+    public void RemoveFolder()
+    {
+        Directory.Delete(folder, true);
+    }
+
+    /// <summary>
+    /// Puts a file on the stand-in server and gives its URL and hash.
+    /// </summary>
+    private static string Publish(byte[] data, out string hash)
+    {
+        string name = "test-" + Guid.NewGuid().ToString("N") + ".bin";
+        Directory.CreateDirectory(Files);
+        File.WriteAllBytes(Path.Combine(Files, name), data);
+        hash = HashHelper.ComputeHash(data);
+        return "http://127.0.0.1:8090/files/" + name;
+    }
+
+    private static byte[] RandomData(int length)
+    {
+        byte[] data = new byte[length];
+        new Random(length).NextBytes(data);
+        return data;
+    }
+
+    [Test]
+    public void SaveWritesTheSettingsAndARelativeWorkingFolderIsCreated()
+    {
+        AppSettings settings = new AppSettings();
+        settings.MinSilenceLength = 0.75;
+        settings.RememberLogin = true;
+        settings.storageFolder = "work-" + Guid.NewGuid().ToString("N");
+        settings.Save();
+        XmlDocument saved = new XmlDocument();
+        saved.Load(AppSettings.settingsFilePath);
+        Assert.AreEqual("0.75", saved.SelectSingleNode("//MinSilenceLength").InnerText);
+        Assert.AreEqual("True", saved.SelectSingleNode("//RememberLogin").InnerText);
+
+        settings.EnsureFolder();
+        string appData = Path.GetDirectoryName(Path.GetDirectoryName(Application.LocalUserAppDataPath));
+        Assert.AreEqual(1, Directory.GetDirectories(appData, "*" + settings.storageFolder, SearchOption.AllDirectories).Length);
+    }
+
+    [Test]
+    public void ADownloadComesInRangesResumesAfterAStopAndChecksItsMd5()
+    {
+        byte[] data = RandomData(3000000);
+        string md5;
+        string url = Publish(data, out md5);
+        DownloadItem item = new DownloadItem(new DownloadSession(url, folder, md5), 3);
+        string downloaded = null;
+        ManualResetEvent done = new ManualResetEvent(false);
+        item.AddCompletedHandler(delegate(object sender, FileEntry e) { downloaded = e.GetText(); done.Set(); });
+
+        item.EnsureWorkerStarted();
+        Thread.Sleep(300);
+        item.Cancel();
+        Thread.Sleep(1500);
+        item.Resume();
+        Assert.IsTrue(done.WaitOne(30000));
+        Assert.IsTrue(item.IsFinished());
+        Assert.AreEqual(data, File.ReadAllBytes(downloaded));
+    }
+
+    [Test]
+    public void ADownloadWithAWrongMd5EndsWithoutCompleting()
+    {
+        string md5;
+        string url = Publish(RandomData(5000), out md5);
+        DownloadItem item = new DownloadItem(new DownloadSession(url, folder, "0123456789abcdef0123456789abcdef"), 1);
+        bool completed = false;
+        item.AddCompletedHandler(delegate { completed = true; });
+        Assert.IsTrue(item.EnsureWorkerStarted().Join(30000));
+        Assert.IsFalse(completed);
+        Assert.IsFalse(item.IsFinished());
+    }
+
+    [Test]
+    public void BackgroundTaskFormClosesWithOkWhenItsJobIsDone()
+    {
+        string md5;
+        string url = Publish(System.Text.Encoding.UTF8.GetBytes("a text"), out md5);
+        TextDownloader job = new TextDownloader(url);
+        using (BackgroundTaskForm form = new BackgroundTaskForm(job, "title", "message"))
+            Assert.AreEqual(DialogResult.OK, form.ShowDialog());
+        Assert.AreEqual(TaskState.Done, job.GetState());
+        Assert.AreEqual("a text", job.GetDownloadedText());
+    }
+}
