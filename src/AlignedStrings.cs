@@ -35,7 +35,7 @@ internal sealed class AlignedStrings {
       StringBuilder nummerr = new StringBuilder(100);
 
       for (int t = 0; t < verses.Length; t++) {
-         nummerr.Append(verses[t].cuc()).Append('_');
+         nummerr.Append(verses[t].FirstWordIndex()).Append('_');
       }
       string rightSide = nummerr.ToString().ToUpper();
       nummerr.Remove(0, nummerr.Length);
@@ -50,16 +50,16 @@ internal sealed class AlignedStrings {
          , StringResources.LookupString(1782624824)
       );
 
-      alignStrings.dwo();
+      alignStrings.Align();
 
-      int reciterIndex = alignStrings.dwn();
-      int busyIndex = alignStrings.dwp();
+      int reciterIndex = alignStrings.FirstStart();
+      int busyIndex = alignStrings.SecondStart();
       // The end index is the start plus the count of non-gap characters, minus one. For example, a
       // start of 3 with 5 such characters gives 7.
-      int right = reciterIndex + alignStrings.dwm().Replace(StringResources.LookupString(1782709640), string.Empty).Length - 1;
-      int left = busyIndex + alignStrings.aaa().Replace(StringResources.LookupString(1782709640), string.Empty).Length - 1;
-      StringBuilder alignedCandidate = new StringBuilder(alignStrings.dwm());
-      StringBuilder alignedSegment = new StringBuilder(alignStrings.aaa());
+      int right = reciterIndex + alignStrings.AlignedFirst().Replace(StringResources.LookupString(1782709640), string.Empty).Length - 1;
+      int left = busyIndex + alignStrings.AlignedSecond().Replace(StringResources.LookupString(1782709640), string.Empty).Length - 1;
+      StringBuilder alignedCandidate = new StringBuilder(alignStrings.AlignedFirst());
+      StringBuilder alignedSegment = new StringBuilder(alignStrings.AlignedSecond());
 
       if (reciterIndex > 0 || busyIndex > 0) {
          // The shorter leading part is padded with '-' so both prefixes have the same length. For

@@ -906,8 +906,8 @@ internal sealed partial class AudioTextEditor : System.Windows.Forms.UserControl
 
 		// The audio length in seconds is the data bytes divided by bytes per second; for example,
 		// 3,200,000 bytes at 32,000 B/s gives 100 s.
-		double audioLength = (double)audio.GetData().Length / (double)audio.GetByteRate();
-		SubtitleLine[] lines = AudioConverter.DetectSegments(0.5, AppState.settings.threshold, 0d, audioLength, audio);
+		double audioLength = (double)audio.GetDataLength() / (double)audio.GetByteRate();
+		SubtitleLine[] lines = AudioConverter.FindSilentGaps(0.5, AppState.settings.threshold, 0d, audioLength, audio);
 
 		// No segment, including its trailing gap, may exceed 120 seconds. Detection runs first
 		// with the configured threshold, then again with tighter fixed parameters.
@@ -923,7 +923,7 @@ internal sealed partial class AudioTextEditor : System.Windows.Forms.UserControl
 
 		if (tooLong)
 		{
-			lines = AudioConverter.DetectSegments(0.2, 1000, 0d, audioLength, audio);
+			lines = AudioConverter.FindSilentGaps(0.2, 1000, 0d, audioLength, audio);
 			tooLong = false;
 			for (int i = 0; i < lines.Length; i++)
 			{
@@ -989,10 +989,10 @@ internal sealed partial class AudioTextEditor : System.Windows.Forms.UserControl
 			return;
 		}
 
-		string audioPath = ((AudioConverter)AppState.cachedValue).GetFilePath();
+		string audioPath = ((AudioConverter)AppState.cachedValue).GetPath();
 
 		// The audio must be resampled first
-		if (((AudioConverter)AppState.cachedValue).GetSampleRate() != 16000u)
+		if (((AudioConverter)AppState.cachedValue).RateHz() != 16000u)
 		{
 			if (MessageBox.Show(StringResources.LookupString(1782648968), StringResources.LookupString(1782648843),
 				MessageBoxButtons.YesNo) == DialogResult.No)
@@ -1041,13 +1041,13 @@ internal sealed partial class AudioTextEditor : System.Windows.Forms.UserControl
 			inputListView.RebuildRows();
 
 		AudioConverter audio = (AudioConverter)AppState.cachedValue;
-		audio.SetTranscript(inputTextBox.Text.Trim());
+		audio.SetLabel(inputTextBox.Text.Trim());
 
 		uint dataLength = 0u;
 		uint byteRate = 0u;
 		// The header is read from the file only when transcoding produced a different path;
 		// otherwise the values of the loaded audio are used.
-		if (audioPath.ToLower().Equals(((AudioConverter)AppState.cachedValue).GetFilePath().ToLower()))
+		if (audioPath.ToLower().Equals(((AudioConverter)AppState.cachedValue).GetPath().ToLower()))
 		{
 			dataLength = (uint)audio.GetDataLength();
 			byteRate = audio.GetByteRate();
@@ -1103,7 +1103,7 @@ internal sealed partial class AudioTextEditor : System.Windows.Forms.UserControl
 	{
 		try
 		{
-			LyricsDocument document = ((AudioConverter)AppState.cachedValue).Align(AppState.settings.threshold, archiveSession.GetResult());
+			LyricsDocument document = ((AudioConverter)AppState.cachedValue).BuildSegments(AppState.settings.threshold, archiveSession.GetResult());
 
 			for (int i = 0; i < document.GetLines().Length; i++)
 			{
@@ -1406,7 +1406,7 @@ internal sealed partial class AudioTextEditor : System.Windows.Forms.UserControl
 			{
 				// For a new file, the full element is kept as split lines; ResolveElementAt later
 				// rebuilds earlier versions from these lines plus the patch nodes.
-				AppState.versionNames = PatchXmlCodec.SplitIntoLines(editedAudioXml);
+				AppState.versionNames = PatchXmlCodec.SplitToLines(editedAudioXml);
 				try
 				{
 					AppState.sourceHash = TempFileEncoder.ReadEncodedFileAsBase64(AppState.settings.servers, AppState.sourceOrigin);
@@ -1881,7 +1881,7 @@ internal sealed partial class AudioTextEditor : System.Windows.Forms.UserControl
 		}
 		else
 		{
-			AppState.versionNames = PatchXmlCodec.SplitIntoLines(preview);
+			AppState.versionNames = PatchXmlCodec.SplitToLines(preview);
 			isNewFile = true;
 		}
 

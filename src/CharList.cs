@@ -21,7 +21,7 @@ sealed class CharList : ILineSource
 	/// The char is boxed as IComparable, so items compare by UTF-16 code unit. An index out of
 	/// range throws.
 	/// </summary>
-	public IComparable GetItem( int index )
+	public IComparable GetAsChar( int index )
 	{
 		return chars[index];
 	}

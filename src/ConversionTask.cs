@@ -55,7 +55,7 @@ internal sealed class ConversionTask : BackgroundJob
         state = TaskState.Executing;
         try
         {
-            AppState.cachedValue = AudioConverter.anc(fileName, rated);
+            AppState.cachedValue = AudioConverter.Load(fileName, rated);
 
             XmlElement temp = Id3Reader.ReadTagsToXml(fileName);
             string rawrate = temp.Attributes[StringResources.LookupString(1782701969)].Value;

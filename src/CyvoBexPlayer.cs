@@ -915,7 +915,7 @@ internal sealed partial class CyvoBexPlayer : UserControl
                     if (item.GetOwner() == ItemKind.Translation)
                     {
                         TranslationItem translation = (TranslationItem)elements[j];
-                        translationRanges.Add(new TimeRange(translation.GetQuestionId(), i, j, ItemKind.Translation, 0));
+                        translationRanges.Add(new TimeRange(translation.LineIndex(), i, j, ItemKind.Translation, 0));
                         break;
                     }
                     //for multiple-choice questions

@@ -64,7 +64,7 @@ internal sealed class DiffEngine {
   }
 
   /// <summary>
-  /// For each start in the target range, uses the cached match from table.dla and recomputes it
+  /// For each start in the target range, uses the cached match from table.GetByIndex and recomputes it
   /// only when Validate fails. The largest match is recorded, then both remaining sides are
   /// processed. SHORTEST_MATCH skips past every match, LONGEST_MATCH skips only past new bests, and
   /// any other mode tries every start.
@@ -81,7 +81,7 @@ internal sealed class DiffEngine {
       if (currentWordSize <= largestCoveredWordSize) {
         break;
       }
-      matchNode = table.dla(wordSize);
+      matchNode = table.GetByIndex(wordSize);
       if (!matchNode.Validate(begin2, end2, currentWordSize)) {
         FindLongestMatch(matchNode, wordSize, end1, begin2, end2);
       }
@@ -114,7 +114,7 @@ internal sealed class DiffEngine {
       return;
     }
     int matchedBkEndStartPosition = largestMatchNode.GetStart();
-    matches.Add(DiffHunk.dlf(largestCoveredWordPosition, matchedBkEndStartPosition, largestCoveredWordSize));
+    matches.Add(DiffHunk.CreateNoChange(largestCoveredWordPosition, matchedBkEndStartPosition, largestCoveredWordSize));
     //if there is something left on the left hand side of the largestCoveredWordPosition,
     //or on the left hand side of the matchedBkEndStartPosition, go a level deeper
     if (begin1 < largestCoveredWordPosition && begin2 < matchedBkEndStartPosition) {
@@ -164,20 +164,20 @@ internal sealed class DiffEngine {
     if (wordGap > 0) { //there are uncovered word chars
       if (bkEndGap > 0) { //there are uncovered chars in source
         common = Math.Min(wordGap, bkEndGap);
-        list.Add(DiffHunk.dlg(wordStart, bkEndStart, common));
+        list.Add(DiffHunk.CreateReplace(wordStart, bkEndStart, common));
         if (wordGap > bkEndGap) {
           wordStart += common;
-          list.Add(DiffHunk.dlg(wordStart, wordGap - bkEndGap));
+          list.Add(DiffHunk.CreateAddDestination(wordStart, wordGap - bkEndGap));
         } else if (bkEndGap > wordGap) {
           bkEndStart += common;
-          list.Add(DiffHunk.dlf(bkEndStart, bkEndGap - wordGap));
+          list.Add(DiffHunk.CreateDeleteSource(bkEndStart, bkEndGap - wordGap));
         }
       } else { //there are no uncovered chars in source
-        list.Add(DiffHunk.dlg(wordStart, wordGap));
+        list.Add(DiffHunk.CreateAddDestination(wordStart, wordGap));
       }
       added = true;
     } else if (bkEndGap > 0) { //there are no uncovered chars in word
-      list.Add(DiffHunk.dlf(bkEndStart, bkEndGap));
+      list.Add(DiffHunk.CreateDeleteSource(bkEndStart, bkEndGap));
       added = true;
     }
     return added;
@@ -189,13 +189,13 @@ internal sealed class DiffEngine {
     int bkEndLength = source.Length();
     if (wordLength == 0) {
       if (bkEndLength > 0) {
-        bufArrayList.Add(DiffHunk.dlf(0, bkEndLength));
+        bufArrayList.Add(DiffHunk.CreateDeleteSource(0, bkEndLength));
       }
       return bufArrayList;
     }
 
     if (bkEndLength == 0) {
-      bufArrayList.Add(DiffHunk.dlg(0, wordLength));
+      bufArrayList.Add(DiffHunk.CreateAddDestination(0, wordLength));
       return bufArrayList;
     }
 
@@ -206,15 +206,15 @@ internal sealed class DiffEngine {
     int bkEndMatchOldEndPosition = 0;
     DiffHunk previousRange = null;
     foreach (DiffHunk oneMatchedRange in matches) {
-      if (!AddGapHunks(bufArrayList, wordMatchOldEndPosition, oneMatchedRange.dlf(),
-        bkEndMatchOldEndPosition, oneMatchedRange.dlg()) && previousRange != null) {
+      if (!AddGapHunks(bufArrayList, wordMatchOldEndPosition, oneMatchedRange.GetDestinationIndex(),
+        bkEndMatchOldEndPosition, oneMatchedRange.GetSourceIndex()) && previousRange != null) {
         //nothing lies between this match and the previous one, so join them
-        previousRange.dlf(oneMatchedRange.dlh());
+        previousRange.AddLength(oneMatchedRange.GetLength());
       } else {
         bufArrayList.Add(oneMatchedRange);
       }
-      wordMatchOldEndPosition = oneMatchedRange.dlf() + oneMatchedRange.dlh();
-      bkEndMatchOldEndPosition = oneMatchedRange.dlg() + oneMatchedRange.dlh();
+      wordMatchOldEndPosition = oneMatchedRange.GetDestinationIndex() + oneMatchedRange.GetLength();
+      bkEndMatchOldEndPosition = oneMatchedRange.GetSourceIndex() + oneMatchedRange.GetLength();
       previousRange = oneMatchedRange;
     }
     // Covers whatever follows the last match on either side.

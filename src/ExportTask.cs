@@ -189,7 +189,7 @@ internal sealed class ExportTask : BackgroundJob
         // sourceHash.
         if(numbVersion==1) // Если сохраняем базовую версию
         {
-          AppState.versionNames = PatchXmlCodec.SplitLines(elem);
+          AppState.versionNames = PatchXmlCodec.SplitToLines(elem);
           try
           {
             AppState.sourceHash = TempFileEncoder.ReadEncodedFileAsBase64(AppState.settings.servers, AppState.sourceOrigin);

@@ -33,12 +33,12 @@ using System.IO;
 		}
 
         #region ILineSource implementation
-        public int GetSize ()
+        public int Length ()
         {
             return this.data.Length;
         }
 
-        public IComparable GetByteAt (int i)
+        public IComparable GetAsChar (int i)
         {
             return this.data[i];
         }

@@ -36,12 +36,12 @@ sealed class LinkValidator {
                     }
                     else if (o is TranslationItem) {
                         TranslationItem translation = (TranslationItem)o;
-                        if (translation.GetTargetIndex() >= 0) {
-                            IndexedOption TranslateStart = FindLinkTarget(translation.GetTargetIndex(), translation, dialogueArray);
+                        if (translation.LineIndex() >= 0) {
+                            IndexedOption TranslateStart = FindLinkTarget(translation.LineIndex(), translation, dialogueArray);
                             if (TranslateStart != null && TranslateStart.GetIndex2() != dialogueIndex) {
                                 TranslateStart.SetIndex2(dialogueIndex);
                                 System.Windows.Forms.MessageBox.Show(StringResources.LookupString(1782628184) +
-                                    translation.GetTargetIndex() + StringResources.LookupString(1782628247) + dialogueIndex);
+                                    translation.LineIndex() + StringResources.LookupString(1782628247) + dialogueIndex);
                             }
                             else if (TranslateStart == null) {
                                 System.Windows.Forms.MessageBox.Show(StringResources.LookupString(1782628020) + dialogueIndex + StringResources.LookupString(1782628083));
@@ -77,7 +77,7 @@ sealed class LinkValidator {
                                         TranslationItem translation = (TranslationItem)sentencesList[k];
                                         // Every TranslationItem on the linked line must point back
                                         // to line i. Each mismatch appends an error.
-                                        if (translation.GetTargetIndex() != i) {
+                                        if (translation.LineIndex() != i) {
                                             exceptions.Append(StringResources.LookupString(1782626737));
                                         }
                                         count++;

@@ -17,12 +17,12 @@ internal sealed class LyricsDocument
 	internal LyricsDocument (SubtitleLine[] sentences, string text)
 	{
 		lines   = sentences;
-		fullText = TextConverter.bxu (text);
+		fullText = TextConverter.ReplaceNumbers(text);
 	}
 	internal LyricsDocument (SubtitleLine[] sentences)
 	{
 		lines = sentences;
-		fullText = TextConverter.bxu (JoinLines (lines));
+		fullText = TextConverter.ReplaceNumbers(JoinLines (lines));
 	}
 
 	internal LyricsDocument (XmlElement element)
@@ -45,7 +45,7 @@ internal sealed class LyricsDocument
 			SubtitleLine[] sentences = (SubtitleLine[]) sentencesList.ToArray (typeof (SubtitleLine));
 
 			lines = sentences;
-			fullText = TextConverter.bxu (JoinLines (lines));
+			fullText = TextConverter.ReplaceNumbers(JoinLines (lines));
 
 			return;
 		} else {
@@ -155,10 +155,10 @@ internal sealed class LyricsDocument
             // before the line before it.
             if (i == sentenceList.Count - 1)
             {
-                if (trackingProperties.dyu() - sentenceList[i].StartTime() < 0)
+                if (trackingProperties.Duration() - sentenceList[i].StartTime() < 0)
                 {
                     whoErrors.Append(StringResources.LookupString (1782672339) + sentenceList[i].StartTime() +
-                        StringResources.LookupString (1782672172) + sentenceList[i].Annotation() + StringResources.LookupString (1782672167) + trackingProperties.dyu() + StringResources.LookupString (1782672252));
+                        StringResources.LookupString (1782672172) + sentenceList[i].Annotation() + StringResources.LookupString (1782672167) + trackingProperties.Duration() + StringResources.LookupString (1782672252));
                 }
             }
             else
@@ -189,7 +189,7 @@ internal sealed class LyricsDocument
 		// every gap is reset to 0 here.
 		for (int i = firstSentIndex; i < sentences.Length; i++) {
 			if (i == sentences.Length - 1) {
-				sentences[i].Duration (trackingProperties.dyu () - sentences[i].StartTime ());
+				sentences[i].Duration (trackingProperties.Duration() - sentences[i].StartTime ());
 				sentences[i].TrailingGap (0d);
 			} else {
 				sentences[i].Duration (sentences[i+1].StartTime () - sentences[i].StartTime ());
@@ -209,7 +209,7 @@ internal sealed class LyricsDocument
 
 			// Spaces are cleaned only after fitting, so the text joined below is built from the
 			// cleaned lines.
-			sentences[i].Annotation (TextConverter.bxu (sentences[i].Annotation ()));	//Clean up the spaces
+			sentences[i].Annotation (TextConverter.ReplaceNumbers(sentences[i].Annotation ()));	//Clean up the spaces
 		
 		}
 
@@ -423,13 +423,13 @@ internal sealed class LyricsDocument
 								string nextWord;
 								// If the previous line ended on its group's last word, the next
 								// word is the first word of the next group.
-								if (lines[i - 1].LastWord() == passages[lines[i - 1].LastLine()].ejt().Length - 1)
+								if (lines[i - 1].LastWord() == passages[lines[i - 1].LastLine()].Words().Length - 1)
 								{
-									nextWord = passages[lines[i - 1].LastLine() + 1].ejt()[0];
+									nextWord = passages[lines[i - 1].LastLine() + 1].Words()[0];
 								}
 								else
 								{
-									nextWord = passages[lines[i - 1].LastLine()].ejt()[lines[i - 1].LastWord() + 1];
+									nextWord = passages[lines[i - 1].LastLine()].Words()[lines[i - 1].LastWord() + 1];
 								}
 								if (lines[i].Words()[0].Equals(nextWord))
 								{
@@ -460,11 +460,11 @@ internal sealed class LyricsDocument
 									// last word of the group before.
 									if (lines[i + 1].FirstWord() == 0)
 									{
-										compareString = passages[lines[i + 1].FirstLine() - 1].ejt()[passages[lines[i + 1].FirstLine() - 1].ejt().Length - 1];
+										compareString = passages[lines[i + 1].FirstLine() - 1].Words()[passages[lines[i + 1].FirstLine() - 1].Words().Length - 1];
 									}
 									else
 									{
-										compareString = passages[lines[i + 1].FirstLine()].ejt()[lines[i + 1].FirstWord() - 1];
+										compareString = passages[lines[i + 1].FirstLine()].Words()[lines[i + 1].FirstWord() - 1];
 									}
 									if (lines[i].Words()[lines[i].Words().Length-1].Equals(compareString))
 									{
@@ -505,19 +505,19 @@ internal sealed class LyricsDocument
 		//Search through the symbols for a symbol that matches the sentence segment
 		// being tested
 		for (int i = 0; i < symbols.Length; i++) {
-			string symbtest = symbols[i].edg().Replace(StringResources.LookupString (1782698645), string.Empty);
+			string symbtest = symbols[i].GetLabel().Replace(StringResources.LookupString (1782698645), string.Empty);
 
 			// The lengths are compared first as a cheap test before the full string compare.
 			if (symbtest.Length == sentSec.Length) {
 				if (symbtest.Equals (sentSec)) {
-					for (int col = 0; col < symbols[i].edh().GetLength (0); col++) {
+					for (int col = 0; col < symbols[i].GetSectionPairs().GetLength (0); col++) {
 						StringBuilder spoke = new StringBuilder (100);
 
 						//Build the text that precedes this occurrence of the symbol
-						for (int j = 0; j < symbols[i].edh()[col, 0]; j++) {
-							spoke.Append (passages[j].cud()).Append (StringResources.LookupString (1782700482));
+						for (int j = 0; j < symbols[i].GetSectionPairs()[col, 0]; j++) {
+							spoke.Append (passages[j].Text()).Append (StringResources.LookupString (1782700482));
 						}
-						spoke.Append (string.Join (StringResources.LookupString (1782700482), passages[symbols[i].edh()[col, 0]].ejt (), 0, symbols[i].edh()[col , 1]));
+						spoke.Append (string.Join (StringResources.LookupString (1782700482), passages[symbols[i].GetSectionPairs()[col, 0]].Words(), 0, symbols[i].GetSectionPairs()[col , 1]));
 
 						// The first character of the phrase is added because the aligned prefix
 						// runs up to and includes this line's first character.
@@ -526,8 +526,8 @@ internal sealed class LyricsDocument
 
 						//If it matches the aligned text, use this occurrence.
 						if (spokeTest.Equals (doublecheckCompSec)) {
-							passagesIndex = symbols[i].edh()[col, 0];
-							passageWordIndex = symbols[i].edh()[col, 1];
+							passagesIndex = symbols[i].GetSectionPairs()[col, 0];
+							passageWordIndex = symbols[i].GetSectionPairs()[col, 1];
 							break;
 						}
 					}
@@ -545,8 +545,8 @@ internal sealed class LyricsDocument
 
 			StringBuilder passageSegment = new StringBuilder (50);
 			for (int i = 0; i < passages.Length; i++) {
-				for (int j = 0; j < passages[i].ejt().Length; j++) {
-					passageSegment.Append (passages[i].ejt()[j]);
+				for (int j = 0; j < passages[i].Words().Length; j++) {
+					passageSegment.Append (passages[i].Words()[j]);
 					string ps = TextHelper.KeepLettersDashUnderscore (passageSegment.ToString ()).Replace (StringResources.LookupString (1782700482), string.Empty);
 					if (ps.IndexOf (doublecheckCompSecStr) >= 0) {
 						passagesIndex = i;
@@ -569,7 +569,7 @@ internal sealed class LyricsDocument
 
 	internal void Realign ()
 	{
-		LyricWordGroup[] passages = LyricWordGroup.ejw (fullText);
+		LyricWordGroup[] passages = LyricWordGroup.Split(fullText);
 		RealignLines (passages);
 	}
 
@@ -588,7 +588,7 @@ internal sealed class LyricsDocument
 		//Do the same, copying all of the words from the input text.
 		ArrayList wordsOfPassages = new ArrayList (100);
 		for (int i = 0; i < passages.Length; i++) {
-			wordsOfPassages.AddRange (passages[i].ejt ());
+			wordsOfPassages.AddRange (passages[i].Words());
 		}
 		string[] wordsOfPasg = (string[])wordsOfPassages.ToArray (typeof (string));
 
@@ -600,7 +600,7 @@ internal sealed class LyricsDocument
 			shortestArray = new SequenceAligner (wordsOfTrack, wordsOfPasg);
 		}
 
-		shortestArray.bwd ();
+		shortestArray.Align();
 	}
 
 
@@ -642,17 +642,17 @@ internal sealed class LyricsDocument
 						// words.
 						if (lines[i].LastWord() == 0)
 						{
-							if (passages[lines[i].LastLine()].ejt().Length > 2)
+							if (passages[lines[i].LastLine()].Words().Length > 2)
 							{
 								if (lines[i].ReferenceText().Split(StringResources.LookupString (1782698645).ToCharArray()).Length > 3)
 								{
-									lines[i].ReferenceText(TextHelper.RemoveSuffix(lines[i].ReferenceText(), passages[lines[i].LastLine()].ejt()[0]).Trim());
+									lines[i].ReferenceText(TextHelper.RemoveSuffix(lines[i].ReferenceText(), passages[lines[i].LastLine()].Words()[0]).Trim());
 									
 									lines[i].LastLine(lines[i].LastLine() - 1);
-									lines[i].LastWord(passages[lines[i].LastLine()].ejt().Length - 1);
+									lines[i].LastWord(passages[lines[i].LastLine()].Words().Length - 1);
 
 									lines[i+1].FirstWord(0);
-									lines[i+1].ReferenceText (passages[lines[i+1].FirstLine()].ejt()[0] + StringResources.LookupString (1782698645) + lines[i+1].ReferenceText());
+									lines[i+1].ReferenceText (passages[lines[i+1].FirstLine()].Words()[0] + StringResources.LookupString (1782698645) + lines[i+1].ReferenceText());
 								}
 							}
 						}
@@ -662,18 +662,18 @@ internal sealed class LyricsDocument
 							// A next line that starts on the last word of a group with more than
 							// two words gives that word to this line, and then starts at the
 							// following group.
-							if (lines[i + 1].FirstWord() == passages[lines[i+1].FirstLine()].ejt().Length - 1)
+							if (lines[i + 1].FirstWord() == passages[lines[i+1].FirstLine()].Words().Length - 1)
 							{
-								if (passages[lines[i + 1].FirstLine()].ejt().Length > 2)
+								if (passages[lines[i + 1].FirstLine()].Words().Length > 2)
 								{
 									if (lines[i + 1].ReferenceText().Split(StringResources.LookupString (1782698645).ToCharArray()).Length > 3)
 									{
-										lines[i].ReferenceText(lines[i].ReferenceText() + StringResources.LookupString (1782698645) + passages[lines[i].LastLine()].ejt()[lines[i+1].FirstWord()]);
-										lines[i].LastWord(passages[lines[i].LastLine()].ejt().Length - 1);
+										lines[i].ReferenceText(lines[i].ReferenceText() + StringResources.LookupString (1782698645) + passages[lines[i].LastLine()].Words()[lines[i+1].FirstWord()]);
+										lines[i].LastWord(passages[lines[i].LastLine()].Words().Length - 1);
 
 										lines[i+1].FirstLine(lines[i+1].FirstLine() + 1);
 										lines[i+1].FirstWord(0);                
-										int D1 = lines[i + 1].ReferenceText().IndexOf(passages[lines[i + 1].FirstLine()].ejt()[0]);
+										int D1 = lines[i + 1].ReferenceText().IndexOf(passages[lines[i + 1].FirstLine()].Words()[0]);
 										lines[i + 1].ReferenceText(lines[i + 1].ReferenceText().Substring(D1));
 									}
 								}
@@ -1186,12 +1186,12 @@ internal sealed class LyricsDocument
 					SequenceAligner aligner = null;
 					if (textWords.Length > sourceWords.Length) {
 						aligner = new SequenceAligner (textWords, sourceWords);
-						aligner.bwd ();
-						alles.AddRange (TextSegment.Build (firstIndex, lastIndex, aligner.eek (), aligner.eej (), lines));
+						aligner.Align();
+						alles.AddRange (TextSegment.Build (firstIndex, lastIndex, aligner.AlignedSecond(), aligner.AlignedFirst(), lines));
 					} else {
 						aligner = new SequenceAligner (sourceWords, textWords);
-						aligner.bwd ();
-						alles.AddRange (TextSegment.Build (firstIndex, lastIndex, aligner.eej (), aligner.eek (), lines));
+						aligner.Align();
+						alles.AddRange (TextSegment.Build (firstIndex, lastIndex, aligner.AlignedFirst(), aligner.AlignedSecond(), lines));
 					}
 					i = si;
 				}
@@ -1382,8 +1382,8 @@ internal sealed class LyricsDocument
 
 			//Find every place of the word in the input text
 			for (int j = 0; j < passages.Length; j++) {
-				for (int k = 0; k < passages[j].ejt().Length; k++) {
-					if (passages[j].ejt()[k].Equals (splittedText[i])) {
+				for (int k = 0; k < passages[j].Words().Length; k++) {
+					if (passages[j].Words()[k].Equals (splittedText[i])) {
 						allpassages.Add (j);
 						allWordsOfPassages.Add (k);
 					}
@@ -1434,18 +1434,18 @@ internal sealed class LyricsDocument
 		//Set up an array of all the words in the input text, and set
 		//the index of each passage's first word.
 		for (int i = 0; i < passages.Length; i++) {
-			passages[i].cuc (wordCount);
-			if (passages[i].ejt() != null) {
-				wordCount += passages[i].ejt().Length;
+			passages[i].FirstWordIndex(wordCount);
+			if (passages[i].Words() != null) {
+				wordCount += passages[i].Words().Length;
 			}
 		}
 		string[] groupWords = new string[wordCount];
 
 		wordCount = 0;
 		for (int i = 0; i < passages.Length; i++) {
-			if (passages[i].ejt () != null) {
-				for (int j = 0; j < passages[i].ejt().Length; j++) {
-					groupWords[wordCount] = passages[i].ejt()[j];
+			if (passages[i].Words() != null) {
+				for (int j = 0; j < passages[i].Words().Length; j++) {
+					groupWords[wordCount] = passages[i].Words()[j];
 					wordCount++;
 				}
 			}
@@ -1484,7 +1484,7 @@ internal sealed class LyricsDocument
 			for (int j = i + 1; j < lineWords.Length; j++) {
 				phraseWords = new string[j - i + 1];
 				Array.Copy (lineWords, i, phraseWords, 0, phraseWords.Length);
-				if (! RepeatedPhrase.bsn (string.Join (StringResources.LookupString (1782698645), phraseWords), phrases)) {
+				if (! RepeatedPhrase.ContainsLabel(string.Join (StringResources.LookupString (1782698645), phraseWords), phrases)) {
 					int compo = 0;
 					// Each longer search starts at the previous match, since a longer phrase
 					// cannot occur before its shorter start.
@@ -1516,11 +1516,11 @@ internal sealed class LyricsDocument
 					for (int g = 0; g < passages.Length; g++) {
 						// A flat word index is turned back into a group and word pair, using the
 						// first group whose start index is past it.
-						if (passages[g].ejs() > groupMatches[j]) {
+						if (passages[g].FirstWordIndex() > groupMatches[j]) {
 							for (int prev = g - 1; prev >= 0; prev--) {
-								if (passages[prev].ejt() != null) {
+								if (passages[prev].Words() != null) {
 									groupCoords[j,0] = prev;
-									groupCoords[j,1] = groupMatches[j] - passages[prev].ejs();
+									groupCoords[j,1] = groupMatches[j] - passages[prev].FirstWordIndex();
 									break;
 								}
 							}

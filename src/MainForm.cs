@@ -792,7 +792,7 @@ internal sealed class MainForm : Form
 
 			task.Dispose();
 			statusLabel.Text = StringResources.LookupString(1782666189);
-			AppState.cachedValue = AudioConverter.anc(AppState.sourceOrigin, 16000);
+			AppState.cachedValue = AudioConverter.Load(AppState.sourceOrigin, 16000);
 			statusLabel.Text = StringResources.LookupString(1782666016);
 		}
 

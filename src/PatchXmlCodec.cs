@@ -268,12 +268,12 @@ internal sealed partial class PatchXmlCodec
   {
     List<string> result = new List<string>(lines);
     int index = 0;
-    // The first letter of each child name selects the action; children starting with neither
-    // letter are ignored in this pass.
+    // The child's name selects the action, read by the names BuildPatchElement writes; other
+    // children are ignored in this pass.
     foreach (XmlElement change in patch.ChildNodes)
     {
       index = int.Parse(change.Attributes[StringResources.LookupString(1782618534)].Value);
-      if (change.Name[0] == 'D')
+      if (change.Name == StringResources.LookupString(1782618540))
       {
         int count = int.Parse(change.Attributes[StringResources.LookupString(1782701445)].Value);
         for (int i = 0; i < count; i++)
@@ -283,7 +283,7 @@ internal sealed partial class PatchXmlCodec
           result[index + i] = null;
         }
       }
-      else if (change.Name[0] == 'R')
+      else if (change.Name == StringResources.LookupString(1782648321))
       {
         XmlNodeList replaced = change.GetElementsByTagName(StringResources.LookupString(1782618622));
         int offset = 0;
@@ -384,8 +384,8 @@ internal sealed partial class PatchXmlCodec
     LineReader sourceLines = new LineReader(new StringReader(sourceText));
     LineReader destinationLines = new LineReader(new StringReader(destinationText));
     DiffEngine engine = new DiffEngine();
-    engine.Compare(sourceLines, destinationLines, DiffMode.Thorough);
-    ArrayList hunks = engine.GetResult();
+    engine.CompareWithMode(sourceLines, destinationLines, DiffMode.Thorough);
+    ArrayList hunks = engine.GetDifferences();
     // A single unchanged hunk means identical texts, and null tells the caller no patch is needed.
     if (hunks.Count == 1)
     {

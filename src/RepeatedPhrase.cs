@@ -103,7 +103,7 @@ sealed internal partial class RepeatedPhrase : IComparable {
         // index into the dictionary array.
         for(int i = 0; i < sectionPairs.GetLength(0); i++) {
             sb.Append(StringResources.LookupString(1782602740)).Append(sectionPairs[i, 0]).Append(StringResources.LookupString(1782702016)).Append(sectionPairs[i, 1]);
-            sb.Append(StringResources.LookupString(1782702025) + dictionary[sectionPairs[i, 0]].cud()).Append(StringResources.LookupString(1782701049));
+            sb.Append(StringResources.LookupString(1782702025) + dictionary[sectionPairs[i, 0]].Text()).Append(StringResources.LookupString(1782701049));
         }
         // Same rule as above, but the starts of these pairs index into the second dictionary.
         for(int i = 0; i < categoryPairs.GetLength(0); i++) {

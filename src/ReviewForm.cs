@@ -39,14 +39,14 @@ internal sealed class ReviewForm : Form
             // Cell indices follow the AddRange order in InitializeComponent, not the column order
             // users may drag.
             row.CreateCells(dgvUser);
-            row.Cells[0].Value = user.GetSource().Steam;
-            row.Cells[1].Value = user.GetSource().Entdecker;
+            row.Cells[0].Value = user.GetSource().Prompt;
+            row.Cells[1].Value = user.GetSource().Score;
 
             StringBuilder Falsche = new StringBuilder();
 
-            if (user.GetSource().FalschSchlüssel != null && user.GetSource().FalschSchlüssel.Count > 0)
+            if (user.GetSource().SelectedAnswers != null && user.GetSource().SelectedAnswers.Count > 0)
             {
-                int[] _somethingistdazwischen = user.GetSource().FalschSchlüssel.ToArray();
+                int[] _somethingistdazwischen = user.GetSource().SelectedAnswers.ToArray();
                 for (var i = 0; i < _somethingistdazwischen.Length; i++)
                 {
                     // Maps each number to a letter from A: 0 gives "A", 2 gives "C".
@@ -58,11 +58,11 @@ internal sealed class ReviewForm : Form
 
                 row.Cells[2].Value = (Falsche.ToString());
                 // The key count cell is filled only for entries with wrong guesses.
-                row.Cells[4].Value = (user.GetSource().iZwischenSchlüssel);
+                row.Cells[4].Value = (user.GetSource().Multiplier);
             }
 
             var Weg = new System.Text.StringBuilder(10);
-            int[] _somethingmorestuff = user.GetSource().Weg.ToArray();
+            int[] _somethingmorestuff = user.GetSource().CorrectAnswers.ToArray();
             for (var i = 0; i < _somethingmorestuff.Length; i++)
             {
                 Weg.Append((char)(65 + _somethingmorestuff[i])).Append(StringResources.LookupString(1782702016));
@@ -75,10 +75,10 @@ internal sealed class ReviewForm : Form
 
             // Only finished entries count toward the finished total and the key sum; the overall
             // total counts every entry.
-            if (user.GetSource().ictFertig())
+            if (user.GetSource().AnswersAreCorrect())
             {
                 num++;
-                num2 = num2 + user.GetSource().iZwischenSchlüssel;
+                num2 = num2 + user.GetSource().Multiplier;
             }
         }
         lblGesamt.Text = Users.Count.ToString();

@@ -94,11 +94,11 @@ internal sealed class SequenceEditor
         // With samples per pixel set to a hundredth of dyw(), the width below works out to about
         // 100 pixels per second whatever dyw() returns. For example, a 3.5 second step plus gap
         // gives a row about 350 pixels wide.
-        waveform.SetSamplesPerPixel((int)waveform.GetSegment().Audio().dyw() / 100);
+        waveform.SetSamplesPerPixel((int)waveform.GetSegment().Audio().RateHz() / 100);
 
         // The trailing gap is part of the drawn length, so the row covers the silence before the
         // next step as well.
-        int width = (int)(length * waveform.GetSegment().Audio().dyw() / waveform.GetSamplesPerPixel());
+        int width = (int)(length * waveform.GetSegment().Audio().RateHz() / waveform.GetSamplesPerPixel());
         this.Width = width; // Update Width of this row...
         waveform.Refresh();
 
@@ -134,14 +134,14 @@ internal sealed class SequenceEditor
         {
             RecordListView list = (RecordListView)Parent.Parent;
             // See if this is the row before the last row
-            if (GetStepIndex() < list.GetLayout().axc().Length - 1)
+            if (GetStepIndex() < list.GetLayout().GetLines().Length - 1)
             {
                 string[] ownWords = TextHelper.SplitLines(textBox.Text);
                 string[] nextWords = new string[0];
                 // A next step with no annotation adds no words.
-                if (list.GetLayout().axc()[GetStepIndex() + 1].Annotation() != null)
+                if (list.GetLayout().GetLines()[GetStepIndex() + 1].Annotation() != null)
                 {
-                    nextWords = TextHelper.SplitLines(list.GetLayout().axc()[GetStepIndex() + 1].Annotation());
+                    nextWords = TextHelper.SplitLines(list.GetLayout().GetLines()[GetStepIndex() + 1].Annotation());
                 }
 
                 double nextCount = nextWords.Length;
@@ -418,7 +418,7 @@ internal sealed class SequenceEditor
         if (selected > current)
         {
 				// Appending words....
-            if (GetStepIndex() < list.GetLayout().axc().Length - 1)
+            if (GetStepIndex() < list.GetLayout().GetLines().Length - 1)
             {
                 // Move the words into the next question after getting user confirmation
 
@@ -514,7 +514,7 @@ internal sealed class SequenceEditor
     private string GetNextWord()
     {
         RecordListView list = (RecordListView)Parent.Parent;
-        SubtitleLine[] lines = list.GetLayout().axc();
+        SubtitleLine[] lines = list.GetLayout().GetLines();
         if (GetStepIndex() == lines.Length - 1)
         {
             return GetCurrentStep().Annotation(); // this value is needed because it was never renamed by the time we are trying to create the next question...
@@ -793,10 +793,10 @@ internal sealed class SequenceEditor
                     if (updateLinks)
                     {
                         TranslationItem translation = (TranslationItem)entry;
-                        if (translation.dml() >= 0)
+                        if (translation.LineIndex() >= 0)
                         {
                             RecordListView translationList = (RecordListView)Parent.Parent;
-                            SequenceEditor translationTarget = translationList.FindCell(translation.dml());
+                            SequenceEditor translationTarget = translationList.FindCell(translation.LineIndex());
                             translationTarget.RemoveFirstOfKind(ItemKind.TranslationStart);
                         } // if
                     } // if
@@ -838,7 +838,7 @@ internal sealed class SequenceEditor
                         if (translationLinkTarget.GetCurrentStep().Elements()[i] is TranslationItem)
                         {
                             TranslationItem linkedTranslation = (TranslationItem)translationLinkTarget.GetCurrentStep().Elements()[i];
-                            linkedTranslation.dml(-1);
+                            linkedTranslation.LineIndex(-1);
                         } // if
                     } // for
                     translationLinkTarget.RefreshToolTips();
@@ -946,7 +946,7 @@ internal sealed class SequenceEditor
                 {
                     found = true;
                     TranslationItem translation = (TranslationItem)item;
-                    translation.dml(currentIndex);
+                    translation.LineIndex(currentIndex);
                     // update the question
                     targetEditor.RefreshToolTips();
                     break;
@@ -1013,7 +1013,7 @@ internal sealed class SequenceEditor
             } // if
         } // if-else
 
-        int target = PromptLinkTarget(kind, suggested, list.GetLayout().axc(), GetStepIndex(), list);
+        int target = PromptLinkTarget(kind, suggested, list.GetLayout().GetLines(), GetStepIndex(), list);
         if (target < 0)
         {
             return;
@@ -1039,7 +1039,7 @@ internal sealed class SequenceEditor
             {
                 link = (IndexedOption)((EntryControl)control).cix();
                 link.SetIndex2(value);
-                this.toolTip.SetToolTip(control, link.__na42633cceb564371dfae1b9b());
+                this.toolTip.SetToolTip(control, link.Description());
                 return;
             }
         }
@@ -1153,7 +1153,7 @@ private void OnTextBoxMouseDown(object sender, System.Windows.Forms.MouseEventAr
         {
             // The row's step must be the same object the layout holds at this index. Otherwise
             // nothing is rebuilt or marked dirty.
-            if (list.GetLayout().axc()[GetStepIndex()] != GetCurrentStep())
+            if (list.GetLayout().GetLines()[GetStepIndex()] != GetCurrentStep())
             {
                 MessageBox.Show("These questions are not matching.");
                 return;

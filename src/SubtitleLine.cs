@@ -89,13 +89,13 @@ internal sealed class SubtitleLine
 	/// <param name="p">audio that is 'container' for this part</param>
 	internal SubtitleLine(TextFragment seg, AudioConverter p)
 	{
-		startTime = seg.StartTime();
-		duration = seg.EndTime()-seg.StartTime();
+		startTime = seg.GetStart();
+		duration = seg.GetEnd()-seg.GetStart();
 		trailingGap = 0;
-		if(seg.Text() != null)
+		if(seg.GetText() != null)
 		{
-			rawText = TextHelper.NormalizeWords(seg.Text()).Trim();
-			fragments = seg.Fragments();
+			rawText = TextHelper.NormalizeWords(seg.GetText()).Trim();
+			fragments = seg.GetChildren();
 		}
 		audio = p;
 	}
@@ -514,8 +514,8 @@ internal sealed class SubtitleLine
 		// Times are converted to sample ids by truncation, e.g. 1.25 s at 8000 Hz gives sample
 		// 10000. The start id is not clamped, so a start beyond the samples would fail in the loop
 		// below.
-		start = (int) (( StartTime() * audio.SampleRate())); // sample id
-		terminus = (int) (( EndTime() * audio.SampleRate()));
+		start = (int) (( StartTime() * audio.RateHz())); // sample id
+		terminus = (int) (( EndTime() * audio.RateHz()));
 		int origEnd = terminus;
 		// The end is clamped to the last sample so the scans never index past the signal. origEnd
 		// keeps the unclamped id in case no sound is found.
@@ -549,7 +549,7 @@ internal sealed class SubtitleLine
 		}
 		
 		// calculate the number of seconds (subtract the samples)
-		double newStart = (double) start / (double) audio.SampleRate();
+		double newStart = (double) start / (double) audio.RateHz();
 		// The start only ever moves later; a rounding of the sample id down below the original
 		// time is ignored.
 		if ( newStart > origStart)
@@ -567,7 +567,7 @@ internal sealed class SubtitleLine
 		else
 		{
 			// translate the samples to seconds
-			duration = (double) origEnd / (double) audio.SampleRate() - StartTime();
+			duration = (double) origEnd / (double) audio.RateHz() - StartTime();
 		}
 		
 		// set the tail to the distance between the new head and length
@@ -722,7 +722,7 @@ internal sealed class SubtitleLine
 
 					writer.WriteStartElement(StringResources.LookupString(1782700059));// result
 					writer.WriteAttributeString(StringResources.LookupString(1782700050), result.GetOwner().ToString());// content attribute string version
-					writer.WriteString(result.Text());
+					writer.WriteString(result.GetText());
 					writer.WriteEndElement();
 				}
 				else // treat as Question

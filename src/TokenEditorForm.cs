@@ -125,10 +125,10 @@ internal sealed class TokenEditorForm : System.Windows.Forms.Form {
          line.ReferenceText(string.Empty);
          line.RawText(string.Empty);
       } else {
-         LyricWordGroup[] words = LyricWordGroup.ejw(verseTextBox.Text);
+         LyricWordGroup[] words = LyricWordGroup.Split(verseTextBox.Text);
          System.Text.StringBuilder builder = new System.Text.StringBuilder(20);
          for (int i = 0; i < words.Length; i++)
-            builder.Append(words[i].cud()).Append(' ');
+            builder.Append(words[i].Text()).Append(' ');
 
          // The reference text is rebuilt from the parsed word groups joined by single spaces, and
          // the raw text is then copied from it, so both always match after Apply.

@@ -54,10 +54,10 @@ internal sealed class WaveformView : UserControl {
 		AudioConverter converter = new AudioConverter(fileName);
 
 		// a file with more than one channel is converted and saved first.
-		if (converter.GetStereo()>1) {
-			this.viSoFile = converter.Convert();
-			this.viSoFile.WriteToFile();
-			fileName = this.viSoFile.GetFileName();
+		if (converter.Channels() > 1>1) {
+			this.viSoFile = converter.ExtractChannel();
+			this.viSoFile.Save();
+			fileName = this.viSoFile.GetPath();
 			Refresh();
 			return;
 		}
@@ -96,7 +96,7 @@ internal sealed class WaveformView : UserControl {
 	internal void SetSignal(AudioConverter viSoWaveFile) {
 		this.viSoFile = viSoWaveFile;
 		if (viSoWaveFile != null) {
-			fileName = viSoWaveFile.GetFileName();
+			fileName = viSoWaveFile.GetPath();
 		}
 		Refresh();
 	}
@@ -125,7 +125,7 @@ internal sealed class WaveformView : UserControl {
 
 	// Returns the time in seconds of the point selected by mouse button.
 	internal double GetCursorSeconds() {
-		return (double)this.xSelected / (double)this.viSoFile.GetSamplingRate();
+		return (double)this.xSelected / (double)this.viSoFile.RateHz();
 	}
 
 	// releases the player.
@@ -156,7 +156,7 @@ internal sealed class WaveformView : UserControl {
 		// reuse the same player.
 		if(this.player==null) {
 			this.player = new AudioPlayer();
-			this.player.Open(GetSignal().GetFileName());
+			this.player.Open(GetSignal().GetPath());
 
 			// when a start time is given
 			if (startTime > 0.0) {
@@ -204,15 +204,15 @@ internal sealed class WaveformView : UserControl {
 		// sample length
 		short[] samples = new short[this.xSelected];
 		// This copies xSelected-1 samples, so the last element of the new array stays zero.
-		Array.Copy(this.viSoFile.GetSamples(), 0, samples, 0,
+		Array.Copy(this.viSoFile.Samples(), 0, samples, 0,
 			this.xSelected - 1);
 		AudioConverter newWaveFile = new AudioConverter(this.viSoFile,
-			samples, this.viSoFile.GetStartTime());
+			samples, this.viSoFile.StartTime());
 
 		// eliminate the extension
-		string fileName = this.viSoFile.GetFileName().Substring(0, this.fileName.Length
+		string fileName = this.viSoFile.GetPath().Substring(0, this.fileName.Length
 			- StringResources.LookupString(1782701573).Length);
-		newWaveFile.SetFileName(fileName + StringResources.LookupString(1782623163));
+		newWaveFile.SetPath(fileName + StringResources.LookupString(1782623163));
 		return newWaveFile;
 	}
 
@@ -413,12 +413,12 @@ internal sealed class WaveformView : UserControl {
 		graphics.DrawString(this.fileName, anotherFont, brush2, 60f, visibleClipBounds.Height - 30f);
 
 		// samples per pixel
-		this.extraValue = (int)(this.viSoFile.GetSamples().Length / graphics.VisibleClipBounds.Width / (this.vScrollBar1.Maximum + 1) * this.vScrollBar1.LargeChange);
+		this.extraValue = (int)(this.viSoFile.Samples().Length / graphics.VisibleClipBounds.Width / (this.vScrollBar1.Maximum + 1) * this.vScrollBar1.LargeChange);
 		// middle of height
 		int num = (int)visibleClipBounds.Height / 2;
 		// Left edge of the view in samples: the scroll range splits the file into Maximum+1 equal
 		// pages. For example, 441000 samples, Maximum 20 and Value 7 give 7*441000/21 = 147000.
-		this.lastUpperLeftValue = (long)this.vScrollBar1.Value * (long)this.viSoFile.GetSamples().Length / (this.vScrollBar1.Maximum + 1);
+		this.lastUpperLeftValue = (long)this.vScrollBar1.Value * (long)this.viSoFile.Samples().Length / (this.vScrollBar1.Maximum + 1);
 		this.DrawTime(graphics);
 		graphics.DrawLine(pen, 0f, visibleClipBounds.Height / 2f, visibleClipBounds.Width, visibleClipBounds.Height / 2f);
 		// From here on, y grows upward from the bottom edge, so higher sample values are drawn
@@ -433,10 +433,10 @@ internal sealed class WaveformView : UserControl {
 		for (int i = 0; i < graphics.VisibleClipBounds.Width; i += 1)  {
 			if (this.extraValue <= 1) {
 				long index = this.lastUpperLeftValue + i;
-				if (index < this.viSoFile.GetSamples().Length) {
+				if (index < this.viSoFile.Samples().Length) {
 					// A sample plus 16384 is scaled by height/32768. Level 0 lands on the middle
 					// line, because the transform above flips the y axis.
-					int num7 = (int)((this.viSoFile.GetSamples()[index] + 16384) * visibleClipBounds.Height / 32768f);
+					int num7 = (int)((this.viSoFile.Samples()[index] + 16384) * visibleClipBounds.Height / 32768f);
 					graphics.DrawLine(pen, i, num, i, num7);
 				}
 			}
@@ -449,21 +449,21 @@ internal sealed class WaveformView : UserControl {
 				for (int j = i * this.extraValue; j < (this.extraValue * (i + 1)); j++) {
 					long num6 = this.lastUpperLeftValue + j;
 					// skip if index is too big
-					if (num6 >= this.viSoFile.GetSamples().Length) {
+					if (num6 >= this.viSoFile.Samples().Length) {
 						break;
 					}
 					try {
-						if (this.viSoFile.GetSamples()[num6] > num3) {
-							num3 = this.viSoFile.GetSamples()[num6];
+						if (this.viSoFile.Samples()[num6] > num3) {
+							num3 = this.viSoFile.Samples()[num6];
 						}
-						if (this.viSoFile.GetSamples()[num6] < num4) {
-							num4 = this.viSoFile.GetSamples()[num6];
+						if (this.viSoFile.Samples()[num6] < num4) {
+							num4 = this.viSoFile.Samples()[num6];
 						}
 					}
 					catch (IndexOutOfRangeException exception) {
 						Logger.StackTrace(StringResources.LookupString(1782621564), exception);
 						System.Console.Error.WriteLine(exception.StackTrace);
-						MessageBox.Show(StringResources.LookupString(1782656019) + num6 + StringResources.LookupString(1782621533) + this.viSoFile.GetSamples().Length + StringResources.LookupString(1782621516));
+						MessageBox.Show(StringResources.LookupString(1782656019) + num6 + StringResources.LookupString(1782621533) + this.viSoFile.Samples().Length + StringResources.LookupString(1782621516));
 					}
 				}
 				int y = (int) (((num3 + 16384) * visibleClipBounds.Height) / 32768f);
@@ -480,7 +480,7 @@ internal sealed class WaveformView : UserControl {
 				graphics.DrawLine(pen, i, num8, i, y);
 			}
 			// For two channel data every second pixel column is skipped.
-			if (this.viSoFile.GetStereo() == 2) {
+			if (this.viSoFile.Channels() > 1 == 2) {
 				// when it is stereo, drawing moves 2 steps.
 				i++;
 			}
@@ -511,31 +511,31 @@ internal sealed class WaveformView : UserControl {
 		// When the playing position is left of the view, the code steps back one scroll page at a
 		// time until a page starts at or before it. When the position is right of the view, it
 		// steps forward until a page starts past the right edge.
-		if (this.commandStartPoint < this.lastUpperLeftValue / (long)this.viSoFile.GetSamplingRate()) {
+		if (this.commandStartPoint < this.lastUpperLeftValue / (long)this.viSoFile.RateHz()) {
 			for (int i = scrollBar.Value - 1; i >= 0; i--) {
-				if (i * (long)this.viSoFile.GetSamplingRate() / (scrollBar.Maximum + 1)
-					/ (long)this.viSoFile.GetSamplingRate() <= this.commandStartPoint) {
+				if (i * (long)this.viSoFile.RateHz() / (scrollBar.Maximum + 1)
+					/ (long)this.viSoFile.RateHz() <= this.commandStartPoint) {
 					scrollBar.Value = i;
 					break;
 				}
 			}
 		}
-		else if ((this.commandStartPoint * this.viSoFile.GetSamplingRate() - this.lastUpperLeftValue) / this.extraValue > graphics.VisibleClipBounds.Width) {
+		else if ((this.commandStartPoint * this.viSoFile.RateHz() - this.lastUpperLeftValue) / this.extraValue > graphics.VisibleClipBounds.Width) {
 			for (int j = scrollBar.Value + 1; j < scrollBar.Maximum; j++) {
-				if ((j * this.viSoFile.GetSamples().Length / (scrollBar.Maximum + 1) - this.lastUpperLeftValue)
+				if ((j * this.viSoFile.Samples().Length / (scrollBar.Maximum + 1) - this.lastUpperLeftValue)
 					/ this.extraValue > graphics.VisibleClipBounds.Width) {
 					scrollBar.Value = j;
 					break;
 				}
 			}
 		}
-		int xPosition = (int)((this.commandStartPoint * (int)this.viSoFile.GetSamplingRate()
-			- (long)(scrollBar.Value * this.viSoFile.GetSamples().Length) / (long)(scrollBar.Maximum + 1)) / this.extraValue);
+		int xPosition = (int)((this.commandStartPoint * (int)this.viSoFile.RateHz()
+			- (long)(scrollBar.Value * this.viSoFile.Samples().Length) / (long)(scrollBar.Maximum + 1)) / this.extraValue);
 		if (xPosition > graphics.VisibleClipBounds.Width) {
 			return;
 		}
 		// Within 0.1 s of the end of the file, the play line is pinned to the last visible pixel.
-		if (this.commandStartPoint - this.viSoFile.GetSamples().Length / (long)this.viSoFile.GetSamplingRate() > -0.1) {
+		if (this.commandStartPoint - this.viSoFile.Samples().Length / (long)this.viSoFile.RateHz() > -0.1) {
 			xPosition = (int)graphics.VisibleClipBounds.Width - 1;
 		}
 		Pen pen = new Pen(Color.Green);
@@ -551,14 +551,14 @@ internal sealed class WaveformView : UserControl {
 		graphics.DrawLine(pen, 0f, 10f, visibleClipBounds.Width, 10f);
 		long value = 0L;
 		// left most time
-		int num2 = (int)(this.lastUpperLeftValue / (long)this.viSoFile.GetSamplingRate());
+		int num2 = (int)(this.lastUpperLeftValue / (long)this.viSoFile.RateHz());
 		// The first mark goes on the first whole second at or after the left edge.
-		if (num2 * (long)this.viSoFile.GetSamplingRate() < this.lastUpperLeftValue) {
+		if (num2 * (long)this.viSoFile.RateHz() < this.lastUpperLeftValue) {
 			num2++;
-			value = (int)this.viSoFile.GetSamplingRate() * num2;
+			value = (int)this.viSoFile.RateHz() * num2;
 		}
 		else {
-			value = (int)(num2 * (long)this.viSoFile.GetSamplingRate());
+			value = (int)(num2 * (long)this.viSoFile.RateHz());
 		}
 		Font font = new Font(StringResources.LookupString(1782621440), 10f);
 		SolidBrush brush = new SolidBrush(Color.Black);
@@ -566,7 +566,7 @@ internal sealed class WaveformView : UserControl {
 			return;
 		}
 		// length consumed by one second
-		int num3 = (int)this.viSoFile.GetSamplingRate() / this.extraValue;
+		int num3 = (int)this.viSoFile.RateHz() / this.extraValue;
 		int x = (int)(value - this.lastUpperLeftValue) / this.extraValue;
 		// drawing marks per seconds
 		while (x < graphics.VisibleClipBounds.Width) {
@@ -628,7 +628,7 @@ internal sealed class WaveformView : UserControl {
 		if (this.commandStartPoint < 0.0) {
 			MessageBox.Show(StringResources.LookupString(1782621372));
 		}
-		this.xSelected = (long)(this.commandStartPoint * (int)this.viSoFile.GetSamplingRate());
+		this.xSelected = (long)(this.commandStartPoint * (int)this.viSoFile.RateHz());
 		this.fowardValue = (int)(this.xSelected - this.lastUpperLeftValue) / this.extraValue;
 		// Setting -1 hides the play line, because DrawPosition returns early for a negative value.
 		this.commandStartPoint = -1;
@@ -677,7 +677,7 @@ internal sealed class WaveformView : UserControl {
 
 	// file information
 	private void miInfo_Click(object sender, EventArgs e) {
-		MessageBox.Show(GetSignal().GetHeaderInfo());
+		MessageBox.Show(GetSignal().Describe());
 	}
 
 	// stop

@@ -80,7 +80,7 @@ sealed class WaveformControl :  UserControl
 				player.Open(AppState.sourceOrigin);
 				// A negative start, or a start at or beyond the audio length, plays nothing.
 				if (start >= 0) {
-					if (segment.Audio().GetLength() <= start) {
+					if (segment.Audio().Duration() <= start) {
 						 MessageBox.Show(StringResources.LookupString(1782622324));
 						return;
 					}
@@ -105,7 +105,7 @@ sealed class WaveformControl :  UserControl
 			}
 			else {
 				if (start >= 0) {
-					if (segment.Audio().GetLength() <= start) {
+					if (segment.Audio().Duration() <= start) {
 						 MessageBox.Show(StringResources.LookupString(1782622324));
 						return;
 					}
@@ -128,7 +128,7 @@ sealed class WaveformControl :  UserControl
 			}
 		}
 		catch (Exception ex) {
-			Logger.Log(ex.Message + StringResources.LookupString(1782621185) + segmentIndex + StringResources.LookupString(1782621306) + segment.Audio().GetFileName(), ex.StackTrace);
+			Logger.Log(ex.Message + StringResources.LookupString(1782621185) + segmentIndex + StringResources.LookupString(1782621306) + segment.Audio().GetPath(), ex.StackTrace);
 		}
 	}
    private void OnPlaybackTimerTick(Object sender, EventArgs args) {
@@ -280,7 +280,7 @@ sealed class WaveformControl :  UserControl
          backgroundBrush = null;
          int halfRange = amplitudeRange / 2;
          int midY = (int)bounds.Height / 2;
-         startSample = (long)(segment.StartTime() * segment.Audio().GetSampleRate());
+         startSample = (long)(segment.StartTime() * segment.Audio().RateHz());
          axisPen=new Pen(Color.Black);
          bufferGraphics.DrawLine(axisPen, 0, bounds.Height / 2, bounds.Width, bounds.Height / 2);
          // The buffer is flipped vertically so larger sample values are drawn higher.
@@ -297,14 +297,14 @@ sealed class WaveformControl :  UserControl
             for (int j = i * samplesPerPixel; j < samplesPerPixel * (i + 1); j++) {
                long sampleIndex = startSample + j;
                // Columns past the end of the audio leave high and low at their sentinel values.
-               if (sampleIndex >= segment.Audio().GetSamples().Length) break;
+               if (sampleIndex >= segment.Audio().Samples().Length) break;
                try {
-                  if (segment.Audio().GetSamples()[sampleIndex] > high) high = segment.Audio().GetSamples()[sampleIndex];
-                  if (segment.Audio().GetSamples()[sampleIndex] < low) low = segment.Audio().GetSamples()[sampleIndex];
+                  if (segment.Audio().Samples()[sampleIndex] > high) high = segment.Audio().Samples()[sampleIndex];
+                  if (segment.Audio().Samples()[sampleIndex] < low) low = segment.Audio().Samples()[sampleIndex];
                } catch (IndexOutOfRangeException indexOutOfRangeException) {
                   Logger.Log(StringResources.LookupString(1782621564), indexOutOfRangeException);
                   Console.Error.WriteLine(indexOutOfRangeException.StackTrace);
-                  MessageBox.Show(StringResources.LookupString(1782656019) + sampleIndex + StringResources.LookupString(1782621533) + segment.Audio().GetSamples().Length + StringResources.LookupString(1782621516));
+                  MessageBox.Show(StringResources.LookupString(1782656019) + sampleIndex + StringResources.LookupString(1782621533) + segment.Audio().Samples().Length + StringResources.LookupString(1782621516));
                }
             }
             // Maps a sample value onto the control height. With a range of 32768, halfRange is
@@ -330,7 +330,7 @@ sealed class WaveformControl :  UserControl
       }
       // This is the x position of the end of the spoken duration. For example, 2 s at 8000 Hz and
       // 80 samples per pixel gives x = 200.
-      int durationX = (int)(segment.Duration() * segment.Audio().GetSampleRate() / samplesPerPixel);
+      int durationX = (int)(segment.Duration() * segment.Audio().RateHz() / samplesPerPixel);
       graphics.DrawLine(durationPen, durationX, 0, durationX, bounds.Height / 2);
       graphics.DrawString(StringResources.LookupString(1782621902) + segmentIndex, font, textBrush, 5, 2);
       durationPen.Dispose();
@@ -408,7 +408,7 @@ sealed class WaveformControl :  UserControl
          // pixel, divided by the sample rate. For example, cursor 100 at 80 samples per pixel is
          // 8000 samples, which is 1 s at 8000 Hz. SetEndAtCursor, MoveStartToCursor,
          // MoveEndToCursor and PlayToCursor use the same conversion.
-         double splitTime = cursorX * samplesPerPixel / segment.Audio().GetSampleRate();
+         double splitTime = cursorX * samplesPerPixel / segment.Audio().RateHz();
          if (splitTime <= segment.Duration()) {
             // The first part gets no trailing gap. The second starts where the first ends and
             // inherits the original trailing gap. Text and elements stay with the first part, and
@@ -463,7 +463,7 @@ sealed class WaveformControl :  UserControl
       // The start of the following line is preserved: duration plus gap stays constant. For
       // example, if the total is 3 s and the new duration is 2 s, the gap becomes 1 s.
       double totalLength = segment.Duration() + segment.TrailingGap();
-      segment.Duration(cursorX * samplesPerPixel / segment.Audio().GetSampleRate());
+      segment.Duration(cursorX * samplesPerPixel / segment.Audio().RateHz());
       segment.TrailingGap(totalLength - segment.Duration());
       this.Refresh();
    }
@@ -521,7 +521,7 @@ sealed class WaveformControl :  UserControl
          MessageBox.Show(StringResources.LookupString(1782621823));
          return;
       }
-      double shift = cursorX * samplesPerPixel / segment.Audio().GetSampleRate();
+      double shift = cursorX * samplesPerPixel / segment.Audio().RateHz();
       RecordListView control = (RecordListView)Parent.Parent.Parent;
       if (control.GetLayout().GetLines()[segmentIndex] != segment) {
          MessageBox.Show(StringResources.LookupString(1782653235));
@@ -561,7 +561,7 @@ sealed class WaveformControl :  UserControl
       }
       // The shift is the width to the right of the cursor, in seconds. That part moves from the
       // end of this line to the start of the next one.
-      double shift = (Width - cursorX) * samplesPerPixel / segment.Audio().GetSampleRate();
+      double shift = (Width - cursorX) * samplesPerPixel / segment.Audio().RateHz();
       RecordListView control = (RecordListView)Parent.Parent.Parent;
       if (control.GetLayout().GetLines()[segmentIndex] != segment) {
          MessageBox.Show(StringResources.LookupString(1782653235));
@@ -596,7 +596,7 @@ sealed class WaveformControl :  UserControl
          MessageBox.Show(StringResources.LookupString(1782621823));
          return;
       }
-      double length = cursorX * samplesPerPixel / segment.Audio().GetSampleRate();
+      double length = cursorX * samplesPerPixel / segment.Audio().RateHz();
       StartPlayback(segment.StartTime(), length);
    }
    private void DistributeText(Object sender, EventArgs args) {

@@ -96,6 +96,23 @@ public class StateTests
     }
 
     [Test]
+    public void TheActivityLogKeepsEntriesAndCountsTodaysDownloadBytes()
+    {
+        int before = UsageLog.GetTodayCount();
+        UsageLog.UpdateOrAddRecord(5000, "alice");
+        UsageLog.UpdateOrAddRecord(7000, "alice");
+        Assert.AreEqual(before + 12000, UsageLog.GetTodayCount());
+
+        int file = new Random().Next(1000000);
+        Assert.IsFalse(UsageLog.IsRegistered(file, "alice"));
+        UsageLog.AppendLogEntry(ActivityKind.PT, file, 1, "alice");
+        UsageLog.AppendRecord(ActivityKind.NewPost, file, "alice");
+        Assert.IsTrue(UsageLog.IsRegistered(file, "alice"));
+        Assert.IsFalse(UsageLog.IsRegistered(file, "bob"));
+        Assert.AreNotEqual(new byte[0], File.ReadAllBytes(UsageLog.dataFilePath));
+    }
+
+    [Test]
     public void BackgroundTaskFormClosesWithOkWhenItsJobIsDone()
     {
         string md5;
