@@ -21,6 +21,10 @@ internal sealed class AudioPlayer : PlayerBase {
 
     private StringBuilder m_oStringBuilder = new StringBuilder(128);
 
+    // The media types the player opens: MPEG audio, and the rest through the video device.
+    private const string Extension1 = ".mp3";
+    private const string Extension2 = ".wav";
+
     // --------------------------
     internal AudioPlayer()
         : base() {
@@ -64,7 +68,7 @@ internal sealed class AudioPlayer : PlayerBase {
 
     internal override void Open(string p_sPath) {
         // An alias still playing is released first so it can be reopened under the same alias.
-        if (this.Status() == PlaybackState.Playing) {
+        if (this.GetPlayState() == PlaybackState.Playing) {
             this.ReleaseAll();
         }
 
@@ -90,11 +94,11 @@ internal sealed class AudioPlayer : PlayerBase {
         this.m_sCurrentApplication = p_sPath;
     }
 
-    internal override void Start() {
+    internal override void Play() {
         if (this.m_bIsOpen) {
             // A paused alias must be resumed; a fresh play would restart from the current
             // position.
-            if (this.Status() != PlaybackState.Paused) {
+            if (this.GetPlayState() != PlaybackState.Paused) {
                 this.m_sCommand = "play " + this.m_sPlayerName;
                 // The notify flag is added only when m_bMixerOff is set; no callback window is
                 // passed.
@@ -127,7 +131,7 @@ internal sealed class AudioPlayer : PlayerBase {
         mciSendString(this.m_sCommand, null, 0, IntPtr.Zero);
     }
 
-    internal override double Get_Current_Position() {
+    internal override double GetPosition() {
         double l_dPosition = -1;
         try {
             if (!this.m_bIsOpen) {
@@ -151,7 +155,7 @@ internal sealed class AudioPlayer : PlayerBase {
         return 0.0;
     }
 
-    internal override double Get_Length() {
+    internal override double Duration() {
         if (!this.m_bIsOpen) {
             MessageBox.Show("Open a file first");
             return 0.0;
@@ -178,7 +182,7 @@ internal sealed class AudioPlayer : PlayerBase {
         return (this.m_sPlayerName);
     }
 
-    internal override PlaybackState Status() {
+    internal override PlaybackState GetPlayState() {
         // Compares the reply case-insensitively; any other mode, including an empty reply, maps to
         // Undefined.
         mciSendString("status " + this.m_sPlayerName + " mode", this.m_oStringBuilder, this.m_oStringBuilder.Capacity, IntPtr.Zero);
@@ -195,7 +199,7 @@ internal sealed class AudioPlayer : PlayerBase {
         }
     }
 
-    internal override String Get_Current_Media_URL() {
+    internal override String CurrentUrl() {
         return this.m_sCurrentApplication;
     }
 

@@ -729,9 +729,9 @@ internal sealed partial class AudioTextEditor : System.Windows.Forms.UserControl
 
 				if (streamingAudioPlayer != null)
 				{
-					if (streamingAudioPlayer.GetState() == PlaybackState.Playing
-						|| streamingAudioPlayer.GetState() == PlaybackState.Ready
-						|| streamingAudioPlayer.GetState() == PlaybackState.Paused)
+					if (streamingAudioPlayer.GetPlayState() == PlaybackState.Playing
+						|| streamingAudioPlayer.GetPlayState() == PlaybackState.Ready
+						|| streamingAudioPlayer.GetPlayState() == PlaybackState.Paused)
 						streamingAudioPlayer.ReleaseAll();
 					streamingAudioPlayer = null;
 				}
@@ -839,9 +839,9 @@ internal sealed partial class AudioTextEditor : System.Windows.Forms.UserControl
 	private void OnPositionChanged(object sender, PositionEventArgs e)
 	{
 		if (mediaDuration <= 0d)
-			mediaDuration = streamingAudioPlayer.GetDuration();
+			mediaDuration = streamingAudioPlayer.Duration();
 
-		int offset = FindTextOffset(e.GetPosition());
+		int offset = FindTextOffset(e.GetProgressValue());
 		// An offset of 0 is skipped, so the first word of the text is never highlighted.
 		if (offset > 0)
 		{
@@ -1140,24 +1140,24 @@ internal sealed partial class AudioTextEditor : System.Windows.Forms.UserControl
 
 		Button button = (Button)sender;
 
-		if (streamingAudioPlayer.GetState() == PlaybackState.Paused)
+		if (streamingAudioPlayer.GetPlayState() == PlaybackState.Paused)
 		{
 			streamingAudioPlayer.Play();
 			button.Enabled = false;
 			// Sleeping one second blocks the UI thread. It gives the player time to change state
 			// before the button text is updated to match.
 			Thread.Sleep(1000);
-			if (streamingAudioPlayer.GetState() == PlaybackState.Playing)
+			if (streamingAudioPlayer.GetPlayState() == PlaybackState.Playing)
 				button.Text = StringResources.LookupString(1782687363);
 			button.Enabled = true;
 		}
 		else
 		{
 			button.Enabled = false;
-			if (streamingAudioPlayer.GetState() == PlaybackState.Playing)
+			if (streamingAudioPlayer.GetPlayState() == PlaybackState.Playing)
 				streamingAudioPlayer.Pause();
 			Thread.Sleep(1000);
-			if (streamingAudioPlayer.GetState() == PlaybackState.Paused)
+			if (streamingAudioPlayer.GetPlayState() == PlaybackState.Paused)
 				button.Text = StringResources.LookupString(1782690231);
 			button.Enabled = true;
 		}
@@ -1206,9 +1206,9 @@ internal sealed partial class AudioTextEditor : System.Windows.Forms.UserControl
 	{
 		if (streamingAudioPlayer != null)
 		{
-			if (streamingAudioPlayer.GetState() == PlaybackState.Playing
-				|| streamingAudioPlayer.GetState() == PlaybackState.Ready
-				|| streamingAudioPlayer.GetState() == PlaybackState.Paused)
+			if (streamingAudioPlayer.GetPlayState() == PlaybackState.Playing
+				|| streamingAudioPlayer.GetPlayState() == PlaybackState.Ready
+				|| streamingAudioPlayer.GetPlayState() == PlaybackState.Paused)
 				streamingAudioPlayer.Stop();
 		}
 
@@ -1609,9 +1609,9 @@ internal sealed partial class AudioTextEditor : System.Windows.Forms.UserControl
 	{
 		if (streamingAudioPlayer != null)
 		{
-			if (streamingAudioPlayer.GetState() == PlaybackState.Playing
-				|| streamingAudioPlayer.GetState() == PlaybackState.Ready
-				|| streamingAudioPlayer.GetState() == PlaybackState.Paused)
+			if (streamingAudioPlayer.GetPlayState() == PlaybackState.Playing
+				|| streamingAudioPlayer.GetPlayState() == PlaybackState.Ready
+				|| streamingAudioPlayer.GetPlayState() == PlaybackState.Paused)
 				streamingAudioPlayer.Stop();
 		}
 
@@ -2161,9 +2161,9 @@ internal sealed partial class AudioTextEditor : System.Windows.Forms.UserControl
 			{
 				try
 				{
-					if (streamingAudioPlayer.GetState() == PlaybackState.Playing
-						|| streamingAudioPlayer.GetState() == PlaybackState.Paused
-						|| streamingAudioPlayer.GetState() == PlaybackState.Ready)
+					if (streamingAudioPlayer.GetPlayState() == PlaybackState.Playing
+						|| streamingAudioPlayer.GetPlayState() == PlaybackState.Paused
+						|| streamingAudioPlayer.GetPlayState() == PlaybackState.Ready)
 						streamingAudioPlayer.ReleaseAll();
 				}
 				catch (Exception)

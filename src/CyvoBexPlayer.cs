@@ -1238,7 +1238,7 @@ internal sealed partial class CyvoBexPlayer : UserControl
 
     private void OnPositionChanged(object sender, PositionEventArgs args)
     {
-        double position = args.GetPosition();
+        double position = args.GetProgressValue();
         if (playerDuration <= 0)
         {
             playerDuration = player.Duration();

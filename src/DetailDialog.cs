@@ -416,14 +416,14 @@ using System.Xml;
 			speechAgent = new AudioPlayer();
 			speechAgent.Open(textBris1.eff().dzj().dyt());
 			speechAgent.SubscribeStateChanged(new PositionCallback(SpeakingListener));
-			speechAgent.__nc5b84a043aab9c9525179c5a();
+			speechAgent.Play();
 
 			richTextBox3.Focus();
         }
 
 		private void SpeakingListener(Object source, PositionEventArgs e)
 		{
-			int idx = FindTextOffset((int)(e.bsw() * 1000.0));
+			int idx = FindTextOffset((int)(e.GetProgressValue() * 1000.0));
 			if (idx > 0)
 			{
 				richTextBox3.SelectionStart = idx;
@@ -501,7 +501,7 @@ using System.Xml;
         {
             if (speechAgent != null)
             {
-                speechAgent.__ne563fdd8b58a461145f51d34();
+                speechAgent.Stop();
             }
         }
 
@@ -514,10 +514,10 @@ using System.Xml;
 					return;
 				}
 
-				PlaybackState state = speechAgent.__nc5b84a043aab9c9525179c5a();
+				PlaybackState state = speechAgent.GetPlayState();
 				if (state == PlaybackState.Paused)
 				{
-					speechAgent.__nc5b84a043aab9c9525179c5a();
+					speechAgent.Play();
 				}
 				else if (state == PlaybackState.Playing)
 				{

@@ -777,7 +777,7 @@ internal sealed class MainForm : Form
 		if (AppState.cachedValue == null)
 		{
 			statusLabel.Text = StringResources.LookupString(1782665287);
-			AudioStream stream = new AudioStream(AppState.sourceOrigin, 16000);
+			ConversionTask stream = new ConversionTask(AppState.sourceOrigin, 16000);
 			BackgroundTaskForm task = new BackgroundTaskForm(stream, StringResources.LookupString(1782691582), StringResources.LookupString(1782666151));
 			// The progress dialog is placed 400 pixels right of and below the form's top-left
 			// corner.

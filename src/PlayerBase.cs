@@ -92,7 +92,7 @@ internal abstract partial class PlayerBase : IDisposable
         if (GetPlayState() == PlaybackState.Stopped && PollTimer.Enabled != false)
             PollTimer.Enabled = false;
 
-        PositionEventArgs args = new PositionEventArgs(GetPlayState());
+        PositionEventArgs args = new PositionEventArgs(GetPosition());
         // Copying is not done, so a handler removed between the check and the call could still
         // run; subscription methods are synchronized.
         if (stateChanged != null)

@@ -138,14 +138,14 @@ internal sealed class WaveformView : UserControl {
 	// pause to play the wave
 	internal void TogglePause() {
 		// when the wave is not paused.
-		if (this.player != null && this.player.GetState() != PlaybackState.Paused)  {
+		if (this.player != null && this.player.GetPlayState() != PlaybackState.Paused)  {
 			this.player.Pause();
 		}
 	}
 
 	// resume to play the wave
 	internal void Resume() {
-		if (this.player != null && this.player.GetState()==PlaybackState.Paused) {
+		if (this.player != null && this.player.GetPlayState()==PlaybackState.Paused) {
 			this.player.Start();
 		}
 	}
@@ -161,7 +161,7 @@ internal sealed class WaveformView : UserControl {
 			// when a start time is given
 			if (startTime > 0.0) {
 				// A start time at or past the end shows a message, and nothing is played.
-				if (this.player.GetTotalTime() <= startTime) {
+				if (this.player.Duration() <= startTime) {
 					MessageBox.Show(StringResources.LookupString(1782622324));
 					return;
 				}
@@ -172,7 +172,7 @@ internal sealed class WaveformView : UserControl {
 			return;
 		}
 		if(startTime > 0.0) {
-			if(player.GetTotalTime() <= startTime) {
+			if(player.Duration() <= startTime) {
 				MessageBox.Show(StringResources.LookupString(1782622324));
 				return;
 			}
@@ -218,7 +218,7 @@ internal sealed class WaveformView : UserControl {
 
 	// keeps the playing position
 	private void HandleListener(object sender, PositionEventArgs evt) {
-		this.commandStartPoint = evt.GetPositionWithinFile();
+		this.commandStartPoint = evt.GetProgressValue();
 		this.Refresh();
 	}
 

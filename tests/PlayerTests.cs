@@ -1,0 +1,99 @@
+using System;
+using System.IO;
+using System.Text;
+using System.Threading;
+using System.Windows.Forms;
+using NUnit.Framework;
+
+[TestFixture]
+public class PlayerTests
+{
+    private string wav;
+
+    /// <summary>
+    /// Two seconds of 16-bit mono audio at 8 kHz.
+    /// </summary>
+    [SetUp]
+    public void MakeWav()
+    {
+        wav = Path.Combine(Path.GetTempPath(), "avt-" + Guid.NewGuid() + ".wav");
+        using (BinaryWriter w = new BinaryWriter(File.Create(wav)))
+        {
+            w.Write(Encoding.ASCII.GetBytes("RIFF"));
+            w.Write(36 + 32000);
+            w.Write(Encoding.ASCII.GetBytes("WAVEfmt "));
+            w.Write(16);
+            w.Write((short)1);
+            w.Write((short)1);
+            w.Write(8000);
+            w.Write(16000);
+            w.Write((short)2);
+            w.Write((short)16);
+            w.Write(Encoding.ASCII.GetBytes("data"));
+            w.Write(32000);
+            w.Write(new byte[32000]);
+        }
+    }
+
+    [TearDown]
+    public void RemoveWav()
+    {
+        File.Delete(wav);
+    }
+
+    private static void Wait(int milliseconds)
+    {
+        DateTime until = DateTime.Now.AddMilliseconds(milliseconds);
+        while (DateTime.Now < until)
+        {
+            Application.DoEvents();
+            Thread.Sleep(20);
+        }
+    }
+
+    [Test]
+    public void AWmpPlayerPlaysPausesAndReportsItsPosition()
+    {
+        WmpMediaPlayer player = new WmpMediaPlayer();
+        double reported = -1;
+        player.SubscribeStateChanged(delegate(object sender, PositionEventArgs e) { reported = e.GetProgressValue(); });
+        player.Open(wav);
+        Assert.AreEqual(2.0, player.Duration(), 0.001);
+        player.Play();
+        Assert.AreEqual(PlaybackState.Playing, player.GetPlayState());
+        Wait(500);
+        Assert.Greater(player.GetPosition(), 0.3);
+        Assert.Greater(reported, 0);
+        player.Pause();
+        double paused = player.GetPosition();
+        Assert.AreEqual(PlaybackState.Paused, player.GetPlayState());
+        Wait(200);
+        Assert.AreEqual(paused, player.GetPosition());
+        player.Dispose();
+    }
+
+    [Test]
+    public void AnMciPlayerOpensPlaysAndReportsItsLength()
+    {
+        AudioPlayer player = new AudioPlayer();
+        player.Open(wav);
+        Assert.AreEqual(2.0, player.Duration());
+        player.Play();
+        Assert.AreEqual(PlaybackState.Playing, player.GetPlayState());
+        Thread.Sleep(300);
+        Assert.Greater(player.GetPosition(), 0.2);
+        player.Pause();
+        Assert.AreEqual(PlaybackState.Paused, player.GetPlayState());
+        player.Close();
+    }
+
+    [Test]
+    public void AConversionWithoutTheEncoderProgramEndsInError()
+    {
+        ConversionTask task = new ConversionTask(wav, 16000);
+        using (BackgroundTaskForm form = new BackgroundTaskForm(task, "title", "message"))
+            Assert.AreEqual(DialogResult.Cancel, form.ShowDialog());
+        Assert.AreEqual(TaskState.Error, task.GetState());
+        Assert.IsNull(AppState.cachedValue);
+    }
+}
