@@ -221,7 +221,7 @@ internal sealed partial class AudioTextEditor : System.Windows.Forms.UserControl
 		this.inputListView.Sorting = System.Windows.Forms.SortOrder.Ascending;
 		this.inputListView.TabIndex = 101;
 		this.inputListView.UseCompatibleStateImageBehavior = false;
-		this.inputListView.SetView(System.Windows.Forms.View.Details);
+		this.inputListView.View = System.Windows.Forms.View.Details;
 		// 
 		// columnHeader1
 		// 
@@ -789,6 +789,17 @@ internal sealed partial class AudioTextEditor : System.Windows.Forms.UserControl
 			this.Enabled = true;
 	}
 
+	/// <summary>
+	/// Closes the file: the lock goes back and the editor returns to its initial state.
+	/// </summary>
+	private void CloseFileButton_Click(object sender, System.EventArgs e)
+	{
+		if (HasCheckedSegments() && MessageBox.Show("Close the file and drop the unsaved changes?", "Close", MessageBoxButtons.YesNo) == DialogResult.No)
+			return;
+		ResetEditor();
+		CloseFileButton.Enabled = false;
+	}
+
 	internal void OnFormLoad(object sender, System.EventArgs e)
 	{
 		// Load in a ref to the main form if it is null
@@ -1178,7 +1189,7 @@ internal sealed partial class AudioTextEditor : System.Windows.Forms.UserControl
 		int count = 0;
 		for (int row = 0; row < inputListView.Items.Count; row++)
 		{
-			ItemPanel panel = (ItemPanel)inputListView.GetEmbeddedControl(RecordListView.PanelTag, row);
+			ItemPanel panel = (ItemPanel)inputListView.GetItem(RecordListView.PanelTag, row);
 			// Rows can hold several segment editors, so the segment index is mapped to a row by a
 			// running count of the panels' child controls.
 			count += panel.Controls.Count;
@@ -1578,7 +1589,7 @@ internal sealed partial class AudioTextEditor : System.Windows.Forms.UserControl
 		}
 
 		PatchXmlCodec.ToggleCommentBlock(true, outputPath);
-		mainForm.GetScorePanel().AddEntry(outputPath, true, true);
+		mainForm.GetScorePanel().ValidateFile(outputPath, true, true);
 	}
 
 	/// <summary>
@@ -1735,7 +1746,7 @@ internal sealed partial class AudioTextEditor : System.Windows.Forms.UserControl
 		if (task.ShouldShowOnComplete())
 		{
 			PatchXmlCodec.ToggleCommentBlock(true, task.GetOutputPath());
-			mainForm.GetScorePanel().AddEntry(task.GetOutputPath(), true, true);
+			mainForm.GetScorePanel().ValidateFile(task.GetOutputPath(), true, true);
 			MessageBox.Show(StringResources.LookupString(1782647576));
 			return;
 		}
@@ -1774,7 +1785,7 @@ internal sealed partial class AudioTextEditor : System.Windows.Forms.UserControl
 		else
 		{
 			PatchXmlCodec.ToggleCommentBlock(true, task.GetOutputPath());
-			mainForm.GetScorePanel().AddEntry(task.GetOutputPath(), true, true);
+			mainForm.GetScorePanel().ValidateFile(task.GetOutputPath(), true, true);
 		}
 
 		taskForm.Dispose();
@@ -2033,7 +2044,7 @@ internal sealed partial class AudioTextEditor : System.Windows.Forms.UserControl
 				{
 					MessageBox.Show(StringResources.LookupString(1782645913) + latestVersion +
 						StringResources.LookupString(1782646010) + localVersion);
-					mainForm.GetLogPanel().ShowVersionHistory(AppState.selectedIndex, latestVersion, AppState.sourceOrigin);
+					mainForm.GetLogPanel().DownloadVersion(AppState.selectedIndex, latestVersion, AppState.sourceOrigin);
 					return;
 				}
 			}

@@ -5,20 +5,30 @@ using System.Windows.Forms;
 
 internal sealed partial class AudioTextPlayer : UserControl
   {
+    internal AudioTextPlayer ()
+    {
+      this.versionSelector = new VersionSelector ();
+      this.questionDetailPanel = new QuizPanel ();
+      this.textPane = new RichTextPane ();
+      InitializeComponent ();
+      this.player = new WmpMediaPlayer ();
+      this.buttonImages = new System.Resources.ResourceManager (typeof (AudioTextPlayer));
+    }
+
     internal void SeekTo (int index)
     {
       // Answering No to the unsaved-changes prompt cancels the jump and leaves the labels
       // unchanged.
       MainForm mainForm = (MainForm) this.FindForm ();
-      if (mainForm.GetEditorPanel ().HasUnsavedChanges () && MessageBox.Show (StringResources.LookupString (1782685864), StringResources.LookupString (1782685905), MessageBoxButtons.YesNo) == DialogResult.No)
+      if (mainForm.GetEditorPanel ().HasCheckedSegments () && MessageBox.Show (StringResources.LookupString (1782685864), StringResources.LookupString (1782685905), MessageBoxButtons.YesNo) == DialogResult.No)
         return;
-      this.currentIndexLabel.Text = index.ToString ();
-      this.totalCountLabel.Text = AppState.FindParentVersion (index).ToString ();
+      this.positionLabel.Text = index.ToString ();
+      this.timeLabel2.Text = AppState.FindParentVersion (index).ToString ();
       try
       {
         // Playback is stopped before the new entry opens.
-        if (this.engine.GetState () == PlaybackState.Paused || this.engine.GetState () == PlaybackState.Playing)
-          this.StopPlayback (null, null);
+        if (this.player.GetPlayState () == PlaybackState.Paused || this.player.GetPlayState () == PlaybackState.Playing)
+          this.OnPlayerStopped (null, null);
         LogWriter.WriteLog (StringResources.LookupString (1782685752) + index + StringResources.LookupString (1782685728));
         Trace.WriteLine (StringResources.LookupString (1782685752) + index + StringResources.LookupString (1782685728));
         mainForm.OpenEntry (index);
@@ -39,56 +49,56 @@ internal sealed partial class AudioTextPlayer : UserControl
     /// </summary>
     internal void StartPlaybackWindow ()
     {
-      double start = this.engine.GetPosition () - 2.0;
-      double end = this.engine.GetPosition () + 2.0;
+      double start = this.player.GetPosition () - 2.0;
+      double end = this.player.GetPosition () + 2.0;
       if (start < 0.0)
         start = 0.2;
-      if (end > this.engine.GetDuration ())
-        end = this.engine.GetDuration () - 0.2;
+      if (end > this.player.Duration ())
+        end = this.player.Duration () - 0.2;
       Trace.WriteLine (StringResources.LookupString (1782686636) + start + StringResources.LookupString (1782686619) + end);
-      this.engine.SetPosition (start);
+      this.player.SetPosition (start);
       // The timer is created once and reused. Its 4000 ms interval matches the four-second window.
-      if (this.pollTimer == null)
+      if (this.windowTimer == null)
       {
-        this.pollTimer = new System.Windows.Forms.Timer ();
-        this.pollTimer.Interval = 4000;
-        this.pollTimer.Tick += new EventHandler (this.OnWindowTimerTick);
+        this.windowTimer = new System.Windows.Forms.Timer ();
+        this.windowTimer.Interval = 4000;
+        this.windowTimer.Tick += new EventHandler (this.OnWindowTimerTick);
       }
-      this.pollTimer.Start ();
-      this.engine.Play ();
+      this.windowTimer.Start ();
+      this.player.Play ();
     }
 
     private void OnWindowTimerTick (object sender, EventArgs e)
     {
       // Stopping first makes each window fire only once.
-      if (this.pollTimer != null)
-        this.pollTimer.Stop ();
-      if (this.engine != null)
+      if (this.windowTimer != null)
+        this.windowTimer.Stop ();
+      if (this.player != null)
       {
-        this.engine.Pause ();
-        Trace.WriteLine (StringResources.LookupString (1782686615) + this.engine.GetPosition ());
+        this.player.Pause ();
+        Trace.WriteLine (StringResources.LookupString (1782686615) + this.player.GetPosition ());
       }
-      if (!this.controlsLocked)
+      if (!this.isRewinding)
       {
         foreach (Control control in this.Controls)
         {
-          if (control is Button && control != this.lockButton)
+          if (control is Button && control != this.excludedButton)
             control.Enabled = true;
         }
-        this.volumeTrack.Enabled = true;
+        this.resumeButton.Enabled = true;
       }
       else
       {
         // When locked, this clears the flag, steps back two seconds and replays. So the next tick
         // pauses and unlocks instead of looping again.
         Thread.Sleep (1000);
-        this.controlsLocked = false;
-        double position = this.engine.GetPosition () - 2.0;
+        this.isRewinding = false;
+        double position = this.player.GetPosition () - 2.0;
         // At position 1.2 the target is -0.8, so playback restarts at 0.1 instead.
         if (position < 0.0)
-          this.engine.SetPosition (0.1);
+          this.player.SetPosition (0.1);
         else
-          this.engine.SetPosition (position);
+          this.player.SetPosition (position);
         this.StartPlaybackWindow ();
       }
     }

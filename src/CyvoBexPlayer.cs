@@ -7,7 +7,7 @@ using System.Windows.Forms;
 using System.Resources;
 using System.Xml;
 
-internal sealed partial class CyvoBexPlayer : UserControl
+internal sealed partial class AudioTextPlayer : UserControl
 {
     private IContainer components;
     private GroupBox grpOptions;
@@ -108,7 +108,7 @@ internal sealed partial class CyvoBexPlayer : UserControl
     private void InitializeComponent()
     {
         components = new Container();
-        ComponentResourceManager resources = new ComponentResourceManager(typeof(CyvoBexPlayer));
+        ComponentResourceManager resources = new ComponentResourceManager(typeof(AudioTextPlayer));
         grpOptions = new GroupBox();
         grpSpeed = new GroupBox();
         cboSpeed = new ComboBox();
@@ -810,7 +810,7 @@ internal sealed partial class CyvoBexPlayer : UserControl
         lblTextCaption.Text = StringResources.LookupString(1782687623);
         lblTextCaption.Visible = false;
         // 
-        // CyvoBexPlayer
+        // AudioTextPlayer
         // 
         this.AutoScaleDimensions = new SizeF(6f, 13f);
         this.AutoScaleMode = AutoScaleMode.Font;
@@ -1086,7 +1086,7 @@ internal sealed partial class CyvoBexPlayer : UserControl
         else
         {
             player.SetPosition(lines[nextLineIndex].StartTime());
-            if (player.GetState() != PlaybackState.Playing)
+            if (player.GetPlayState() != PlaybackState.Playing)
             {
                 player.Play();
             }
@@ -1210,7 +1210,7 @@ internal sealed partial class CyvoBexPlayer : UserControl
 
         btnStop.Enabled = true;
 
-        PlaybackState state = player.GetState();
+        PlaybackState state = player.GetPlayState();
         if (state != PlaybackState.Playing)
         {
             player.Play();
@@ -1487,8 +1487,8 @@ internal sealed partial class CyvoBexPlayer : UserControl
             player.SetPosition(x5);
         }
 
-        if (player.GetState() == PlaybackState.Paused ||
-            player.GetState() == PlaybackState.Stopped)
+        if (player.GetPlayState() == PlaybackState.Paused ||
+            player.GetPlayState() == PlaybackState.Stopped)
         {
             player.Play();
         }
@@ -1500,7 +1500,7 @@ internal sealed partial class CyvoBexPlayer : UserControl
         {
             return;
         }
-        if (player.GetState() == PlaybackState.Paused)
+        if (player.GetPlayState() == PlaybackState.Paused)
         {
             player.Play();
         }
@@ -1565,7 +1565,7 @@ internal sealed partial class CyvoBexPlayer : UserControl
             {
                 currentQuestionIndex = -1;
                 activeQuestions.Clear();
-                if (player.GetState() == PlaybackState.Paused)
+                if (player.GetPlayState() == PlaybackState.Paused)
                 {
                     player.Play();
                 }
@@ -1610,7 +1610,7 @@ internal sealed partial class CyvoBexPlayer : UserControl
             {
                 currentQuestionIndex = -1;
                 activeQuestions.Clear();
-                if (player.GetState() == PlaybackState.Paused)
+                if (player.GetPlayState() == PlaybackState.Paused)
                 {
                     player.Play();
                 }
@@ -1658,7 +1658,7 @@ internal sealed partial class CyvoBexPlayer : UserControl
             }
             LogWriter.WriteLog(StringResources.LookupString(1782687331) + player.GetPosition() +
                                StringResources.LookupString(1782686129) + player.GetPosition());
-            if (player.GetState() == PlaybackState.Paused || player.GetState() == PlaybackState.Stopped)
+            if (player.GetPlayState() == PlaybackState.Paused || player.GetPlayState() == PlaybackState.Stopped)
             {
                 LogWriter.WriteLog(StringResources.LookupString(1782686117));
                 btnPlayer.Image = (Image)buttonImages.GetObject(StringResources.LookupString(1782687378));
@@ -1767,7 +1767,7 @@ internal sealed partial class CyvoBexPlayer : UserControl
 
     internal void ApplyLocalizedText()
     {
-        ResourceManager res = new ResourceManager(typeof(CyvoBexPlayer));
+        ResourceManager res = new ResourceManager(typeof(AudioTextPlayer));
 
         foreach (System.Reflection.FieldInfo fi in this.GetType().GetFields(System.Reflection.BindingFlags.Instance |
                System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public))
@@ -1862,9 +1862,9 @@ internal sealed partial class CyvoBexPlayer : UserControl
     {
         if (player != null)
         {
-            if (player.GetState() != PlaybackState.Paused)
+            if (player.GetPlayState() != PlaybackState.Paused)
             {
-                if (player.GetState() == PlaybackState.Playing)
+                if (player.GetPlayState() == PlaybackState.Playing)
                 {
                     player.Pause();
                     foreach (Control c in Controls)
@@ -1897,7 +1897,7 @@ internal sealed partial class CyvoBexPlayer : UserControl
 
     private void OnHyperLinkClicked(object sender, LinkLabelLinkClickedEventArgs e)
     {
-        mainForm.GetTrainingPanel().ShowEntry(AppState.selectedIndex);
+        mainForm.GetTrainingPanel().LoadPosts(AppState.selectedIndex);
         mainForm.SelectTab(ViewState.Training);
     }
 
@@ -1940,7 +1940,7 @@ internal sealed partial class CyvoBexPlayer : UserControl
             }
 
             btnStop.Enabled = true;
-            if (player.GetState() == PlaybackState.Playing)
+            if (player.GetPlayState() == PlaybackState.Playing)
             {
                 btnPlayer.Image = (Image)buttonImages.GetObject(StringResources.LookupString(1782687453));
                 toolTip1.SetToolTip(btnPlayer, StringResources.LookupString(1782689436));

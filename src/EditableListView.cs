@@ -5,7 +5,7 @@ using System.Windows.Forms;
 
 /// <summary>
 /// A list view whose rows are made of embedded controls, one per column; each control is recorded
-/// in Entries as a RowEntry carrying its Row and Column, and that Row must stay equal to the item's
+/// in thelist as a RowEntry carrying its Row and Column, and that Row must stay equal to the item's
 /// index in Items.
 /// </summary>
 internal sealed class EditableListView : ListBaseControl {
@@ -77,7 +77,7 @@ internal sealed class EditableListView : ListBaseControl {
         this.AddRowWithData(variable);
 
         try {
-            int element = this.getPosit((Control)anns.GetSettings());
+            int element = this.GetRow((Control)anns.GetSettings());
             if (element >= 0) {
                 RemoveRow(element);
             }
@@ -103,34 +103,34 @@ internal sealed class EditableListView : ListBaseControl {
         n_oLab0.Text = l_iPos.ToString();
         n_oLab0.BackColor = System.Drawing.Color.Aqua;
 
-        setCell(n_oLab0, LabelColumn, l_iPos);
+        SetItem(n_oLab0, LabelColumn, l_iPos);
 
         ZoomableView n_oDuraVideo = new ZoomableView();
         n_oDuraVideo.setListViewCell(this);
 
-        setCell(n_oDuraVideo, PanelColumn, l_iPos);
+        SetItem(n_oDuraVideo, PanelColumn, l_iPos);
 
         TextBox n_oLab3 = new TextBox();
 
-        setCell(n_oLab3, InputColumn, l_iPos);
+        SetItem(n_oLab3, InputColumn, l_iPos);
         n_oLab3.BackColor = System.Drawing.Color.Aqua;
 
         ModeSelector n_oComboBoxAnn = new ModeSelector();
         n_oComboBoxAnn.BackColor = System.Drawing.Color.Gainsboro;
         n_oComboBoxAnn.SelectedIndexChanged += new System.EventHandler(m_oTypeRandom_SelectedIndexChanged);
-        setCell(n_oComboBoxAnn, ModeColumn, l_iPos);
+        SetItem(n_oComboBoxAnn, ModeColumn, l_iPos);
 
         TextBox n_oTextVariable = new TextBox();
         n_oTextVariable.BackColor = System.Drawing.Color.Aqua;
 
-        setCell(n_oTextVariable, TagColumn, l_iPos);
+        SetItem(n_oTextVariable, TagColumn, l_iPos);
 
         EntryTextBox n_oTextBoxAnn = new EntryTextBox();
         n_oTextBoxAnn.Height = 30;
         n_oTextBoxAnn.BackColor = System.Drawing.Color.Gainsboro;
         n_oTextBoxAnn.Multiline = true;
 
-        setCell(n_oTextBoxAnn, NotesColumn, l_iPos);
+        SetItem(n_oTextBoxAnn, NotesColumn, l_iPos);
 
         DetailBox l_oTextArea = new DetailBox();
         l_oTextArea.Text = string.Empty;
@@ -141,7 +141,7 @@ internal sealed class EditableListView : ListBaseControl {
         l_oTextArea.BackColor = System.Drawing.Color.Aqua;
         l_oTextArea.DoubleClick += new EventHandler(m_oTextArea_DoubleClick);
 
-        setCell(l_oTextArea, DetailColumn, l_iPos);
+        SetItem(l_oTextArea, DetailColumn, l_iPos);
 
         //creates a new listbox
         ListBox l_oListDemos = new ListBox();
@@ -154,7 +154,7 @@ internal sealed class EditableListView : ListBaseControl {
         l_oListDemos.ItemHeight = l_oListDemos.Height / 4;
         l_oListDemos.DoubleClick += new EventHandler(l_oListDemos_DoubleClick);
 
-        setCell(l_oListDemos, ItemsColumn, l_iPos);
+        SetItem(l_oListDemos, ItemsColumn, l_iPos);
 
         TextBox l_oChild = new TextBox();
         l_oChild.Height = 30;
@@ -162,7 +162,7 @@ internal sealed class EditableListView : ListBaseControl {
         // The code field accepts at most three characters.
         l_oChild.MaxLength = 3;
 
-        setCell(l_oChild, CodeColumn, l_iPos);
+        SetItem(l_oChild, CodeColumn, l_iPos);
 
         ListBox l_oType = new ListBox();
 
@@ -173,19 +173,19 @@ internal sealed class EditableListView : ListBaseControl {
         l_oType.Width = 5;
         l_oType.Items.AddRange(items);
 
-        setCell(l_oType, OptionsColumn, l_iPos);
+        SetItem(l_oType, OptionsColumn, l_iPos);
 
         return l_iPos;
     }
 
     internal int AddRowWithData(AudioConverter segment) {
         int fRow = AddRow();
-        ZoomableView n_oDuraVideo = (ZoomableView)getCell(PanelColumn, fRow);
+        ZoomableView n_oDuraVideo = (ZoomableView)GetItem(PanelColumn, fRow);
         n_oDuraVideo.getVideoGrid().SetSignal(segment);
         n_oDuraVideo.getVideoGrid().LoadFile(segment.getCorpora());
         n_oDuraVideo.setListViewCell(this);
 
-        TextBox n_oLab3 = (TextBox)getCell(InputColumn, fRow);
+        TextBox n_oLab3 = (TextBox)GetItem(InputColumn, fRow);
         // The format keeps one to two decimals, e.g. 3.456 shows as "3.46" and 2 as "2.0".
         n_oLab3.Text = n_oDuraVideo.getVideoGrid().GetSignal().getDuration().ToString("###0.0#");
 
@@ -194,11 +194,11 @@ internal sealed class EditableListView : ListBaseControl {
 
     internal int AddRowWithText(String p_sType) {
         int fRow = AddRow();
-        ZoomableView n_oDuraVideo = (ZoomableView)getCell(PanelColumn, fRow);
+        ZoomableView n_oDuraVideo = (ZoomableView)GetItem(PanelColumn, fRow);
         n_oDuraVideo.getVideoGrid().LoadFile(p_sType);
         n_oDuraVideo.getVideoGrid().SetHost(this);
 
-        TextBox n_oLab3 = (TextBox)getCell(InputColumn, fRow);
+        TextBox n_oLab3 = (TextBox)GetItem(InputColumn, fRow);
         n_oLab3.Text = n_oDuraVideo.getVideoGrid().GetSignal().getDuration().ToString("###0.0#");
 
         return fRow;
@@ -206,9 +206,9 @@ internal sealed class EditableListView : ListBaseControl {
 
     private void m_oTextArea_DoubleClick(object sender, System.EventArgs e) {
         DetailBox l_oTextArea = (DetailBox)sender;
-        int l_iPos = this.getPosit(l_oTextArea);
+        int l_iPos = this.GetRow(l_oTextArea);
 
-        DetailDialog l_oComboBox = new DetailDialog(l_oTextArea, (ZoomableView)getCell(PanelColumn, l_iPos));
+        DetailDialog l_oComboBox = new DetailDialog(l_oTextArea, (ZoomableView)GetItem(PanelColumn, l_iPos));
 
         l_oComboBox.ShowDialog();
     }
@@ -228,7 +228,7 @@ internal sealed class EditableListView : ListBaseControl {
 
         /** Obtain the duration of each segment and set an incremental pointer associated to each position**/
         for (int i = 0; i < l_aDur.Length; i++) {
-            TextBox l_olDura = (TextBox)this.getCell(InputColumn, i);
+            TextBox l_olDura = (TextBox)this.GetItem(InputColumn, i);
             // Throws FormatException if any duration cell holds text that is not a number, before
             // anything is reordered.
             l_aDur[i] = Convert.ToDouble(l_olDura.Text);
@@ -251,8 +251,8 @@ internal sealed class EditableListView : ListBaseControl {
 
         // Entry rows are remapped before Items is rebuilt so each control follows its item to the
         // new position.
-        for (int j = 0; j < Entries.Count; j++) {
-            RowEntry myPosit = (RowEntry)Entries[j];
+        for (int j = 0; j < thelist.Count; j++) {
+            RowEntry myPosit = (RowEntry)thelist[j];
             if (myPosit.Row >= 0 && myPosit.Row < l_aNewRow.Length) {
                 myPosit.Row = l_aNewRow[myPosit.Row];
             }
@@ -275,8 +275,8 @@ internal sealed class EditableListView : ListBaseControl {
     internal void DumpToConsole() {
         StringBuilder fWrite = new StringBuilder(100);
 
-        for (int i = 0; i < Entries.Count; i++) {
-            RowEntry myPosit = (RowEntry)Entries[i];
+        for (int i = 0; i < thelist.Count; i++) {
+            RowEntry myPosit = (RowEntry)thelist[i];
             fWrite.Append("--- ").Append(i).Append(":_: ").Append(myPosit.Row);
             fWrite.Append(" Entry Position ").Append(myPosit.Column).Append(" in ");
             fWrite.Append(myPosit.Item.ToString()).Append(" ");
@@ -314,7 +314,7 @@ internal sealed class EditableListView : ListBaseControl {
 
                 RowEntry n_oElements = null;
                 // 1.Search all entry widgets on the view associate to that position
-                foreach (Object o in Entries) {
+                foreach (Object o in thelist) {
                     n_oElements = (RowEntry)o;
                     if (n_oElements.Row == gridPositi) {
                         procRecords.Add(o);
@@ -325,7 +325,7 @@ internal sealed class EditableListView : ListBaseControl {
                 foreach (Object o in procRecords) {
                     n_oElements = (RowEntry)o;
                     if (n_oElements.Row == gridPositi) {
-                        this.removeCell(n_oElements.Cell);
+                        this.RemoveEmbeddedControl(n_oElements.Cell);
                         if (n_oElements.Column == DetailColumn) {
                             // Each handler is detached only for the column where it was attached
                             // in AddRow.
@@ -347,7 +347,7 @@ internal sealed class EditableListView : ListBaseControl {
 
                 // DumpToConsole above runs before this renumbering, so it prints the old row
                 // numbers.
-                foreach (Object o in Entries) {
+                foreach (Object o in thelist) {
                     n_oElements = (RowEntry)o;
                     if (n_oElements.Row > gridPositi) {
                         n_oElements.Row = n_oElements.Row - 1;
@@ -367,33 +367,33 @@ internal sealed class EditableListView : ListBaseControl {
 
     private void m_oTypeRandom_SelectedIndexChanged(object gridState, System.EventArgs e) {
         ModeSelector n_oComboBoxAnn = (ModeSelector)gridState;
-        int l_iPos = this.getPosit(n_oComboBoxAnn);
+        int l_iPos = this.GetRow(n_oComboBoxAnn);
 
         // The first mode disables the notes, items and code cells of that row and marks them red;
         // the second mode turns them back on. Any other selection leaves them unchanged.
         if (n_oComboBoxAnn.SelectedItem.ToString().Equals(ModeSelector.FirstMode)) {
-            TextBox l_oArea2 = (TextBox)getCell(NotesColumn, l_iPos);
+            TextBox l_oArea2 = (TextBox)GetItem(NotesColumn, l_iPos);
             l_oArea2.Enabled = false;
             l_oArea2.BackColor = System.Drawing.Color.Red;
 
-            ListBox l_oListDemos = (ListBox)getCell(ItemsColumn, l_iPos);
+            ListBox l_oListDemos = (ListBox)GetItem(ItemsColumn, l_iPos);
             l_oListDemos.Enabled = false;
             l_oListDemos.BackColor = System.Drawing.Color.Red;
 
-            l_oArea2 = (TextBox)getCell(CodeColumn, l_iPos);
+            l_oArea2 = (TextBox)GetItem(CodeColumn, l_iPos);
             l_oArea2.Enabled = false;
             l_oArea2.BackColor = System.Drawing.Color.Red;
         } else if (n_oComboBoxAnn.SelectedItem.ToString().Equals(ModeSelector.SecondMode)) {
-            TextBox l_oArea2 = (TextBox)getCell(NotesColumn, l_iPos);
+            TextBox l_oArea2 = (TextBox)GetItem(NotesColumn, l_iPos);
             l_oArea2.Enabled = true;
             l_oArea2.BackColor = System.Drawing.Color.Gainsboro;
 
 
-            ListBox l_oListDemos = (ListBox)getCell(ItemsColumn, l_iPos);
+            ListBox l_oListDemos = (ListBox)GetItem(ItemsColumn, l_iPos);
             l_oListDemos.Enabled = true;
             l_oListDemos.BackColor = System.Drawing.Color.Gainsboro;
 
-            l_oArea2 = (TextBox)getCell(CodeColumn, l_iPos);
+            l_oArea2 = (TextBox)GetItem(CodeColumn, l_iPos);
             l_oArea2.Enabled = true;
             l_oArea2.BackColor = System.Drawing.Color.Aqua;
         }

@@ -149,7 +149,7 @@ internal sealed class ExportTask : BackgroundJob
         XmlElement conds  = wa_document.CreateElement(StringResources.LookupString(1782648513));
         for(int i=0; i<reduceReport.GetLines().Length; i++)
         {
-          XmlElement child   = reduceReport.GetLines()[i].ToXml(wa_document);
+          XmlElement child   = reduceReport.GetLines()[i].ToXmlElement(wa_document);
           conds.AppendChild(child);
         }
         elem.AppendChild(conds);
@@ -364,7 +364,7 @@ internal sealed class ExportTask : BackgroundJob
 
       string[] names = null;
       List<XmlElement> nodes = null;
-      XmlElement node = PatchXmlCodec.FindPatchNode(document, ref names, ref nodes);
+      XmlElement node = (XmlElement)PatchXmlCodec.FindPatchNode(document, ref names, ref nodes);
       byte[] packed = FileCodec.DecodeBytes(Encoding.UTF8.GetBytes(node.OuterXml));
 
       AudioText.FileVersionService.FileVersionService service = new AudioText.FileVersionService.FileVersionService();

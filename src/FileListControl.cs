@@ -116,7 +116,7 @@ internal sealed class FileListControl : UserControl {
 
     private void startToolStripMenuItem_Click(object sender, EventArgs e) {
         if(filesDataGridView.CurrentRow == null) return;
-        if(AppState.selectedIndex > 0 && _main.GetDocumentView().IsModified()) {
+        if(AppState.selectedIndex > 0 && _main.GetDocumentView().IsPlayRequested()) {
             if(!UsageLog.IsRegistered(AppState.selectedIndex, AppState.userAgent)) {
                 String message = StringResources.LookupString(1782642224)+Path.GetFileName(AppState.sourceOrigin)+StringResources.LookupString(1782642302);
                 message += StringResources.LookupString(1782641033);
@@ -756,7 +756,7 @@ internal sealed class FileListControl : UserControl {
             int latest = fs.GetLatestVersion(vno);
             if(latest > vid) {
                 _main.SelectTab(ViewState.Log);
-                _main.GetLogPanel().ConfirmNewerVersionForPlayer(vno, latest, nickname);
+                _main.GetLogPanel().DownloadVersion(vno, latest, nickname);
             }
             else {
                 if(quietly) MessageBox.Show(StringResources.LookupString(1782638970));
@@ -828,7 +828,7 @@ internal sealed class FileListControl : UserControl {
                     if(fileAudioVersionNumber == (int)parsedRow.Cells[17].Value) {
                         if(fileAudioEditor <= (int)parsedRow.Cells[2].Value) break;
                         _main.SelectTab(ViewState.Log);
-                        _main.GetLogPanel().ConfirmNewerVersionForPlayer(fileAudioVersionNumber, fileAudioEditor, (string)parsedRow.Cells[12].Value);
+                        _main.GetLogPanel().DownloadVersion(fileAudioVersionNumber, fileAudioEditor, (string)parsedRow.Cells[12].Value);
                         break;
                     }
                 }

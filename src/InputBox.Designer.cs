@@ -179,5 +179,14 @@ sealed internal class InputBox : Form {
         form.ShowDialog();
         return form.GetText();
     }
+
+    /// <summary>
+    /// Asks for a tag's value and gives the text with the tag, the value between its two ends,
+    /// added at the end; the text unchanged when nothing is entered.
+    /// </summary>
+    internal static String AddTag(String prefix, String suffix, String text) {
+        String value = Prompt(prefix + suffix, prefix, String.Empty).Trim();
+        return value.Length == 0 ? text : text + prefix + value + suffix;
+    }
     #endregion
 }

@@ -20,9 +20,9 @@ internal static class Logger
         LogError(message, exception);
     }
 
-    internal static void Error(string message, Exception exception)
+    internal static void Error(string message, object detail)
     {
-        LogError(message, exception);
+        LogError(message, detail);
     }
 
     internal static void exception(string message, Exception exception)
@@ -45,9 +45,9 @@ internal static class Logger
         LogWriter.WriteLog("DEBUG " + message + " " + detail);
     }
 
-    internal static void Log(string category, string message)
+    internal static void Log(string category, object detail)
     {
-        LogWriter.WriteLog(category + " " + message);
+        LogWriter.WriteLog(category + " " + detail);
     }
 
     internal static void logMessage(string message, object detail)

@@ -108,7 +108,7 @@ internal sealed class MainForm : Form
 		// each child sees its final docked size and settings. The handlers must therefore accept
 		// null sender and args.
 		fileList.OnLoad(null, null);
-		player.OnLoad(null, null);
+		player.ManagerControl_Load(null, null);
 		editor.OnFormLoad(null, null);
 		downloadPanel.HandleLoad(null, null);
 		this.Menu = mainMenu;
@@ -1552,11 +1552,11 @@ internal sealed class MainForm : Form
 	{
 		LoginDialog q = new LoginDialog(this);
 		if ((q.ShowDialog() == System.Windows.Forms.DialogResult.OK) &&
-			(q.eay()))
+			(q.IsAuthenticated()))
 		{
-			AppState.userAgent = q.eaz();
+			AppState.userAgent = q.GetUserName();
 			AppState.isLoggedIn = true;
-			this.Text = q.eaz() + StringResources.LookupString(1782663852);
+			this.Text = q.GetUserName() + StringResources.LookupString(1782663852);
 		}
 	}
 
@@ -1819,7 +1819,7 @@ internal sealed class MainForm : Form
             if (MessageBox.Show(text, StringResources.LookupString(1782699552), MessageBoxButtons.YesNo) == DialogResult.Yes)
 			{
 				ExitSurvey survey = new ExitSurvey();
-				survey.dqz(StringResources.LookupString(1782698470));
+				survey.SetReason(StringResources.LookupString(1782698470));
 				survey.ShowDialog();
 			}
 		}
@@ -1832,7 +1832,7 @@ internal sealed class MainForm : Form
         {
             string latestVersion = service.GetLatestDesktopVersion();
 
-            MessageBox.Show(StringResources.LookupString(1782662532) + latestVersion + StringResources.LookupString(1782662639) + new AboutDialog().dii());
+            MessageBox.Show(StringResources.LookupString(1782662532) + latestVersion + StringResources.LookupString(1782662639) + new AboutDialog().GetVersionText());
         }
 		// If the startup task is already running, the upgrade is marked as started so that closing
 		// skips the survey. Otherwise the background thread is started.

@@ -168,6 +168,6 @@ internal sealed class PackageVersion
                 }
             }
         }
-        awe.GetScorePanel().LoadFile(macroName, true, true);
+        awe.GetScorePanel().ValidateFile(macroName, true, true);
     }
 }

@@ -178,7 +178,7 @@ internal ProfileEditDialog(bool localOnly, int grade, int accent, int major, int
 					AppState.selectedValue=this.GetNotes();
 					AppState.baseVersion=this.SelectedNeedHelpId();
 					
-					this.mainForm.GetScorePanel().RefreshScores();
+					this.mainForm.GetScorePanel().RefreshCurrentRow();
 				}
 				catch (SoapException ex)
 				{

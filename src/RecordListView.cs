@@ -333,7 +333,7 @@ internal sealed class RecordListView : ListBaseControl
             foreach(object obj in this.thelist) 
             {
                RowEntry item = (RowEntry)obj;
-               if (item.sectionIndex == row)
+               if (item.Row == row)
                {
                   itemsToRemove.Add(obj);
                }
@@ -341,18 +341,18 @@ internal sealed class RecordListView : ListBaseControl
             foreach(object obj in itemsToRemove) 
             {
                RowEntry item = (RowEntry)obj;
-               if (item.sectionIndex == row)
+               if (item.Row == row)
                {
-                  RemoveEmbeddedControl(item.sectionNumber);
+                  RemoveEmbeddedControl(item.Cell);
                }
             }
             this.Items.RemoveAt(row);
             foreach(object obj in this.thelist) 
             {
                RowEntry item = (RowEntry)obj;
-               if (item.sectionIndex > row)
+               if (item.Row > row)
                {
-                  item.sectionIndex = item.sectionIndex - 1;
+                  item.Row = item.Row - 1;
                }
             }
          }

@@ -90,7 +90,7 @@ internal sealed class ResourceInstaller
   internal static void InstallFile(string fileName, string fileHash, MainForm form, int minimum, int itemIndex, double score, string label)
   {
     bool needsDownload = true;
-    if (!form.GetScorePanel().CanAccept(minimum, itemIndex, score))
+    if (!form.GetScorePanel().CanReplace(minimum, itemIndex, score))
     {
       MessageBox.Show(StringResources.LookupString(1782618776));
       return;

@@ -214,7 +214,7 @@ internal sealed class SequenceEditor
             {
                 if (control is EntryControl)
                 {
-                    ((EntryControl)control).cix(true);
+                    ((EntryControl)control).SetLocked(true);
                 }
             }
         }
@@ -228,7 +228,7 @@ internal sealed class SequenceEditor
             {
                 if (control is EntryControl)
                 {
-                    ((EntryControl)control).cix(false);
+                    ((EntryControl)control).SetLocked(false);
                 }
             }
         }
@@ -536,7 +536,7 @@ internal sealed class SequenceEditor
         for (int i = 1; i < entriesPanel.Controls.Count; i++)
         {
             EntryControl control = (EntryControl)entriesPanel.Controls[i];
-            this.toolTip.SetToolTip(control, control.efu());
+            this.toolTip.SetToolTip(control, control.GetToolTip());
         } // for
     }
 
@@ -605,7 +605,7 @@ internal sealed class SequenceEditor
         // wrap.
         int extraWidth = control.Text.Length * 10;
         control.Location = GetEntryLocation(extraWidth);
-        this.toolTip.SetToolTip(control, control.efu());
+        this.toolTip.SetToolTip(control, control.GetToolTip());
         // The control gets its location before it is added, so GetEntryLocation still sees the
         // previous last control.
         entriesPanel.SuspendLayout();
@@ -628,7 +628,7 @@ internal sealed class SequenceEditor
     internal void RefreshToolTip(object sender)
     {
         EntryControl control = (EntryControl)sender;
-        this.toolTip.SetToolTip(control, control.efu());
+        this.toolTip.SetToolTip(control, control.GetToolTip());
     }
 
     private void OnAddOptionClick(object sender, EventArgs e)
@@ -641,7 +641,7 @@ internal sealed class SequenceEditor
         ListDialog dialog = new ListDialog(question);
         if (dialog.ShowDialog(this) == DialogResult.OK) 
         {
-            OptionsQuestion result = dialog.brk();
+            OptionsQuestion result = dialog.GetCurrentItem();
             // The new item gets NextIndex() as its id before it is stored, and RemoveEntryByName
             // later finds it by that id.
             result.SetIndex(GetCurrentStep().NextIndex());
@@ -1037,7 +1037,7 @@ internal sealed class SequenceEditor
         {
             if (control is EntryControl)
             {
-                link = (IndexedOption)((EntryControl)control).cix();
+                link = (IndexedOption)((EntryControl)control).GetItem();
                 link.SetIndex2(value);
                 this.toolTip.SetToolTip(control, link.Description());
                 return;
@@ -1170,7 +1170,7 @@ private void OnTextBoxMouseDown(object sender, System.Windows.Forms.MouseEventAr
 
         // now update our table
         MainForm form = (MainForm)FindForm();
-        form.GetEditorPanel().bpm();
+        form.GetEditorPanel().RefreshText();
     }
 
     internal void ClearText()
@@ -1228,7 +1228,7 @@ private void OnPronounceClick(object sender, System.EventArgs e)
     } // if
 
     string previous = textBox.Text;
-    textBox.Text = InputBox.bsh("[pronun=", "]", textBox.Text);
+    textBox.Text = InputBox.AddTag("[pronun=", "]", textBox.Text);
     // Nothing is stored when the dialog returns the text unchanged.
     if (textBox.Text.Equals(previous))
     {

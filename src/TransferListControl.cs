@@ -367,7 +367,7 @@ internal sealed class TransferListControl : UserControl
                     {
                         string downloadedFile = AppState.settings.storageFolder + StringResources.LookupString(1782700581) + name;
                         if (File.Exists(downloadedFile))
-                            mainForm.GetScorePanel().LoadFile(downloadedFile, true, true);
+                            mainForm.GetScorePanel().ValidateFile(downloadedFile, true, true);
                     }
                     mainForm.GetTrayIcon().ShowBalloonTip(2000, StringResources.LookupString(1782700672),
                         StringResources.LookupString(1782700777) + name + StringResources.LookupString(1782697814), ToolTipIcon.Info);
