@@ -21,7 +21,7 @@ using System.Xml;
 				richTextBox1.Text = DetailDialog.ConvertFromXml(template.GetDocument().OuterXml);
 			}
 
-			textBris1.eff().ard(view.eff().dzj());
+			textBris1.GetWaveformView().SetSignal(view.GetWaveformView().GetSignal());
 
 			this.template = template;
         }
@@ -187,7 +187,7 @@ using System.Xml;
 
         private void button1_Click(object sender, EventArgs e) //save
         {
-			String text = DetailDialog.ConvertFromXml(textBris1.eff().dzl());
+			String text = DetailDialog.ConvertFromXml(textBris1.GetWaveformView().GetFileName());
             if (text == null)
             {
                 MessageBox.Show(StringResources.LookupString(1782656597));
@@ -414,7 +414,7 @@ using System.Xml;
 			richTextBox3.Text = buf.ToString();
 
 			speechAgent = new AudioPlayer();
-			speechAgent.Open(textBris1.eff().dzj().dyt());
+			speechAgent.Open(textBris1.GetWaveformView().GetSignal().GetPath());
 			speechAgent.SubscribeStateChanged(new PositionCallback(SpeakingListener));
 			speechAgent.Play();
 
@@ -463,13 +463,13 @@ using System.Xml;
 
         private void button5_Click(object sender, EventArgs e) //insert marker
         {
-			if (textBris1.eff().dzk() < 0)
+			if (textBris1.GetWaveformView().GetCursorX() < 0)
 			{
 				MessageBox.Show(StringResources.LookupString(1782655150));
 				return;
 			}
 			
-			String text = InsertMarker(textBris1.eff().are());
+			String text = InsertMarker(textBris1.GetWaveformView().GetCursorSeconds());
 			if (text == null)
 			{
 				MessageBox.Show(StringResources.LookupString(1782656597));

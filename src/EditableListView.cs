@@ -106,7 +106,7 @@ internal sealed class EditableListView : ListBaseControl {
         SetItem(n_oLab0, LabelColumn, l_iPos);
 
         ZoomableView n_oDuraVideo = new ZoomableView();
-        n_oDuraVideo.setListViewCell(this);
+        n_oDuraVideo.SetHost(this);
 
         SetItem(n_oDuraVideo, PanelColumn, l_iPos);
 
@@ -181,13 +181,13 @@ internal sealed class EditableListView : ListBaseControl {
     internal int AddRowWithData(AudioConverter segment) {
         int fRow = AddRow();
         ZoomableView n_oDuraVideo = (ZoomableView)GetItem(PanelColumn, fRow);
-        n_oDuraVideo.getVideoGrid().SetSignal(segment);
-        n_oDuraVideo.getVideoGrid().LoadFile(segment.getCorpora());
-        n_oDuraVideo.setListViewCell(this);
+        n_oDuraVideo.GetWaveformView().SetSignal(segment);
+        n_oDuraVideo.GetWaveformView().LoadFile(segment.GetPath());
+        n_oDuraVideo.SetHost(this);
 
         TextBox n_oLab3 = (TextBox)GetItem(InputColumn, fRow);
         // The format keeps one to two decimals, e.g. 3.456 shows as "3.46" and 2 as "2.0".
-        n_oLab3.Text = n_oDuraVideo.getVideoGrid().GetSignal().getDuration().ToString("###0.0#");
+        n_oLab3.Text = n_oDuraVideo.GetWaveformView().GetSignal().Duration().ToString("###0.0#");
 
         return fRow;
     }
@@ -195,11 +195,11 @@ internal sealed class EditableListView : ListBaseControl {
     internal int AddRowWithText(String p_sType) {
         int fRow = AddRow();
         ZoomableView n_oDuraVideo = (ZoomableView)GetItem(PanelColumn, fRow);
-        n_oDuraVideo.getVideoGrid().LoadFile(p_sType);
-        n_oDuraVideo.getVideoGrid().SetHost(this);
+        n_oDuraVideo.GetWaveformView().LoadFile(p_sType);
+        n_oDuraVideo.GetWaveformView().SetHost(this);
 
         TextBox n_oLab3 = (TextBox)GetItem(InputColumn, fRow);
-        n_oLab3.Text = n_oDuraVideo.getVideoGrid().GetSignal().getDuration().ToString("###0.0#");
+        n_oLab3.Text = n_oDuraVideo.GetWaveformView().GetSignal().Duration().ToString("###0.0#");
 
         return fRow;
     }

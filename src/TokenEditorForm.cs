@@ -23,7 +23,7 @@ internal sealed class TokenEditorForm : System.Windows.Forms.Form {
 
    internal TokenEditorForm(AudioConverter quran, string quranString, SubtitleLine segment) {
       InitializeComponent();
-      viewer.eff().ard(quran);
+      viewer.GetWaveformView().SetSignal(quran);
       fullText = quranString;
       line = segment;
       infoLabel.Text = "Segment Start/End Information: "+string.Format("{0:0.0}", line.StartTime())

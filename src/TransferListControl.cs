@@ -1234,7 +1234,7 @@ internal sealed class TransferListControl : UserControl
         }
 
         ConnectionMonitorForm monitor = new ConnectionMonitorForm();
-        monitor.SetTransfer(handle, fileSizes[selected]);
+        monitor.UpdateStatus(handle, fileSizes[selected]);
         monitor.ShowDialog();
     }
 

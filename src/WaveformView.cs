@@ -54,7 +54,7 @@ internal sealed class WaveformView : UserControl {
 		AudioConverter converter = new AudioConverter(fileName);
 
 		// a file with more than one channel is converted and saved first.
-		if (converter.Channels() > 1>1) {
+		if (converter.Channels()>1) {
 			this.viSoFile = converter.ExtractChannel();
 			this.viSoFile.Save();
 			fileName = this.viSoFile.GetPath();
@@ -146,7 +146,7 @@ internal sealed class WaveformView : UserControl {
 	// resume to play the wave
 	internal void Resume() {
 		if (this.player != null && this.player.GetPlayState()==PlaybackState.Paused) {
-			this.player.Start();
+			this.player.Play();
 		}
 	}
 
@@ -167,7 +167,7 @@ internal sealed class WaveformView : UserControl {
 				}
 				this.player.SetPosition(startTime);
 			}
-			this.player.Start();
+			this.player.Play();
 			this.player.SubscribeStateChanged(new PositionCallback(HandleListener));
 			return;
 		}
@@ -178,7 +178,7 @@ internal sealed class WaveformView : UserControl {
 			}
 			this.player.SetPosition(startTime);
 		}
-		player.Start();
+		player.Play();
 	}
 
 	// stops the wave and goes back to the beginning.
@@ -480,7 +480,7 @@ internal sealed class WaveformView : UserControl {
 				graphics.DrawLine(pen, i, num8, i, y);
 			}
 			// For two channel data every second pixel column is skipped.
-			if (this.viSoFile.Channels() > 1 == 2) {
+			if (this.viSoFile.Channels() == 2) {
 				// when it is stereo, drawing moves 2 steps.
 				i++;
 			}
