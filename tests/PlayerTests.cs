@@ -84,7 +84,7 @@ public class PlayerTests
         Assert.Greater(player.GetPosition(), 0.2);
         player.Pause();
         Assert.AreEqual(PlaybackState.Paused, player.GetPlayState());
-        player.Close();
+        player.Dispose();
     }
 
     [Test]

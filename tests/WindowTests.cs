@@ -1,0 +1,267 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Reflection;
+using System.Text;
+using System.Windows.Forms;
+using System.Xml;
+using NUnit.Framework;
+
+/// <summary>
+/// The program's forms and controls, under Xvfb.
+/// </summary>
+[TestFixture]
+public class WindowTests
+{
+    /// <summary>
+    /// Closes the modal boxes a call opens (the absent local database reports itself in message
+    /// boxes) and remembers their types.
+    /// </summary>
+    private sealed class ModalCloser : IDisposable
+    {
+        internal readonly List<string> Closed = new List<string>();
+        private readonly System.Threading.Timer timer;
+
+        internal ModalCloser()
+        {
+            timer = new System.Threading.Timer(delegate
+            {
+                Form[] forms;
+                try
+                {
+                    forms = Application.OpenForms.Cast<Form>().ToArray();
+                }
+                catch (InvalidOperationException)
+                {
+                    return;
+                }
+                foreach (Form form in forms)
+                {
+                    if (form.Modal && form.IsHandleCreated)
+                    {
+                        form.BeginInvoke((MethodInvoker)delegate
+                        {
+                            lock (Closed)
+                                Closed.Add(form.GetType().Name);
+                            form.Close();
+                        });
+                    }
+                }
+            }, null, 200, 200);
+        }
+
+        public void Dispose()
+        {
+            timer.Dispose();
+        }
+    }
+
+    private static T Field<T>(object owner, string name)
+    {
+        return (T)owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(owner);
+    }
+
+    [Test]
+    public void TheMainWindowHasItsNineTabsAndEachViewStateOpensItsTab()
+    {
+        using (new ModalCloser())
+        using (MainForm main = new MainForm())
+        {
+            TabControl tabs = Field<TabControl>(main, "tabControl");
+            Assert.AreEqual(9, tabs.TabCount);
+            string[][] expected =
+            {
+                new[] { "pageVersionHistory", "tabPageSearch" }, new[] { "pageRandomStories", "tabPageFileList" },
+                new[] { "Document", "tabPagePlayer" }, new[] { "Preview", "tabPagePlayer" }, new[] { "Editor", "tabPageEditor" },
+                new[] { "pageSearchStories", "tabPageCompare" }, new[] { "Log", "tabPageDownloads" }, new[] { "Download", "tabPageDownloads" },
+                new[] { "Training", "tabPagePosts" }
+            };
+            foreach (string[] pair in expected)
+            {
+                main.SelectTab((ViewState)Enum.Parse(typeof(ViewState), pair[0]));
+                Assert.AreSame(Field<TabPage>(main, pair[1]), tabs.SelectedTab, pair[0]);
+            }
+        }
+    }
+
+    [Test]
+    public void TheLaunchCountGrowsAndTheFourthLaunchIsRefused()
+    {
+        int count = UsageCounter.GetCount();
+        Assert.AreEqual(count + 1, UsageCounter.GetCount());
+        while (count < 3)
+            count = UsageCounter.GetCount();
+        using (ModalCloser closer = new ModalCloser())
+        {
+            AppStartup.Main(new string[0]);
+            CollectionAssert.Contains(closer.Closed, "ExitSurvey");
+            CollectionAssert.DoesNotContain(closer.Closed, "MainForm");
+        }
+    }
+
+    [Test]
+    public void ThePostTreeLoadsThreadsAndExpandsReplies()
+    {
+        AudioText.OtherService.OtherWS account = new AudioText.OtherService.OtherWS();
+        account.CookieContainer = AppState.cookieJar = new CookieContainer();
+        Assert.IsTrue(account.AuthenticateUser("bob", "bob-pass"));
+        AudioText.PostService.PostService posts = new AudioText.PostService.PostService();
+        posts.CookieContainer = AppState.cookieJar;
+        int fileId = new Random().Next(100000, 900000);
+        int thread = posts.InsertPost(fileId, "body", "a thread");
+        posts.InsertPost(thread, "reply body", "a reply");
+
+        PostTreeView view = new PostTreeView();
+        view.LoadPosts(fileId, "file");
+        TreeNode root = Field<TreeView>(view, "tree").Nodes[0];
+        Assert.AreEqual(1, root.Nodes.Count);
+        PostNode threadNode = (PostNode)root.Nodes[0];
+        Assert.AreEqual("a thread", threadNode._p.Subject);
+        threadNode.LoadSubPosts(false);
+        Assert.AreEqual("a reply", ((PostNode)threadNode.Nodes[0])._p.Subject);
+    }
+
+    [Test]
+    public void ACommentWithoutASubjectIsRefused()
+    {
+        using (ModalCloser closer = new ModalCloser())
+        using (CommentDialog dialog = new CommentDialog())
+        {
+            dialog.Show();
+            Field<Button>(dialog, "replyBtn").PerformClick();
+            Application.DoEvents();
+            Assert.AreNotEqual(DialogResult.OK, dialog.DialogResult);
+            dialog.SetSubject("a subject");
+            Field<Button>(dialog, "replyBtn").PerformClick();
+            Assert.AreEqual(DialogResult.OK, dialog.DialogResult);
+        }
+    }
+
+    /// <summary>
+    /// A table source that counts the pages asked for.
+    /// </summary>
+    private sealed class CountingSource : ITableSource
+    {
+        internal readonly List<int> Asked = new List<int>();
+
+        public DataTable LoadTable(int start, int count)
+        {
+            Asked.Add(start);
+            DataTable table = new DataTable("rows");
+            table.Columns.Add("row", typeof(int));
+            for (int row = start; row < Math.Min(start + count, 45); row++)
+                table.Rows.Add(row);
+            return table;
+        }
+    }
+
+    [Test]
+    public void PagedTableCacheAsksOnlyForThePagesItLacks()
+    {
+        CountingSource source = new CountingSource();
+        PagedTableCache cache = new PagedTableCache(source, 10);
+        CollectionAssert.AreEqual(new[] { 0, 10 }, source.Asked);
+        Assert.AreEqual("15", cache.GetValue(15, 0));
+        Assert.AreEqual("42", cache.GetValue(42, 0));
+        Assert.AreEqual("41", cache.GetValue(41, 0));
+        Assert.IsNull(cache.GetValue(47, 0));
+        CollectionAssert.AreEqual(new[] { 0, 10, 40 }, source.Asked);
+    }
+
+    [Test]
+    public void ASearchTaskFindsAnUploadedFileAndCountsIt()
+    {
+        AudioText.OtherService.OtherWS account = new AudioText.OtherService.OtherWS();
+        account.CookieContainer = AppState.cookieJar = new CookieContainer();
+        Assert.IsTrue(account.AuthenticateUser("alice", "alice-pass"));
+        AudioText.FileService.FileService files = new AudioText.FileService.FileService();
+        files.CookieContainer = AppState.cookieJar;
+        string name = "sermon-" + Guid.NewGuid().ToString("N");
+        int id = files.GetNewFileID();
+        files.InsertFile(new byte[] { 1 }, name + ".zip", id, 0, 100, "hash", "about it", 0, 0, 0, name);
+
+        QueryState query = default(QueryState);
+        query.SearchText = name;
+        query.startRow = 0;
+        query.rowCount = 10;
+        SearchTask search = new SearchTask(SearchMode.Keyword, query);
+        search.Run();
+        Assert.AreEqual(TaskState.Done, search.GetState());
+        Assert.AreEqual(id, search.GetResults().Rows[0]["fileId"]);
+        SearchTask count = new SearchTask(SearchMode.AllBookWithId, query);
+        count.Run();
+        Assert.AreEqual(1, count.GetResultCount());
+    }
+
+    [Test]
+    public void ListDialogKeepsAQuestionsFieldsAndEmbeddedControlsFollowTheirRows()
+    {
+        OptionsQuestion question = new OptionsQuestion(new System.Collections.ArrayList());
+        question.Prompt = "Which?";
+        question.Options = new List<string> { "first", "second" };
+        question.SelectedAnswers = new List<int> { 1 };
+        using (ListDialog dialog = new ListDialog(question))
+        {
+            Assert.AreEqual("second", ((TextBox)dialog.Controls["tbAB"]).Text);
+            Assert.IsTrue(((CheckBox)dialog.Controls["cbIsActionAB"]).Checked);
+            Assert.AreSame(question, dialog.GetCurrentItem());
+        }
+
+        ListBaseControl list = new ListBaseControl();
+        list.Size = new System.Drawing.Size(300, 200);
+        list.Columns.Add("a", 60);
+        list.Columns.Add("b", 80);
+        TextBox[] boxes = new TextBox[3];
+        for (int row = 0; row < 3; row++)
+        {
+            list.Items.Add(new ListViewItem(new[] { "x", "y" }));
+            list.SetItem(boxes[row] = new TextBox(), 1, row);
+        }
+        Assert.AreSame(boxes[2], list.GetItem(1, 2));
+        Assert.AreEqual(60, boxes[2].Left);
+        Assert.AreEqual(80, boxes[2].Width);
+        list.RemoveEmbeddedControl(boxes[1]);
+        Assert.IsNull(list.GetItem(1, 1));
+        Assert.AreEqual(2, list.GetRow(boxes[2]));
+    }
+
+    [Test]
+    public void TheReviewListsEachAnswerAndTheVersionListItsVersions()
+    {
+        OptionsQuestion question = new OptionsQuestion(new System.Collections.ArrayList());
+        question.Prompt = "Which?";
+        question.SelectedAnswers = new List<int> { 0, 2 };
+        question.CorrectAnswers = new List<int> { 0, 2 };
+        question.Multiplier = 3;
+        using (ReviewForm review = new ReviewForm(new List<RangeEntry> { new RangeEntry(question, 0, 1) }))
+        {
+            DataGridView grid = Field<DataGridView>(review, "dgvUser");
+            Assert.AreEqual("Which?", grid.Rows[0].Cells[0].Value);
+            StringAssert.StartsWith("A" + StringResources.LookupString(1782702016) + "C", (string)grid.Rows[0].Cells[3].Value);
+            Assert.AreEqual("3", Field<Label>(review, "label5").Text);
+        }
+
+        XmlDocument doc = new XmlDocument();
+        List<XmlElement> versions = new List<XmlElement>();
+        foreach (int version in new[] { 2, 3 })
+        {
+            XmlElement element = doc.CreateElement("version");
+            element.SetAttribute(StringResources.LookupString(1782687552), version.ToString());
+            element.SetAttribute("parentVersion", (version - 1).ToString());
+            element.SetAttribute("reciterName", "reader " + version);
+            versions.Add(element);
+        }
+        using (Form host = new Form())
+        {
+            VersionSelector selector = new VersionSelector();
+            host.Controls.Add(selector);
+            host.Show();
+            selector.LoadVersions(versions, false);
+            Assert.AreEqual(3, selector.GetSelectedVersion());
+            Assert.AreEqual(2, selector.GetSelectedParentVersion());
+        }
+    }
+}
