@@ -125,6 +125,31 @@ public class WindowTests
     }
 
     [Test]
+    public void ThePostsTabListsTheRepliesOfAThread()
+    {
+        AudioText.OtherService.OtherWS account = new AudioText.OtherService.OtherWS();
+        account.CookieContainer = AppState.cookieJar = new CookieContainer();
+        Assert.IsTrue(account.AuthenticateUser("bob", "bob-pass"));
+        AudioText.PostService.PostService posts = new AudioText.PostService.PostService();
+        posts.CookieContainer = AppState.cookieJar;
+        int thread = posts.InsertPost(new Random().Next(100000, 900000), "body", "a thread");
+        posts.InsertPost(thread, "first body", "first reply");
+        posts.InsertPost(thread, "second body", "second reply");
+
+        using (new ModalCloser())
+        using (MainForm main = new MainForm())
+        {
+            ThreadPostsControl panel = main.GetTrainingPanel();
+            panel.LoadPosts(thread);
+            Assert.IsTrue(panel.Enabled);
+            List<string> subjects = new List<string>();
+            foreach (NodeLabel node in Field<Panel>(panel, "postsPanel").Controls)
+                subjects.Add(node.GetItem().Subject);
+            CollectionAssert.AreEquivalent(new[] { "first reply", "second reply" }, subjects);
+        }
+    }
+
+    [Test]
     public void ACommentWithoutASubjectIsRefused()
     {
         using (ModalCloser closer = new ModalCloser())

@@ -1,0 +1,126 @@
+using System;
+using System.Drawing;
+using System.IO;
+using System.Reflection;
+using System.Text;
+using System.Windows.Forms;
+using NUnit.Framework;
+
+/// <summary>
+/// The annotation editor's waveform views and segment list.
+/// </summary>
+[TestFixture]
+public class WaveformTests
+{
+    private string folder;
+
+    [SetUp]
+    public void MakeFolder()
+    {
+        folder = Path.Combine(Path.GetTempPath(), "avt-" + Guid.NewGuid());
+        Directory.CreateDirectory(folder);
+    }
+
+    [TearDown]
+    public void RemoveFolder()
+    {
+        Directory.Delete(folder, true);
+    }
+
+    /// <summary>
+    /// A mono 16-bit 8000 Hz WAV whose samples swing between +amplitude and -amplitude.
+    /// </summary>
+    private string MakeWav(string name, double seconds, short amplitude)
+    {
+        string path = Path.Combine(folder, name);
+        int samples = (int)(seconds * 8000);
+        using (BinaryWriter w = new BinaryWriter(File.Create(path)))
+        {
+            w.Write(Encoding.ASCII.GetBytes("RIFF"));
+            w.Write(36 + samples * 2);
+            w.Write(Encoding.ASCII.GetBytes("WAVEfmt "));
+            w.Write(16);
+            w.Write((short)1);
+            w.Write((short)1);
+            w.Write(8000);
+            w.Write(16000);
+            w.Write((short)2);
+            w.Write((short)16);
+            w.Write(Encoding.ASCII.GetBytes("data"));
+            w.Write(samples * 2);
+            for (int i = 0; i < samples; i++)
+                w.Write(i % 2 == 0 ? amplitude : (short)-amplitude);
+        }
+        return path;
+    }
+
+    /// <summary>
+    /// Draws the view and counts the dark pixels a quarter of its height above and below the
+    /// middle line.
+    /// </summary>
+    private static int DarkPixelsAwayFromTheMiddle(WaveformView view)
+    {
+        using (Bitmap bitmap = new Bitmap(view.Width, view.Height))
+        {
+            view.DrawToBitmap(bitmap, new Rectangle(0, 0, view.Width, view.Height));
+            int dark = 0;
+            foreach (int y in new[] { view.Height / 4, view.Height * 3 / 4 })
+                for (int x = 0; x < view.Width; x++)
+                    if (bitmap.GetPixel(x, y).GetBrightness() < 0.5)
+                        dark++;
+            return dark;
+        }
+    }
+
+    [Test]
+    public void TheWaveformShowsTheSamplesAndTheCursorTimeIsInSeconds()
+    {
+        using (Form host = new Form())
+        {
+            ZoomableView zoom = new ZoomableView();
+            host.Controls.Add(zoom);
+            host.Show();
+            WaveformView view = zoom.GetWaveformView();
+            view.LoadFile(MakeWav("quiet.wav", 2, 0));
+            int quiet = DarkPixelsAwayFromTheMiddle(view);
+            view.LoadFile(MakeWav("loud.wav", 2, 12000));
+            int loud = DarkPixelsAwayFromTheMiddle(view);
+            Assert.Greater(loud, quiet + view.Width / 2);
+
+            view.SetSeekTime(1.5);
+            view.CommitSeek();
+            Assert.AreEqual(1.5, view.GetCursorSeconds(), 0.001);
+
+            MethodInfo mouseDown = typeof(Control).GetMethod("OnMouseDown", BindingFlags.Instance | BindingFlags.NonPublic);
+            mouseDown.Invoke(view, new object[] { new MouseEventArgs(MouseButtons.Left, 1, 100, 10, 0) });
+            double atHundred = view.GetCursorSeconds();
+            mouseDown.Invoke(view, new object[] { new MouseEventArgs(MouseButtons.Left, 1, 200, 10, 0) });
+            Assert.That(atHundred, Is.GreaterThan(0).And.LessThan(1));
+            Assert.AreEqual(2 * atHundred, view.GetCursorSeconds(), 0.001);
+        }
+    }
+
+    [Test]
+    public void TheSegmentListSortsItsRowsByDuration()
+    {
+        using (Form host = new Form())
+        {
+            EditableListView list = new EditableListView();
+            list.Size = new Size(900, 400);
+            for (int column = 0; column <= EditableListView.OptionsColumn; column++)
+                list.Columns.Add("c" + column, 80);
+            host.Controls.Add(list);
+            host.Show();
+            foreach (double seconds in new[] { 3.0, 1.0, 2.0 })
+                list.AddRowWithData(new AudioConverter(MakeWav(seconds + ".wav", seconds, 1000)));
+            Control longest = list.GetItem(EditableListView.PanelColumn, 0);
+
+            list.SortRows();
+            string[] durations = new string[3];
+            for (int row = 0; row < 3; row++)
+                durations[row] = list.GetItem(EditableListView.InputColumn, row).Text;
+            CollectionAssert.AreEqual(new[] { 1.0.ToString("###0.0#"), 2.0.ToString("###0.0#"), 3.0.ToString("###0.0#") }, durations);
+            Assert.AreSame(longest, list.GetItem(EditableListView.PanelColumn, 2));
+        }
+    }
+}
