@@ -150,6 +150,77 @@ public class WindowTests
     }
 
     [Test]
+    public void AnExportWritesTheVersionFileThatPatchXmlCodecReadsBackAndAudioOfAnotherHashIsRefused()
+    {
+        AudioText.OtherService.OtherWS account = new AudioText.OtherService.OtherWS();
+        account.CookieContainer = AppState.cookieJar = new CookieContainer();
+        Assert.IsTrue(account.AuthenticateUser("alice", "alice-pass"));
+        string folder = Path.Combine(Path.GetTempPath(), "avt-" + Guid.NewGuid());
+        Directory.CreateDirectory(folder);
+        AppState.appDataDirectory = folder;
+        AppState.settings.storageFolder = folder;
+        AppState.sourceOrigin = Path.Combine(folder, "talk.wav");
+        File.WriteAllBytes(AppState.sourceOrigin, new byte[] { 1, 2, 3, 4 });
+        AppState.userAgent = "alice";
+        AppState.sourceUrl = "talk.wav";
+        LyricsDocument lyrics = new LyricsDocument(new[] { new SubtitleLine(0, 1, 0.5, null), new SubtitleLine(1.5, 2, 0, null) });
+
+        ExportTask export = new ExportTask(lyrics, 1, 0, "first", true, true);
+        export.Run();
+        Assert.AreEqual(TaskState.Completed, export.GetState());
+        byte[] written = FileCodec.ReadDecodedFile(export.GetOutputPath());
+        XmlDocument document = PatchXmlCodec.ReadDocument(new XmlTextReader(new MemoryStream(written)));
+        string[] lines = null;
+        List<XmlElement> patches = null;
+        XmlElement version = (XmlElement)PatchXmlCodec.FindPatchNode(document, ref lines, ref patches);
+        Assert.AreEqual(0, patches.Count);
+        Assert.AreEqual(2, version.ChildNodes[1].ChildNodes.Count);
+        Assert.Greater(AppState.selectedIndex, 0);
+
+        // The transcript names its audio by a path under the storage folder, which LoadFile finds
+        // through the hidden separator; audio of another hash there is refused.
+        string audio = folder + StringResources.LookupString(1782700581) + "/talk.wav";
+        Directory.CreateDirectory(Path.GetDirectoryName(audio));
+        File.WriteAllBytes(audio, new byte[] { 9, 9 });
+        using (ModalCloser closer = new ModalCloser())
+        using (MainForm main = new MainForm())
+        {
+            closer.Closed.Clear();
+            Assert.IsFalse(main.LoadFile(export.GetOutputPath(), false));
+            Assert.AreEqual(1, closer.Closed.Count);
+        }
+        Directory.Delete(folder, true);
+    }
+
+    [Test]
+    public void AVersionUploadIsRefusedUntilTheUserLocksTheFile()
+    {
+        AudioText.OtherService.OtherWS account = new AudioText.OtherService.OtherWS();
+        account.CookieContainer = new CookieContainer();
+        Assert.IsTrue(account.AuthenticateUser("alice", "alice-pass"));
+        AudioText.FileService.FileService files = new AudioText.FileService.FileService();
+        files.CookieContainer = account.CookieContainer;
+        int id = files.GetNewFileID();
+        files.InsertFile(new byte[] { 1 }, "talk.zip", id, 0, 100, "hash", "about it", 0, 0, 0, "talk");
+
+        account.CookieContainer = AppState.cookieJar = new CookieContainer();
+        Assert.IsTrue(account.AuthenticateUser("bob", "bob-pass"));
+        string folder = Path.Combine(Path.GetTempPath(), "avt-" + Guid.NewGuid());
+        Directory.CreateDirectory(folder);
+        AppState.appDataDirectory = folder;
+        string version = Path.Combine(folder, "talk.jst");
+        File.WriteAllText(version, "<version/>");
+        using (ModalCloser closer = new ModalCloser())
+        {
+            Assert.IsFalse(ServiceHelper.UploadFileToService(version, 0, id, 0, 2, 1, "text", false, 0, 0, 0, 0, true));
+            files.CookieContainer = AppState.cookieJar;
+            files.LockFile(id);
+            Assert.IsTrue(ServiceHelper.UploadFileToService(version, 0, id, 0, 2, 1, "text", false, 0, 0, 0, 0, true));
+        }
+        Directory.Delete(folder, true);
+    }
+
+    [Test]
     public void ACommentWithoutASubjectIsRefused()
     {
         using (ModalCloser closer = new ModalCloser())
