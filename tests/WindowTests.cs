@@ -293,17 +293,35 @@ public class WindowTests
     }
 
     [Test]
-    public void ListDialogKeepsAQuestionsFieldsAndEmbeddedControlsFollowTheirRows()
+    public void ListDialogBuildsAQuestionFromAPasteRefusingAGapAndEmbeddedControlsFollowTheirRows()
     {
         OptionsQuestion question = new OptionsQuestion(new System.Collections.ArrayList());
         question.Prompt = "Which?";
-        question.Options = new List<string> { "first", "second" };
-        question.SelectedAnswers = new List<int> { 1 };
+        using (ModalCloser closer = new ModalCloser())
         using (ListDialog dialog = new ListDialog(question))
         {
-            Assert.AreEqual("second", ((TextBox)dialog.Controls["tbAB"]).Text);
-            Assert.IsTrue(((CheckBox)dialog.Controls["cbIsActionAB"]).Checked);
+            dialog.Show();
+            Field<RichTextBox>(dialog, "rtbPaste").Text = "X\\first B\\second C\\third";
+            Field<ComboBox>(dialog, "cbPaste").SelectedIndex = 0;
+            Field<Button>(dialog, "btnPasteInstruction").PerformClick();
+            Assert.AreEqual("second", dialog.Controls["tbAB"].Text);
+            Assert.AreEqual("third", dialog.Controls["tbAC"].Text);
+            ((CheckBox)dialog.Controls["cbIsActionAB"]).Checked = true;
+            Field<TextBox>(dialog, "tbMinPauseTime").Text = "1";
+            Field<TextBox>(dialog, "tbPauseTime").Text = "2";
+            Field<TextBox>(dialog, "tbRepeat").Text = "3";
+
+            dialog.Controls["tbAB"].Text = string.Empty;
+            Field<Button>(dialog, "btnOkCommandEditor").PerformClick();
+            Assert.AreNotEqual(DialogResult.OK, dialog.DialogResult);
+            dialog.Controls["tbAB"].Text = "second";
+            Field<Button>(dialog, "btnOkCommandEditor").PerformClick();
+            Assert.AreEqual(DialogResult.OK, dialog.DialogResult);
             Assert.AreSame(question, dialog.GetCurrentItem());
+            CollectionAssert.AreEqual(new[] { "first", "second", "third" }, question.Options);
+            CollectionAssert.AreEqual(new[] { 1 }, question.SelectedAnswers);
+            Assert.AreEqual(2.0, question.Score);
+            Assert.AreEqual(3, question.MaxSelections);
         }
 
         ListBaseControl list = new ListBaseControl();
