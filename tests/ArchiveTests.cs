@@ -6,23 +6,8 @@ using System.Text;
 using NUnit.Framework;
 
 [TestFixture]
-public class ArchiveTests
+public class ArchiveTests : TempFolderFixture
 {
-    private string folder;
-
-    [SetUp]
-    public void MakeFolder()
-    {
-        folder = Path.Combine(Path.GetTempPath(), "avt-" + Guid.NewGuid());
-        Directory.CreateDirectory(folder);
-    }
-
-    [TearDown]
-    public void RemoveFolder()
-    {
-        Directory.Delete(folder, true);
-    }
-
     [Test]
     public void DecodingStreamReadsAFileMadeByBzip2()
     {

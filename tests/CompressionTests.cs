@@ -7,23 +7,8 @@ using System.Text;
 using NUnit.Framework;
 
 [TestFixture]
-public class CompressionTests
+public class CompressionTests : TempFolderFixture
 {
-    private string folder;
-
-    [SetUp]
-    public void MakeFolder()
-    {
-        folder = Path.Combine(Path.GetTempPath(), "avt-" + Guid.NewGuid());
-        Directory.CreateDirectory(folder);
-    }
-
-    [TearDown]
-    public void RemoveFolder()
-    {
-        Directory.Delete(folder, true);
-    }
-
     /// <summary>
     /// Text with repeats, then random bytes: matches, literals and a window that slides.
     /// </summary>

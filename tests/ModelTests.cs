@@ -8,23 +8,8 @@ using System.Xml;
 using NUnit.Framework;
 
 [TestFixture]
-public class ModelTests
+public class ModelTests : TempFolderFixture
 {
-    private string folder;
-
-    [SetUp]
-    public void MakeFolder()
-    {
-        folder = Path.Combine(Path.GetTempPath(), "avt-" + Guid.NewGuid());
-        Directory.CreateDirectory(folder);
-    }
-
-    [TearDown]
-    public void RemoveFolder()
-    {
-        Directory.Delete(folder, true);
-    }
-
     private static XmlElement Version(XmlDocument doc, params string[] lines)
     {
         XmlElement root = doc.CreateElement(StringResources.LookupString(1782664638));
@@ -100,23 +85,7 @@ public class ModelTests
             samples.Add(value);
             samples.Add(value);
         }
-        using (BinaryWriter w = new BinaryWriter(File.Create(path)))
-        {
-            w.Write(Encoding.ASCII.GetBytes("RIFF"));
-            w.Write(36 + samples.Count * 2);
-            w.Write(Encoding.ASCII.GetBytes("WAVEfmt "));
-            w.Write(16);
-            w.Write((short)1);
-            w.Write((short)2);
-            w.Write(8000);
-            w.Write(32000);
-            w.Write((short)4);
-            w.Write((short)16);
-            w.Write(Encoding.ASCII.GetBytes("data"));
-            w.Write(samples.Count * 2);
-            foreach (short s in samples)
-                w.Write(s);
-        }
+        WriteWav(path, 2, samples);
         return path;
     }
 

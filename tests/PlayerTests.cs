@@ -1,12 +1,11 @@
 using System;
 using System.IO;
-using System.Text;
 using System.Threading;
 using System.Windows.Forms;
 using NUnit.Framework;
 
 [TestFixture]
-public class PlayerTests
+public class PlayerTests : TempFolderFixture
 {
     private string wav;
 
@@ -16,29 +15,8 @@ public class PlayerTests
     [SetUp]
     public void MakeWav()
     {
-        wav = Path.Combine(Path.GetTempPath(), "avt-" + Guid.NewGuid() + ".wav");
-        using (BinaryWriter w = new BinaryWriter(File.Create(wav)))
-        {
-            w.Write(Encoding.ASCII.GetBytes("RIFF"));
-            w.Write(36 + 32000);
-            w.Write(Encoding.ASCII.GetBytes("WAVEfmt "));
-            w.Write(16);
-            w.Write((short)1);
-            w.Write((short)1);
-            w.Write(8000);
-            w.Write(16000);
-            w.Write((short)2);
-            w.Write((short)16);
-            w.Write(Encoding.ASCII.GetBytes("data"));
-            w.Write(32000);
-            w.Write(new byte[32000]);
-        }
-    }
-
-    [TearDown]
-    public void RemoveWav()
-    {
-        File.Delete(wav);
+        wav = Path.Combine(folder, "talk.wav");
+        WriteWav(wav, 1, new short[16000]);
     }
 
     private static void Wait(int milliseconds)

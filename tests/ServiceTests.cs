@@ -13,7 +13,7 @@ using NUnit.Framework;
 [TestFixture]
 public class ServiceTests
 {
-    private static CookieContainer LogIn(string user)
+    internal static CookieContainer LogIn(string user)
     {
         OtherWS account = new OtherWS();
         account.CookieContainer = new CookieContainer();

@@ -6,24 +6,9 @@ using System.Xml;
 using NUnit.Framework;
 
 [TestFixture]
-public class StateTests
+public class StateTests : TempFolderFixture
 {
     private static readonly string Files = Path.Combine(TestContext.CurrentContext.TestDirectory, "../../../../stubs/service/files");
-    private string folder;
-
-    [SetUp]
-    public void MakeFolder()
-    {
-        folder = Path.Combine(Path.GetTempPath(), "avt-" + Guid.NewGuid());
-        Directory.CreateDirectory(folder);
-    }
-
-    [TearDown]
-    public void RemoveFolder()
-    {
-        Directory.Delete(folder, true);
-    }
-
     /// <summary>
     /// Puts a file on the stand-in server and gives its URL and hash.
     /// </summary>

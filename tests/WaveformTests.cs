@@ -2,7 +2,6 @@ using System;
 using System.Drawing;
 using System.IO;
 using System.Reflection;
-using System.Text;
 using System.Windows.Forms;
 using NUnit.Framework;
 
@@ -10,47 +9,18 @@ using NUnit.Framework;
 /// The annotation editor's waveform views and segment list.
 /// </summary>
 [TestFixture]
-public class WaveformTests
+public class WaveformTests : TempFolderFixture
 {
-    private string folder;
-
-    [SetUp]
-    public void MakeFolder()
-    {
-        folder = Path.Combine(Path.GetTempPath(), "avt-" + Guid.NewGuid());
-        Directory.CreateDirectory(folder);
-    }
-
-    [TearDown]
-    public void RemoveFolder()
-    {
-        Directory.Delete(folder, true);
-    }
-
     /// <summary>
     /// A mono 16-bit 8000 Hz WAV whose samples swing between +amplitude and -amplitude.
     /// </summary>
     private string MakeWav(string name, double seconds, short amplitude)
     {
         string path = Path.Combine(folder, name);
-        int samples = (int)(seconds * 8000);
-        using (BinaryWriter w = new BinaryWriter(File.Create(path)))
-        {
-            w.Write(Encoding.ASCII.GetBytes("RIFF"));
-            w.Write(36 + samples * 2);
-            w.Write(Encoding.ASCII.GetBytes("WAVEfmt "));
-            w.Write(16);
-            w.Write((short)1);
-            w.Write((short)1);
-            w.Write(8000);
-            w.Write(16000);
-            w.Write((short)2);
-            w.Write((short)16);
-            w.Write(Encoding.ASCII.GetBytes("data"));
-            w.Write(samples * 2);
-            for (int i = 0; i < samples; i++)
-                w.Write(i % 2 == 0 ? amplitude : (short)-amplitude);
-        }
+        short[] samples = new short[(int)(seconds * 8000)];
+        for (int i = 0; i < samples.Length; i++)
+            samples[i] = i % 2 == 0 ? amplitude : (short)-amplitude;
+        WriteWav(path, 1, samples);
         return path;
     }
 

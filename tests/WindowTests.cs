@@ -5,7 +5,6 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Reflection;
-using System.Text;
 using System.Windows.Forms;
 using System.Xml;
 using NUnit.Framework;
@@ -14,7 +13,7 @@ using NUnit.Framework;
 /// The program's forms and controls, under Xvfb.
 /// </summary>
 [TestFixture]
-public class WindowTests
+public class WindowTests : TempFolderFixture
 {
     /// <summary>
     /// Closes the modal boxes a call opens (the absent local database reports itself in message
@@ -105,9 +104,7 @@ public class WindowTests
     [Test]
     public void ThePostTreeLoadsThreadsAndExpandsReplies()
     {
-        AudioText.OtherService.OtherWS account = new AudioText.OtherService.OtherWS();
-        account.CookieContainer = AppState.cookieJar = new CookieContainer();
-        Assert.IsTrue(account.AuthenticateUser("bob", "bob-pass"));
+        AppState.cookieJar = ServiceTests.LogIn("bob");
         AudioText.PostService.PostService posts = new AudioText.PostService.PostService();
         posts.CookieContainer = AppState.cookieJar;
         int fileId = new Random().Next(100000, 900000);
@@ -127,9 +124,7 @@ public class WindowTests
     [Test]
     public void ThePostsTabListsTheRepliesOfAThread()
     {
-        AudioText.OtherService.OtherWS account = new AudioText.OtherService.OtherWS();
-        account.CookieContainer = AppState.cookieJar = new CookieContainer();
-        Assert.IsTrue(account.AuthenticateUser("bob", "bob-pass"));
+        AppState.cookieJar = ServiceTests.LogIn("bob");
         AudioText.PostService.PostService posts = new AudioText.PostService.PostService();
         posts.CookieContainer = AppState.cookieJar;
         int thread = posts.InsertPost(new Random().Next(100000, 900000), "body", "a thread");
@@ -152,11 +147,7 @@ public class WindowTests
     [Test]
     public void AnExportWritesTheVersionFileThatPatchXmlCodecReadsBackAndAudioOfAnotherHashIsRefused()
     {
-        AudioText.OtherService.OtherWS account = new AudioText.OtherService.OtherWS();
-        account.CookieContainer = AppState.cookieJar = new CookieContainer();
-        Assert.IsTrue(account.AuthenticateUser("alice", "alice-pass"));
-        string folder = Path.Combine(Path.GetTempPath(), "avt-" + Guid.NewGuid());
-        Directory.CreateDirectory(folder);
+        AppState.cookieJar = ServiceTests.LogIn("alice");
         AppState.appDataDirectory = folder;
         AppState.settings.storageFolder = folder;
         AppState.sourceOrigin = Path.Combine(folder, "talk.wav");
@@ -189,24 +180,17 @@ public class WindowTests
             Assert.IsFalse(main.LoadFile(export.GetOutputPath(), false));
             Assert.AreEqual(1, closer.Closed.Count);
         }
-        Directory.Delete(folder, true);
     }
 
     [Test]
     public void AVersionUploadIsRefusedUntilTheUserLocksTheFile()
     {
-        AudioText.OtherService.OtherWS account = new AudioText.OtherService.OtherWS();
-        account.CookieContainer = new CookieContainer();
-        Assert.IsTrue(account.AuthenticateUser("alice", "alice-pass"));
         AudioText.FileService.FileService files = new AudioText.FileService.FileService();
-        files.CookieContainer = account.CookieContainer;
+        files.CookieContainer = ServiceTests.LogIn("alice");
         int id = files.GetNewFileID();
         files.InsertFile(new byte[] { 1 }, "talk.zip", id, 0, 100, "hash", "about it", 0, 0, 0, "talk");
 
-        account.CookieContainer = AppState.cookieJar = new CookieContainer();
-        Assert.IsTrue(account.AuthenticateUser("bob", "bob-pass"));
-        string folder = Path.Combine(Path.GetTempPath(), "avt-" + Guid.NewGuid());
-        Directory.CreateDirectory(folder);
+        AppState.cookieJar = ServiceTests.LogIn("bob");
         AppState.appDataDirectory = folder;
         string version = Path.Combine(folder, "talk.jst");
         File.WriteAllText(version, "<version/>");
@@ -217,7 +201,6 @@ public class WindowTests
             files.LockFile(id);
             Assert.IsTrue(ServiceHelper.UploadFileToService(version, 0, id, 0, 2, 1, "text", false, 0, 0, 0, 0, true));
         }
-        Directory.Delete(folder, true);
     }
 
     [Test]
@@ -270,9 +253,7 @@ public class WindowTests
     [Test]
     public void ASearchTaskFindsAnUploadedFileAndCountsIt()
     {
-        AudioText.OtherService.OtherWS account = new AudioText.OtherService.OtherWS();
-        account.CookieContainer = AppState.cookieJar = new CookieContainer();
-        Assert.IsTrue(account.AuthenticateUser("alice", "alice-pass"));
+        AppState.cookieJar = ServiceTests.LogIn("alice");
         AudioText.FileService.FileService files = new AudioText.FileService.FileService();
         files.CookieContainer = AppState.cookieJar;
         string name = "sermon-" + Guid.NewGuid().ToString("N");

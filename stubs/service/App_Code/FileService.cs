@@ -78,6 +78,17 @@ namespace AudioText.FileService
         }
 
         /// <summary>
+        /// The file, refused while another user's lock on it runs.
+        /// </summary>
+        private static FileRecord FileNotLockedByOthers(int fileId, string user)
+        {
+            FileRecord file = Store.GetFile(fileId);
+            if (file.LockHolder != null && file.LockHolder != user && file.LockExpires > System.DateTime.Now)
+                throw Store.Refuse("File " + fileId + " is locked by another user");
+            return file;
+        }
+
+        /// <summary>
         /// Locks a file for an edit; refused while another user's lock runs.
         /// </summary>
         [WebMethod]
@@ -86,9 +97,7 @@ namespace AudioText.FileService
             lock (Store.Sync)
             {
                 string user = Store.RequireUser();
-                FileRecord file = Store.GetFile(fileId);
-                if (file.LockHolder != null && file.LockHolder != user && file.LockExpires > System.DateTime.Now)
-                    throw Store.Refuse("File " + fileId + " is locked by another user");
+                FileRecord file = FileNotLockedByOthers(fileId, user);
                 file.LockHolder = user;
                 file.LockExpires = System.DateTime.Now.AddSeconds(Store.LockSeconds);
                 VersionTimeUserid result = new VersionTimeUserid();
@@ -105,9 +114,7 @@ namespace AudioText.FileService
             lock (Store.Sync)
             {
                 string user = Store.RequireUser();
-                FileRecord file = Store.GetFile(fileId);
-                if (file.LockHolder != null && file.LockHolder != user && file.LockExpires > System.DateTime.Now)
-                    throw Store.Refuse("File " + fileId + " is locked by another user");
+                FileRecord file = FileNotLockedByOthers(fileId, user);
                 file.LockHolder = null;
             }
         }

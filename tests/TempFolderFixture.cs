@@ -1,0 +1,50 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Text;
+using NUnit.Framework;
+
+/// <summary>
+/// A fixture whose tests each get a fresh temporary folder, removed after the test.
+/// </summary>
+public abstract class TempFolderFixture
+{
+    protected string folder;
+
+    [SetUp]
+    public void MakeFolder()
+    {
+        folder = Path.Combine(Path.GetTempPath(), "avt-" + Guid.NewGuid());
+        Directory.CreateDirectory(folder);
+    }
+
+    [TearDown]
+    public void RemoveFolder()
+    {
+        Directory.Delete(folder, true);
+    }
+
+    /// <summary>
+    /// Writes a 16-bit PCM WAV at 8000 Hz; samples holds the channels interleaved.
+    /// </summary>
+    protected static void WriteWav(string path, short channels, IList<short> samples)
+    {
+        using (BinaryWriter w = new BinaryWriter(File.Create(path)))
+        {
+            w.Write(Encoding.ASCII.GetBytes("RIFF"));
+            w.Write(36 + samples.Count * 2);
+            w.Write(Encoding.ASCII.GetBytes("WAVEfmt "));
+            w.Write(16);
+            w.Write((short)1);
+            w.Write(channels);
+            w.Write(8000);
+            w.Write(8000 * 2 * channels);
+            w.Write((short)(2 * channels));
+            w.Write((short)16);
+            w.Write(Encoding.ASCII.GetBytes("data"));
+            w.Write(samples.Count * 2);
+            foreach (short sample in samples)
+                w.Write(sample);
+        }
+    }
+}
