@@ -140,9 +140,9 @@ internal sealed class AppSettings
 
     internal void EnsureFolder()
     {
-        // A value with no backslash is treated as a folder name under the app-data parent
-        // directory; otherwise it is used as a full path.
-        if (storageFolder.IndexOf('\\') < 0)
+        // A value with no directory separator is treated as a folder name under the app-data
+        // parent directory; otherwise it is used as a full path.
+        if (storageFolder.IndexOf(Path.DirectorySeparatorChar) < 0)
         {
             string path = Path.GetDirectoryName(Application.LocalUserAppDataPath) + StringResources.LookupString(1782700581) + storageFolder;
             if (!Directory.Exists(path))

@@ -67,6 +67,23 @@ internal static partial class AppStartup
           return;
         }
         MainForm fm = new MainForm();
+        if (args.Length > 0)
+        {
+          fm.SetStartupFile(args[0]);
+        }
+        // An Application.Exit made while the form was built (a failed database load) does nothing
+        // before a message loop runs; handling the pending messages here keeps Mono, which posts
+        // it as a quit message, from ending the next loop with it.
+        Application.DoEvents();
+        // Mono counts no user as interactive, so an exception in a window's message handling
+        // would end the program; this shows the dialog that Windows shows for it instead.
+        Application.ThreadException += delegate(object sender, ThreadExceptionEventArgs e)
+        {
+          if (new ThreadExceptionDialog(e.Exception).ShowDialog() == DialogResult.Abort)
+          {
+            Application.Exit();
+          }
+        };
         // The worker starts before Application.Run so it is already running when the message loop
         // begins.
         StartBackgroundThread();

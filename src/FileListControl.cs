@@ -88,7 +88,7 @@ internal sealed class FileListControl : UserControl {
                 addRow(false, (string)myReader[0], (int)myReader[1], (int)myReader[2], (double)myReader[14], (((int)myReader[15]) == 1), (string)myReader[3], (string)myReader[12], (int)myReader[17], (float)myReader[4], (int)myReader[5], (int)myReader[6], (int)myReader[7], (int)myReader[8], (int)myReader[11], (string)myReader[9], (string)myReader[10], ((byte)myReader[16]) == 1);
             }
         }
-        catch(OdbcException er) {
+        catch(Exception er) {
             Logger.Error(StringResources.LookupString(1782642351), er);
             MessageBox.Show(er.Message);
         }

@@ -1140,9 +1140,9 @@ internal sealed class MainForm : Form
 			}
 		}
 
-		// A working directory without a backslash counts as relative and is placed under the
-		// user's local application data folder.
-		if (AppState.settings.storageFolder.IndexOf('\\') < 0)
+		// A working directory without a directory separator counts as relative and is placed under
+		// the user's local application data folder.
+		if (AppState.settings.storageFolder.IndexOf(System.IO.Path.DirectorySeparatorChar) < 0)
 		{
 			AppState.settings.storageFolder = System.IO.Path.GetDirectoryName(Application.LocalUserAppDataPath) + StringResources.LookupString(1782700581) + AppState.settings.storageFolder;
 		}

@@ -64,13 +64,32 @@ public class WindowTests : TempFolderFixture
     }
 
     [Test]
-    public void TheMainWindowHasItsNineTabsAndEachViewStateOpensItsTab()
+    public void TheStartShowsTheMainWindowWhichStaysOpenAndEnabledWithItsNineTabs()
     {
-        using (new ModalCloser())
-        using (MainForm main = new MainForm())
+        File.Delete(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "avtMaker", "launches.dat"));
+        string failure = "the main window closed before it was seen";
+        DateTime deadline = DateTime.Now.AddSeconds(20);
+        bool done = false;
+        // Once the start-up boxes are closed, the window is checked in its message loop and closed.
+        MethodInvoker check = delegate
         {
+            MainForm main = Application.OpenForms.OfType<MainForm>().FirstOrDefault();
+            bool ready = main != null && main.Visible && main.Enabled && !Application.OpenForms.Cast<Form>().Any(f => f.Modal);
+            if (done || !ready && DateTime.Now < deadline)
+                return;
+            done = true;
+            if (!ready)
+            {
+                failure = main == null ? failure : "the main window stayed disabled or behind a box";
+                Application.ExitThread();
+                return;
+            }
+            failure = null;
+            if (failure == null && !Directory.Exists(AppState.settings.storageFolder))
+                failure = "no storage folder " + AppState.settings.storageFolder;
             TabControl tabs = Field<TabControl>(main, "tabControl");
-            Assert.AreEqual(9, tabs.TabCount);
+            if (failure == null && tabs.TabCount != 9)
+                failure = tabs.TabCount + " tabs";
             string[][] expected =
             {
                 new[] { "pageVersionHistory", "tabPageSearch" }, new[] { "pageRandomStories", "tabPageFileList" },
@@ -81,9 +100,31 @@ public class WindowTests : TempFolderFixture
             foreach (string[] pair in expected)
             {
                 main.SelectTab((ViewState)Enum.Parse(typeof(ViewState), pair[0]));
-                Assert.AreSame(Field<TabPage>(main, pair[1]), tabs.SelectedTab, pair[0]);
+                if (failure == null && Field<TabPage>(main, pair[1]) != tabs.SelectedTab)
+                    failure = pair[0] + " opens " + tabs.SelectedTab.Name;
+            }
+            main.Close();
+        };
+        using (Control pump = new Control())
+        {
+            Assert.AreNotEqual(IntPtr.Zero, pump.Handle);
+            using (new ModalCloser())
+            using (new System.Threading.Timer(delegate
+            {
+                try
+                {
+                    pump.BeginInvoke(check);
+                }
+                catch (InvalidOperationException)
+                {
+                    // The test has ended.
+                }
+            }, null, 1000, 500))
+            {
+                AppStartup.Main(new string[0]);
             }
         }
+        Assert.IsNull(failure);
     }
 
     [Test]
