@@ -11,12 +11,14 @@ namespace AudioText
     public class ServiceProxy : SoapHttpClientProtocol
     {
         // Read before the first proxy is built: under Mono, building one puts the web
-        // configuration in place of the program's, and appSettings then reads empty.
+        // configuration in place of the program's, and appSettings then reads empty. The default
+        // web proxy of the program's system.net section is read here too, for the same reason.
         private static readonly NameValueCollection Settings;
 
         static ServiceProxy()
         {
             Settings = new NameValueCollection(ConfigurationManager.AppSettings);
+            System.Net.WebRequest.DefaultWebProxy.GetType();
         }
 
         public ServiceProxy()

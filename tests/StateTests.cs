@@ -68,19 +68,6 @@ public class StateTests : TempFolderFixture
     }
 
     [Test]
-    public void ADownloadWithAWrongMd5EndsWithoutCompleting()
-    {
-        string md5;
-        string url = Publish(RandomData(5000), out md5);
-        DownloadItem item = new DownloadItem(new DownloadSession(url, folder, "0123456789abcdef0123456789abcdef"), 1);
-        bool completed = false;
-        item.AddCompletedHandler(delegate { completed = true; });
-        Assert.IsTrue(item.EnsureWorkerStarted().Join(30000));
-        Assert.IsFalse(completed);
-        Assert.IsFalse(item.IsFinished());
-    }
-
-    [Test]
     public void TheActivityLogKeepsEntriesAndCountsTodaysDownloadBytes()
     {
         int before = UsageLog.GetTodayCount();

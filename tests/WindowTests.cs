@@ -245,6 +245,44 @@ public class WindowTests : TempFolderFixture
     }
 
     [Test]
+    public void AVersionDownloadIsCheckedUnpackedAndFoundWhereTheFileListReadsItAndAWrongHashIsRefused()
+    {
+        AppState.cookieJar = ServiceTests.LogIn("alice");
+        AppState.appDataDirectory = folder;
+        AppState.settings.storageFolder = Path.Combine(folder, "store");
+        AppState.settings.EnsureFolder();
+        AudioText.FileService.FileService files = new AudioText.FileService.FileService();
+        files.CookieContainer = AppState.cookieJar;
+        int id = files.GetNewFileID();
+        files.InsertFile(new byte[] { 1 }, "talk.zip", id, 0, 100, "hash", "about it", 0, 0, 0, "talk");
+        files.LockFile(id);
+        string transcript = Path.Combine(folder, "talk.ar");
+        File.WriteAllText(transcript, "<lyrics/>");
+        DownloadPanel panel = new DownloadPanel();
+        using (new ModalCloser())
+        {
+            Assert.IsTrue(ServiceHelper.UploadFileToService(transcript, 0, id, 0, 2, 1, "text", false, 0, 0, 0, 0, true));
+            File.Delete(transcript);
+            panel.DownloadVersion(id, 2, "talk");
+            // Where the File list opens a stored transcript from (FileListControl).
+            string unpacked = AppState.settings.storageFolder + "\\" + "talk.ar";
+            for (int wait = 0; wait < 300 && !File.Exists(unpacked); wait++)
+                System.Threading.Thread.Sleep(100);
+            Assert.AreEqual("<lyrics/>", File.ReadAllText(unpacked));
+            Assert.IsEmpty(Directory.GetFiles(folder, "*.frm"));
+
+            // The same package under another hash is fetched, refused and deleted.
+            File.Delete(unpacked);
+            AudioText.FileVersionService.FileVersionService versions = new AudioText.FileVersionService.FileVersionService();
+            string url = "http://files.example:88" + versions.GetSomeVersionFileLocation(id, 2).ZipRelativePath;
+            panel.AddDownload(url, "0123456789ABCDEF0123456789ABCDEF01234567", "talk", 0);
+            Assert.IsTrue(Field<List<DownloadItem>>(panel, "hostDownloadItemList")[1].EnsureWorkerStarted().Join(30000));
+            Assert.IsFalse(File.Exists(unpacked));
+            Assert.IsEmpty(Directory.GetFiles(folder, "*.frm"));
+        }
+    }
+
+    [Test]
     public void ACommentWithoutASubjectIsRefused()
     {
         using (ModalCloser closer = new ModalCloser())

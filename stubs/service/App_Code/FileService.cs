@@ -47,7 +47,7 @@ namespace AudioText.FileService
                 file.Grade = grade;
                 file.NeedHelp = needHelp;
                 file.WordsPerMinute = start;
-                Store.AddVersion(file, 1, user, Store.SaveFile(fileId, fileName, data), data);
+                Store.AddVersion(file, 1, user, Store.SavePackage(fileId, fileName, data), data);
             }
         }
 
@@ -73,7 +73,7 @@ namespace AudioText.FileService
                 FileRecord file = Store.GetFile(fileId);
                 if (file.LockHolder != user || file.LockExpires < System.DateTime.Now)
                     throw Store.Refuse("File " + fileId + " is not locked by " + user);
-                Store.AddVersion(file, version, user, Store.SaveFile(fileId, fileName, data), data);
+                Store.AddVersion(file, version, user, Store.SavePackage(fileId, fileName, data), data);
             }
         }
 

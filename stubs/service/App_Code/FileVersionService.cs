@@ -59,7 +59,9 @@ namespace AudioText.FileVersionService
             {
                 VersionRecord record = Store.GetVersion(Store.GetFile(fileId), version);
                 ZipRelativePathHashHostCode location = new ZipRelativePathHashHostCode();
-                location.ZipRelativePath = record.Path;
+                // The client fetches a version package from the file host that it names, by this
+                // path; nginx.conf serves the path from files/.
+                location.ZipRelativePath = "/up_load/deal_with_version_textrepository_shoulu" + record.Path.Substring("files".Length);
                 location.Hash = record.Hash;
                 location.HostCode = string.Empty;
                 return location;

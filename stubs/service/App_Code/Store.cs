@@ -133,6 +133,16 @@ namespace AudioText
             return relative;
         }
 
+        /// <summary>
+        /// A version package: the client uploads its protected zip archive (FileIo's format) under
+        /// a .wav name; it is kept under .frm, the extension by which the client's download
+        /// unpacks such an archive.
+        /// </summary>
+        public static string SavePackage(int id, string name, byte[] data)
+        {
+            return SaveFile(id, Path.ChangeExtension(name, ".frm"), data);
+        }
+
         public static void AddVersion(FileRecord file, int version, string user, string path, byte[] data)
         {
             file.Versions.RemoveAll(v => v.Version == version);
