@@ -723,7 +723,7 @@ internal sealed partial class AudioConverter
 		return data.Values;
 	}
 
-	internal uint RateHz()
+	internal double RateHz()
 	{
 		return fmt.SampleRate;
 	}

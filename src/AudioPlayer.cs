@@ -48,8 +48,8 @@ internal sealed class AudioPlayer : PlayerBase {
             MessageBox.Show("Open a file first");
             return;
         }
-        // Stop seeks to 0 through a "play ... to 0" command and then resumes, instead of sending
-        // an MCI stop.
+        // Stop seeks to 0, which stops the device there, and then sends resume instead of an MCI
+        // stop.
         this.SetPosition(0.0);
         m_sCommand = "resume " + this.m_sPlayerName;
         mciSendString(m_sCommand, null, 0, IntPtr.Zero);
@@ -126,8 +126,8 @@ internal sealed class AudioPlayer : PlayerBase {
         // MCI positions here are milliseconds: 12.5 s becomes 12500.
         int l_iPosition = (int)(Pos * 1000);
 
-        // This is a play command, so seeking also starts playback up to that point.
-        this.m_sCommand = "play " + this.m_sPlayerName + " to " + l_iPosition.ToString();
+        // A seek moves the position there and stops; Play then starts from it.
+        this.m_sCommand = "seek " + this.m_sPlayerName + " to " + l_iPosition.ToString();
         mciSendString(this.m_sCommand, null, 0, IntPtr.Zero);
     }
 

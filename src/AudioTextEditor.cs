@@ -637,6 +637,16 @@ internal sealed partial class AudioTextEditor : System.Windows.Forms.UserControl
 
 		inputListView.SetLayout(document);
 		RefreshText();
+		// The document's audio plays in the streaming player, which the save button pauses and
+		// resumes; its position highlights the text.
+		if (streamingAudioPlayer == null)
+		{
+			streamingAudioPlayer = new WmpMediaPlayer();
+			streamingAudioPlayer.SubscribeStateChanged(new PositionCallback(OnPositionChanged));
+			streamingAudioPlayer.PlayStateChange += new WMPLib._WMPOCXEvents_PlayStateChangeEventHandler(OnPlayerStateChanged);
+		}
+		streamingAudioPlayer.Open(AppState.sourceOrigin);
+		streamingAudioPlayer.Play();
 		versionNumber = version;
 		EndEditingSessionID.Text = version.ToString();
 		SessionEndsInLabel.Text = string.Empty;
@@ -796,6 +806,8 @@ internal sealed partial class AudioTextEditor : System.Windows.Forms.UserControl
 	{
 		if (HasCheckedSegments() && MessageBox.Show("Close the file and drop the unsaved changes?", "Close", MessageBoxButtons.YesNo) == DialogResult.No)
 			return;
+		// The lock goes back first, so that ResetEditor leaves the editor idle.
+		ReleaseLock(false);
 		ResetEditor();
 		CloseFileButton.Enabled = false;
 	}
@@ -2080,10 +2092,10 @@ internal sealed partial class AudioTextEditor : System.Windows.Forms.UserControl
 				if (Topmost_Timer.Enabled)
 					return;
 				MessageBox.Show(StringResources.LookupString(1782646980) + er.Message + StringResources.LookupString(1782646812));
-				// This sets a two-hour retry budget. The value is counted down by
-				// Topmost_Timer_Tick only while that timer is enabled, and nothing in this method
-				// enables it.
+				// This sets a two-hour retry budget, which Topmost_Timer_Tick counts down while the
+				// timer retries the lock.
 				lockRetryRemaining = 7200000;
+				Topmost_Timer.Enabled = true;
 				return;
 			}
 

@@ -12,7 +12,16 @@ internal sealed partial class AudioTextPlayer : UserControl
       this.textPane = new RichTextPane ();
       InitializeComponent ();
       this.player = new WmpMediaPlayer ();
+      this.player.PlayStateChange += new WMPLib._WMPOCXEvents_PlayStateChangeEventHandler (this.MediaPlayer_PlayStateChange);
       this.buttonImages = new System.Resources.ResourceManager (typeof (AudioTextPlayer));
+      // The start values that ResetState gives between documents.
+      this.activeQuestions = new System.Collections.ArrayList ();
+      this.prevLineIndex = -1;
+      this.currentQuestionIndex = -1;
+      this.currentAnchorIndex = -1;
+      this.playerDuration = -1;
+      this.prevTranslationIndex = -1;
+      this.nextLineIndex = -1;
     }
 
     internal void SeekTo (int index)

@@ -62,12 +62,13 @@ internal sealed class ReviewForm : Form
             }
 
             var Weg = new System.Text.StringBuilder(10);
-            int[] _somethingmorestuff = user.GetSource().CorrectAnswers.ToArray();
+            int[] _somethingmorestuff = user.GetSource().CorrectAnswers == null ? new int[0] : user.GetSource().CorrectAnswers.ToArray();
             for (var i = 0; i < _somethingmorestuff.Length; i++)
             {
                 Weg.Append((char)(65 + _somethingmorestuff[i])).Append(StringResources.LookupString(1782702016));
             }
-            Weg.Remove(Weg.Length - 1, 1);
+            if (Weg.Length > 0)
+                Weg.Remove(Weg.Length - 1, 1);
 
             row.Cells[3].Value = (Weg.ToString());
 

@@ -13,6 +13,11 @@ internal sealed class WmpMediaPlayer : PlayerBase
     private WMPLib.WindowsMediaPlayer player;
 
     /// <summary>
+    /// The control's play state changes, with the state's number, from whichever control Open made.
+    /// </summary>
+    internal event WMPLib._WMPOCXEvents_PlayStateChangeEventHandler PlayStateChange;
+
+    /// <summary>
     /// Constructor for a Windows Media Player.
     /// </summary>
     internal WmpMediaPlayer()
@@ -21,6 +26,13 @@ internal sealed class WmpMediaPlayer : PlayerBase
         // Play.
         player = new WMPLib.WindowsMediaPlayer();
         player.settings.autoStart = false;
+        player.PlayStateChange += OnPlayStateChange;
+    }
+
+    private void OnPlayStateChange(int newState)
+    {
+        if (PlayStateChange != null)
+            PlayStateChange(newState);
     }
 
     /// <summary>
@@ -34,6 +46,7 @@ internal sealed class WmpMediaPlayer : PlayerBase
         {
             this.player = new WMPLib.WindowsMediaPlayer();
             player.settings.autoStart = false;                
+            player.PlayStateChange += OnPlayStateChange;
         }
         
         // Stops current media before switching so the previous file does not keep playing.

@@ -1,5 +1,7 @@
 using System;
 using System.IO;
+using System.Linq;
+using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using NUnit.Framework;
@@ -48,6 +50,64 @@ public class PlayerTests : TempFolderFixture
         Wait(200);
         Assert.AreEqual(paused, player.GetPosition());
         player.Dispose();
+    }
+
+    private static SubtitleLine Line(double start, string text)
+    {
+        SubtitleLine line = new SubtitleLine(start, 0.9, 0.1, null);
+        line.Annotation(text);
+        return line;
+    }
+
+    [Test]
+    public void ThePlayerHighlightsTheTextWhilePlayingAndOpensTheReviewAtTheEnd()
+    {
+        using (Form host = new Form())
+        {
+            AudioTextPlayer view = new AudioTextPlayer();
+            host.Controls.Add(view);
+            host.Show();
+            view.LoadTranscript(new LyricsDocument(new[] { Line(0, "the first line"), Line(1, "the second line") }));
+            view.LoadAudio(wav);
+            // What the play button starts (its speed list's labels are hidden and do not parse).
+            WmpMediaPlayer player = Field<WmpMediaPlayer>(view, "player");
+            player.Play();
+            RichTextPane text = Field<RichTextPane>(view, "textPane");
+            for (int wait = 0; wait < 50 && text.SelectionLength == 0; wait++)
+                Wait(20);
+            Assert.IsTrue(text.Visible);
+            Assert.Greater(text.SelectionLength, 0);
+            for (int wait = 0; wait < 150 && Application.OpenForms.OfType<ReviewForm>().Count() == 0; wait++)
+                Wait(20);
+            ReviewForm review = Application.OpenForms.OfType<ReviewForm>().FirstOrDefault();
+            Assert.IsNotNull(review);
+            review.Close();
+            player.Dispose();
+        }
+    }
+
+    [Test]
+    public void TheWaveformSetsTheEndAtTheCursorInSecondsAndPlaysTheSegmentFromItsStart()
+    {
+        using (Form host = new Form())
+        {
+            WaveformControl waveform = new WaveformControl();
+            host.Controls.Add(waveform);
+            host.Show();
+            string longer = Path.Combine(folder, "longer.wav");
+            WriteWav(longer, 1, new short[32000]);
+            AppState.sourceOrigin = longer;
+            SubtitleLine segment = new SubtitleLine(1.0, 1.8, 0.2, new AudioConverter(longer));
+            waveform.SetSegment(segment);
+            // 150 px at 80 samples a pixel are 12000 samples, 1.5 s at 8000 Hz.
+            typeof(Control).GetMethod("OnMouseDown", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(waveform, new object[] { new MouseEventArgs(MouseButtons.Left, 1, 150, 10, 0) });
+            Field<MenuItem>(waveform, "setEndMenuItem").PerformClick();
+            Assert.AreEqual(1.5, segment.Duration(), 0.001);
+
+            Field<MenuItem>(waveform, "playMenuItem").PerformClick();
+            Assert.GreaterOrEqual(Field<AudioPlayer>(waveform, "player").GetPosition(), 1.0);
+            waveform.StopPlayback();
+        }
     }
 
     [Test]

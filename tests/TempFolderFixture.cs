@@ -25,6 +25,14 @@ public abstract class TempFolderFixture
     }
 
     /// <summary>
+    /// A private field of one of the program's objects.
+    /// </summary>
+    protected static T Field<T>(object owner, string name)
+    {
+        return (T)owner.GetType().GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(owner);
+    }
+
+    /// <summary>
     /// Writes a 16-bit PCM WAV at 8000 Hz; samples holds the channels interleaved.
     /// </summary>
     protected static void WriteWav(string path, short channels, IList<short> samples)

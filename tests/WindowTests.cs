@@ -58,11 +58,6 @@ public class WindowTests : TempFolderFixture
         }
     }
 
-    private static T Field<T>(object owner, string name)
-    {
-        return (T)owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(owner);
-    }
-
     [Test]
     public void TheStartShowsTheMainWindowWhichStaysOpenAndEnabledWithItsNineTabs()
     {
@@ -279,6 +274,27 @@ public class WindowTests : TempFolderFixture
             Assert.IsTrue(Field<List<DownloadItem>>(panel, "hostDownloadItemList")[1].EnsureWorkerStarted().Join(30000));
             Assert.IsFalse(File.Exists(unpacked));
             Assert.IsEmpty(Directory.GetFiles(folder, "*.frm"));
+        }
+    }
+
+    [Test]
+    public void RegisteringSignsTheAccountInAndAWrongPasswordIsRefused()
+    {
+        using (new ModalCloser())
+        using (RegisterForm form = new RegisterForm())
+        {
+            form.Show();
+            Field<TextBox>(form, "userName").Text = "bob";
+            Field<TextBox>(form, "password").Text = "wrong";
+            ((Button)form.AcceptButton).PerformClick();
+            Assert.IsFalse(form.IsRegistered());
+            Field<TextBox>(form, "password").Text = "bob-pass";
+            AppState.cookieJar = null;
+            ((Button)form.AcceptButton).PerformClick();
+            Assert.IsTrue(form.IsRegistered());
+            AudioText.FileService.FileService files = new AudioText.FileService.FileService();
+            files.CookieContainer = AppState.cookieJar;
+            Assert.Greater(files.GetNewFileID(), 0);
         }
     }
 

@@ -17,6 +17,11 @@ namespace WMPLib
         wmppsReady = 10
     }
 
+    /// <summary>
+    /// The handler of the control's PlayStateChange event: the new state's number.
+    /// </summary>
+    public delegate void _WMPOCXEvents_PlayStateChangeEventHandler(int NewState);
+
     public class IWMPSettings
     {
         public bool autoStart = true;
@@ -121,6 +126,11 @@ namespace WMPLib
         public readonly IWMPSettings settings = new IWMPSettings();
         public readonly IWMPControls controls;
 
+        /// <summary>
+        /// Raised on each change of the play state, the end of the media included.
+        /// </summary>
+        public event _WMPOCXEvents_PlayStateChangeEventHandler PlayStateChange;
+
         public WindowsMediaPlayer()
         {
             controls = new IWMPControls(this);
@@ -134,7 +144,7 @@ namespace WMPLib
                 url = value ?? string.Empty;
                 media = url.Length == 0 ? null : new IWMPMedia(url);
                 position = 0;
-                state = url.Length == 0 ? WMPPlayState.wmppsUndefined : WMPPlayState.wmppsReady;
+                SetState(url.Length == 0 ? WMPPlayState.wmppsUndefined : WMPPlayState.wmppsReady);
                 if (media != null && settings.autoStart)
                     Move(WMPPlayState.wmppsPlaying);
             }
@@ -170,7 +180,7 @@ namespace WMPLib
                 if (media != null && media.duration > 0 && now >= media.duration)
                 {
                     position = media.duration;
-                    state = WMPPlayState.wmppsMediaEnded;
+                    SetState(WMPPlayState.wmppsMediaEnded);
                     return position;
                 }
                 return now;
@@ -190,7 +200,16 @@ namespace WMPLib
                 return;
             position = Position();
             playingSince = DateTime.Now;
+            SetState(next);
+        }
+
+        private void SetState(WMPPlayState next)
+        {
+            if (next == state)
+                return;
             state = next;
+            if (PlayStateChange != null)
+                PlayStateChange((int)next);
         }
     }
 }

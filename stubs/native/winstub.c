@@ -164,7 +164,7 @@ int64_t mciSendString(const char *command, char *ret, int len, void *callback)
             d->since = now_ms();
         }
     } else if (strcasecmp(words[0], "resume") == 0) {
-        if (d->position < d->end) {
+        if (d->paused && d->position < d->end) {
             d->playing = 1;
             d->paused = 0;
             d->since = now_ms();
@@ -177,7 +177,7 @@ int64_t mciSendString(const char *command, char *ret, int len, void *callback)
     } else if (strcasecmp(words[0], "seek") == 0) {
         const char *to = after(words, count, "to");
         d->position = to ? atof(to) : 0;
-        d->playing = 0;
+        d->playing = d->paused = 0;
     } else if (strcasecmp(words[0], "close") == 0) {
         d->used = 0;
     } else if (strcasecmp(words[0], "setaudio") == 0) {
