@@ -4,9 +4,10 @@ using System.Threading;
 
 /// <summary>
 /// The recognition pass over a WAV file for the import wizard: it marks where each stretch of
-/// speech starts (kind 1) and ends (kind 6), as ParsedRecord.BuildSegments reads them. No
-/// speech engine is at hand, so the stretches are found by the audio's energy, with the
-/// settings' silence length and threshold, and carry no recognised text.
+/// speech starts (kind 1) and ends (kind 6), with its text (kind 5), as ParsedRecord.BuildSegments
+/// reads them. No speech engine is at hand, so the stretches are found by the audio's energy,
+/// with the settings' silence length and threshold, and the lines of the text that the editor
+/// gave the loaded audio (its label) go to them in order, the last stretch taking any rest.
 /// </summary>
 internal sealed class ArchiveSession : BackgroundJob
 {
@@ -44,11 +45,22 @@ internal sealed class ArchiveSession : BackgroundJob
         {
             AudioConverter audio = new AudioConverter(wavPath);
             SubtitleLine[] stretches = AudioConverter.FindSilentGaps(AppState.settings.MinSilenceLength, AppState.settings.threshold, 0, (double)dataLength / byteRate, audio);
-            List<ParsedRecord> marks = new List<ParsedRecord>();
+            List<SubtitleLine> spoken = new List<SubtitleLine>();
             for (int i = 0; stretches != null && i < stretches.Length; i++)
             {
-                marks.Add(new ParsedRecord(i, 1, stretches[i].StartTime()));
-                marks.Add(new ParsedRecord(i, 6, stretches[i].StartTime() + stretches[i].Duration()));
+                if (stretches[i].Duration() > 0)
+                    spoken.Add(stretches[i]);
+            }
+            string[] lines = (((AudioConverter)AppState.cachedValue).GetLabel() ?? string.Empty).Split(new[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries);
+            List<ParsedRecord> marks = new List<ParsedRecord>();
+            for (int i = 0; i < spoken.Count; i++)
+            {
+                string text = string.Empty;
+                if (i < lines.Length)
+                    text = i < spoken.Count - 1 ? lines[i] : string.Join(" ", lines, i, lines.Length - i);
+                marks.Add(new ParsedRecord(i, 1, spoken[i].StartTime()));
+                marks.Add(new ParsedRecord(i, 5, spoken[i].StartTime(), text));
+                marks.Add(new ParsedRecord(i, 6, spoken[i].StartTime() + spoken[i].Duration()));
             }
             result = marks.ToArray();
             state = TaskState.Done;

@@ -575,9 +575,8 @@ internal sealed partial class AudioConverter
 						lines.AddRange(gaps);
 					}
 				}
-				lines.Add(lyrics.GetLines()[i]);
 			}
-			else if (i == lyrics.GetLines().Length - 1)
+			if (i == lyrics.GetLines().Length - 1)
 			{
 				lines.Add(lyrics.GetLines()[i]);
 				if (Samples().Length - 1 - lyrics.GetLines()[lyrics.GetLines().Length - 1].EndTime() * RateHz() > 1)

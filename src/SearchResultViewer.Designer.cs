@@ -133,10 +133,10 @@ internal sealed class SearchResultViewer : System.Windows.Forms.UserControl
 			// 
 			// mediaPlayer
 			// 
-			((System.Windows.Forms.AxHost)(this.mediaPlayer)).Enabled=true;
+			((AxWMPLib.AxWindowsMediaPlayer)(this.mediaPlayer)).Enabled=true;
 			this.mediaPlayer.Location=new System.Drawing.Point(24, 93);
 			this.mediaPlayer.Name=StringResources.LookupString(1782661357);
-			((System.Windows.Forms.AxHost)(this.mediaPlayer)).OcxState=((System.Windows.Forms.AxHost.State)(resources.GetObject(StringResources.LookupString(1782661334))));
+			((AxWMPLib.AxWindowsMediaPlayer)(this.mediaPlayer)).OcxState=((System.Windows.Forms.AxHost.State)(resources.GetObject(StringResources.LookupString(1782661334))));
 			this.mediaPlayer.Size=new System.Drawing.Size(487, 44);
 			this.mediaPlayer.TabIndex=18;
 			// 

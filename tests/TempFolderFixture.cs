@@ -33,9 +33,10 @@ public abstract class TempFolderFixture
     }
 
     /// <summary>
-    /// Writes a 16-bit PCM WAV at 8000 Hz; samples holds the channels interleaved.
+    /// Writes a 16-bit PCM WAV, at 8000 Hz unless a rate is given; samples holds the channels
+    /// interleaved.
     /// </summary>
-    protected static void WriteWav(string path, short channels, IList<short> samples)
+    protected static void WriteWav(string path, short channels, IList<short> samples, int rate = 8000)
     {
         using (BinaryWriter w = new BinaryWriter(File.Create(path)))
         {
@@ -45,8 +46,8 @@ public abstract class TempFolderFixture
             w.Write(16);
             w.Write((short)1);
             w.Write(channels);
-            w.Write(8000);
-            w.Write(8000 * 2 * channels);
+            w.Write(rate);
+            w.Write(rate * 2 * channels);
             w.Write((short)(2 * channels));
             w.Write((short)16);
             w.Write(Encoding.ASCII.GetBytes("data"));

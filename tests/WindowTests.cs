@@ -17,7 +17,8 @@ public class WindowTests : TempFolderFixture
 {
     /// <summary>
     /// Closes the modal boxes a call opens (the absent local database reports itself in message
-    /// boxes) and remembers their types.
+    /// boxes), with their Cancel button where they have one, and remembers their types. A job's
+    /// progress dialog (BackgroundTaskForm) closes itself when its job ends, and is left open.
     /// </summary>
     private sealed class ModalCloser : IDisposable
     {
@@ -39,13 +40,16 @@ public class WindowTests : TempFolderFixture
                 }
                 foreach (Form form in forms)
                 {
-                    if (form.Modal && form.IsHandleCreated)
+                    if (form.Modal && form.IsHandleCreated && !(form is BackgroundTaskForm))
                     {
                         form.BeginInvoke((MethodInvoker)delegate
                         {
                             lock (Closed)
                                 Closed.Add(form.GetType().Name);
-                            form.Close();
+                            if (form.CancelButton is Button && ((Button)form.CancelButton).DialogResult == DialogResult.Cancel)
+                                form.CancelButton.PerformClick();
+                            else
+                                form.Close();
                         });
                     }
                 }
@@ -295,6 +299,81 @@ public class WindowTests : TempFolderFixture
             AudioText.FileService.FileService files = new AudioText.FileService.FileService();
             files.CookieContainer = AppState.cookieJar;
             Assert.Greater(files.GetNewFileID(), 0);
+        }
+    }
+
+    [Test]
+    public void TheImportWizardStepsThroughItsPagesAndAPlainTextGivesALineForEachStretchOfSpeech()
+    {
+        // 4 s at 16 kHz, with speech from 0.5 to 1.5 s and from 2.5 to 3.5 s. The wizard takes a
+        // file by a hidden extension, so the file carries its placeholder.
+        string wav = Path.Combine(folder, "talk" + StringResources.LookupString(1782700346));
+        short[] samples = new short[64000];
+        for (int i = 0; i < samples.Length; i++)
+            if (i >= 8000 && i < 24000 || i >= 40000 && i < 56000)
+                samples[i] = (short)(i % 2 == 0 ? 12000 : -12000);
+        WriteWav(wav, 1, samples, 16000);
+        AppState.settings.tempDir = folder;
+        string text;
+        using (new ModalCloser())
+        using (ImportWizard wizard = new ImportWizard())
+        {
+            wizard.Show();
+            Control[] pages = { Field<FilePickerControl>(wizard, "filePicker"), Field<ChoiceSelectorControl>(wizard, "choiceSelector"), Field<SourceChoiceControl>(wizard, "sourceChoice"), Field<SearchResultViewer>(wizard, "resultViewer") };
+            Func<string> shown = () => string.Join(",", pages.Where(p => p.Visible).Select(p => p.GetType().Name));
+            Assert.AreEqual("FilePickerControl", shown());
+            Field<FilePickerControl>(wizard, "filePicker").SetPathText(wav);
+            Button next = Field<Button>(wizard, "nextButton");
+            next.PerformClick();
+            Assert.AreEqual("ChoiceSelectorControl", shown());
+            Field<ChoiceSelectorControl>(wizard, "choiceSelector").SetSelectedChoice(1);
+            next.PerformClick();
+            Assert.AreEqual("SourceChoiceControl", shown());
+            Field<Button>(wizard, "backButton").PerformClick();
+            Assert.AreEqual("ChoiceSelectorControl", shown());
+            next.PerformClick();
+            Assert.AreEqual("SourceChoiceControl", shown());
+            next.PerformClick();
+            Assert.AreEqual("SourceChoiceControl", shown(), "an empty text is refused");
+            SourceChoiceControl source = Field<SourceChoiceControl>(wizard, "sourceChoice");
+            Field<RadioButton>(source, "textRadioButton").Checked = true;
+            Field<RichTextBox>(source, "sourceTextBox").Text = "first line\nsecond line";
+            next.PerformClick();
+            Assert.AreEqual(DialogResult.OK, wizard.DialogResult);
+            text = wizard.GetContentText();
+        }
+
+        // The editor aligns the text it loaded from the wizard, as after the conversion (whose
+        // encoder program is hidden) left the 16 kHz audio.
+        using (new ModalCloser())
+        using (MainForm main = new MainForm())
+        {
+            main.Show();
+            AudioTextEditor editor = main.GetEditorPanel();
+            AppState.sourceOrigin = wav;
+            AppState.cachedValue = new AudioConverter(wav);
+            typeof(AudioTextEditor).GetMethod("LoadFile", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(editor, new object[] { text, 1 });
+            editor.SetEditingEnabled(false);
+            typeof(Control).GetMethod("OnClick", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(Field<Button>(editor, "Speech_Input_OK_Button"), new object[] { EventArgs.Empty });
+            RecordListView list = Field<RecordListView>(editor, "inputListView");
+            for (int wait = 0; wait < 100 && list.GetLayout() == null; wait++)
+            {
+                Application.DoEvents();
+                System.Threading.Thread.Sleep(50);
+            }
+            // The speech lines keep their stretches' times, between the silent ones that the
+            // alignment inserts; which line gets which words rests on hidden strings, so the
+            // words are only checked to be there.
+            SubtitleLine[] lines = list.GetLayout().GetLines();
+            SubtitleLine[] spoken = lines.Where(l => l.Duration() > 0).ToArray();
+            Assert.AreEqual(2, spoken.Length);
+            Assert.AreEqual(0.5, spoken[0].StartTime(), 0.05);
+            Assert.AreEqual(1.0, spoken[0].Duration(), 0.05);
+            Assert.AreEqual(2.5, spoken[1].StartTime(), 0.05);
+            Assert.AreEqual(1.0, spoken[1].Duration(), 0.05);
+            string words = string.Join(" ", lines.Select(l => l.Annotation()));
+            StringAssert.Contains("first line", words);
+            StringAssert.Contains("second line", words);
         }
     }
 

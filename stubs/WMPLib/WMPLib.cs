@@ -217,14 +217,20 @@ namespace WMPLib
 namespace AxWMPLib
 {
     /// <summary>
-    /// The media player as a form control: the same player behind a control.
+    /// The media player as a form control: the same player behind a plain control, as Mono cannot
+    /// create an ActiveX host; it keeps the host's saved state and initialisation calls.
     /// </summary>
-    public class AxWindowsMediaPlayer : System.Windows.Forms.AxHost
+    public class AxWindowsMediaPlayer : System.Windows.Forms.Control, System.ComponentModel.ISupportInitialize
     {
         private readonly WMPLib.WindowsMediaPlayer player = new WMPLib.WindowsMediaPlayer();
 
-        public AxWindowsMediaPlayer()
-            : base("00000000-0000-0000-0000-000000000000")
+        public System.Windows.Forms.AxHost.State OcxState { get; set; }
+
+        public void BeginInit()
+        {
+        }
+
+        public void EndInit()
         {
         }
 
