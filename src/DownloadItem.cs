@@ -153,9 +153,10 @@ internal sealed class DownloadItem
   // downloader controller thread. Controls and monitors downloaders threads.
   internal System.Threading.Thread EnsureWorkerStarted()
   {
-    // Only the first call starts a thread; later calls return that same thread. It is a background
-    // thread, so it does not keep the process alive.
-    if (controllerThread == null) 
+    // A call starts a thread unless one is running, so a job that has ended runs again (a finished
+    // one returns at once); otherwise it returns the running thread. It is a background thread, so
+    // it does not keep the process alive.
+    if (controllerThread == null || !controllerThread.IsAlive) 
     {
       controllerThread = new System.Threading.Thread(
         new System.Threading.ThreadStart (this.run));
@@ -327,9 +328,10 @@ internal sealed class DownloadItem
                 stopping.Cancel();
                 if (stopping.HasReceivedData() == true) //unfinished part
                 {
-                  // The partial span from GetStart to GetPosition goes into the manifest so a
-                  // resume can skip it. The manifest is saved before returning.
-                  ByteRange part = new ByteRange(stopping.GetStart(), stopping.GetPosition(), stopping.GetIndex());
+                  // The partial span from GetStart up to GetPosition, the next byte not yet written,
+                  // goes into the manifest with its inclusive end, so a resume can skip it. The
+                  // manifest is saved before returning.
+                  ByteRange part = new ByteRange(stopping.GetStart(), stopping.GetPosition() - 1, stopping.GetIndex());
                   manifest.GetRanges().Add(part);
                 }
                 downloaders.RemoveAt(i);

@@ -1473,7 +1473,14 @@ internal sealed class MainForm : Form
 					isPlaybackToSather = true;
 
 					record = new ProfileEditDialog(true, profileId, profileCategory, profileMode, profileOption, description, this);
-					record.ShowDialog();
+					// The dialog saves what the user entered where the Editor reads it too.
+					if (record.ShowDialog() == DialogResult.OK)
+					{
+						profileId = AppState.zeroIndex;
+						profileCategory = AppState.pendingCount;
+						profileOption = AppState.baseVersion;
+						description = AppState.selectedValue;
+					}
 					if (description.Length < 40)
 					{
 						MessageBox.Show(StringResources.LookupString(1782663193));

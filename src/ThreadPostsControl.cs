@@ -206,6 +206,7 @@ internal sealed class ThreadPostsControl : UserControl
                     newNode.SetPosition(parentNode.GetPosition() + 1);
                     newNode.Top = newNode.GetPosition() * 34;
                     parentNode.GetItem().AddReply(newNode.GetItem());
+                    parentNode.BumpRevision();
                     postsPanel.Controls.Add(newNode);
                     postsPanel.ResumeLayout();
                 }

@@ -15,7 +15,7 @@ using System.Windows.Forms;
 /// </summary>
 sealed class TransferPanel : UserControl {
 	MainForm mainForm;
-	private PlayState playState;
+	private PlayState playState = PlayState.Running;
 	ArrayList playerArrayList;
 	int playingSelectIndex;
 	int checkCount;

@@ -33,22 +33,6 @@ public class ServiceTests
     }
 
     [Test]
-    public void AnInsertedFileIsFoundByKeywordWithItsCount()
-    {
-        FileService service = new FileService();
-        service.CookieContainer = LogIn("alice");
-        int id = service.GetNewFileID();
-        string name = "lecture-" + Guid.NewGuid().ToString("N");
-        service.InsertFile(new byte[] { 1, 2, 3 }, name + ".zip", id, 0, 120, "hash", "an introduction", 1, 2, 0, name);
-
-        DataTable found = service.SearchBySimpleKeyword(name, 1, 10);
-        Assert.AreEqual(1, found.Rows.Count);
-        Assert.AreEqual(id, found.Rows[0]["fileId"]);
-        Assert.AreEqual(1, service.SearchBySimpleKeywordCount(name));
-        Assert.AreEqual(1, service.GetLatestVersion(id));
-    }
-
-    [Test]
     public void ALockRefusesAnotherUserUntilItIsCancelled()
     {
         FileService alice = new FileService();

@@ -47,18 +47,21 @@ public class StateTests : TempFolderFixture
     }
 
     [Test]
-    public void ADownloadComesInRangesResumesAfterAStopAndChecksItsMd5()
+    public void ADownloadComesInRangesAndAfterAStopAndResumeEqualsItsSource()
     {
-        byte[] data = RandomData(3000000);
+        // Without a hash to check, as a download added by its address, so that a byte lost
+        // between the ranges shows.
+        byte[] data = RandomData(1500000);
         string md5;
         string url = Publish(data, out md5);
-        DownloadItem item = new DownloadItem(new DownloadSession(url, folder, md5), 3);
+        DownloadItem item = new DownloadItem(new DownloadSession(url, folder, string.Empty), 3);
         string downloaded = null;
         ManualResetEvent done = new ManualResetEvent(false);
         item.AddCompletedHandler(delegate(object sender, FileEntry e) { downloaded = e.GetText(); done.Set(); });
 
         item.EnsureWorkerStarted();
-        Thread.Sleep(300);
+        for (int wait = 0; wait < 50 && item.GetCompletedBytes() == 0; wait++)
+            Thread.Sleep(100);
         item.Cancel();
         Thread.Sleep(1500);
         item.Resume();

@@ -18,14 +18,15 @@ public class WindowTests : TempFolderFixture
     /// <summary>
     /// Closes the modal boxes a call opens (the absent local database reports itself in message
     /// boxes), with their Cancel button where they have one, and remembers their types. A job's
-    /// progress dialog (BackgroundTaskForm) closes itself when its job ends, and is left open.
+    /// progress dialog (BackgroundTaskForm) closes itself when its job ends, and is left open. A
+    /// form that the given answer handles (as a user fills it in) is left to it.
     /// </summary>
     private sealed class ModalCloser : IDisposable
     {
         internal readonly List<string> Closed = new List<string>();
         private readonly System.Threading.Timer timer;
 
-        internal ModalCloser()
+        internal ModalCloser(Func<Form, bool> answer = null)
         {
             timer = new System.Threading.Timer(delegate
             {
@@ -46,6 +47,8 @@ public class WindowTests : TempFolderFixture
                         {
                             lock (Closed)
                                 Closed.Add(form.GetType().Name);
+                            if (answer != null && answer(form))
+                                return;
                             if (form.CancelButton is Button && ((Button)form.CancelButton).DialogResult == DialogResult.Cancel)
                                 form.CancelButton.PerformClick();
                             else
@@ -425,26 +428,69 @@ public class WindowTests : TempFolderFixture
     }
 
     [Test]
-    public void ASearchTaskFindsAnUploadedFileAndCountsIt()
+    public void ASearchListsTheUploadedFilesAPageAtATimeAndADoubleClickQueuesTheInstall()
     {
         AppState.cookieJar = ServiceTests.LogIn("alice");
         AudioText.FileService.FileService files = new AudioText.FileService.FileService();
         files.CookieContainer = AppState.cookieJar;
         string name = "sermon-" + Guid.NewGuid().ToString("N");
-        int id = files.GetNewFileID();
-        files.InsertFile(new byte[] { 1 }, name + ".zip", id, 0, 100, "hash", "about it", 0, 0, 0, name);
+        List<string> ids = new List<string>();
+        for (int i = 0; i < 12; i++)
+        {
+            int id = files.GetNewFileID();
+            files.InsertFile(new byte[] { 1 }, name + i + ".wav", id, 0, 100, "hash", "about it", 0, 0, 0, name + i);
+            ids.Insert(0, id.ToString());
+        }
+        using (new ModalCloser())
+        using (MainForm main = new MainForm())
+        {
+            RecordSearchView search = Field<RecordSearchView>(main, "recordSearch");
+            Field<TextBox>(search, "keywordTextBox").Text = name;
+            typeof(RecordSearchView).GetMethod("OnKeywordSearchClick", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(search, new object[] { null, null });
+            DataGridView grid = Field<DataGridView>(search, "resultGrid");
+            Func<string[]> shownIds = () => grid.Rows.Cast<DataGridViewRow>().Select(r => (string)r.Cells[12].Value).ToArray();
+            CollectionAssert.AreEqual(ids.Take(10), shownIds());
+            typeof(RecordSearchView).GetMethod("OnNextPageClick", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(search, new object[] { null, null });
+            CollectionAssert.AreEqual(ids.Skip(10), shownIds());
 
-        QueryState query = default(QueryState);
-        query.SearchText = name;
-        query.startRow = 0;
-        query.rowCount = 10;
-        SearchTask search = new SearchTask(SearchMode.Keyword, query);
-        search.Run();
-        Assert.AreEqual(TaskState.Done, search.GetState());
-        Assert.AreEqual(id, search.GetResults().Rows[0]["fileId"]);
-        SearchTask count = new SearchTask(SearchMode.AllBookWithId, query);
-        count.Run();
-        Assert.AreEqual(1, count.GetResultCount());
+            grid.CurrentCell = grid.Rows[0].Cells[0];
+            typeof(RecordSearchView).GetMethod("OnGridDoubleClick", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(search, new object[] { null, null });
+            Assert.AreEqual(1, Field<DataGridView>(Field<DownloadPanel>(main, "downloadPanel"), "NeedFileComplete").Rows.Count);
+        }
+    }
+
+    [Test]
+    public void AReplyCountsOnItsPostWhichThenOpensIt()
+    {
+        AppState.cookieJar = ServiceTests.LogIn("bob");
+        AppState.isLoggedIn = true;
+        AudioText.PostService.PostService posts = new AudioText.PostService.PostService();
+        posts.CookieContainer = AppState.cookieJar;
+        AppState.selectedIndex = new Random().Next(100000, 900000);
+        posts.InsertPost(AppState.selectedIndex, "body", "a thread");
+        // The comment dialog is filled in and sent as a user does.
+        using (new ModalCloser(form =>
+        {
+            CommentDialog comment = form as CommentDialog;
+            if (comment == null)
+                return false;
+            comment.SetBody("a reply body");
+            Field<Button>(comment, "replyBtn").PerformClick();
+            return true;
+        }))
+        using (MainForm main = new MainForm())
+        {
+            // The start handles the messages that the window's construction left (AppStartup).
+            Application.DoEvents();
+            ThreadPostsControl panel = main.GetTrainingPanel();
+            panel.LoadPosts(AppState.selectedIndex);
+            Panel postsPanel = Field<Panel>(panel, "postsPanel");
+            NodeLabel thread = postsPanel.Controls.OfType<NodeLabel>().Single();
+            panel.SavePost(thread);
+            Assert.AreEqual(1, thread.GetItem().ReplyCount);
+            typeof(NodeLabel).GetMethod("OnExpandClick", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(thread, new object[] { null, null });
+            CollectionAssert.AreEqual(new[] { "a thread", "Reply to : a thread" }, postsPanel.Controls.OfType<NodeLabel>().OrderBy(n => n.GetPosition()).Select(n => n.GetItem().Subject));
+        }
     }
 
     [Test]

@@ -41,13 +41,15 @@ namespace AudioText.FileService
                 }
                 if (file.Owner != user)
                     throw Store.Refuse("File " + fileId + " belongs to another user");
+                // The client sends the grade in need, the accent in major and the major in grade.
                 file.Name = name;
                 file.Introduction = introduction ?? string.Empty;
-                file.Major = major;
-                file.Grade = grade;
+                file.Grade = need;
+                file.Accent = major;
+                file.Major = grade;
                 file.NeedHelp = needHelp;
                 file.WordsPerMinute = start;
-                Store.AddVersion(file, 1, user, Store.SavePackage(fileId, fileName, data), data);
+                Store.AddVersion(file, 1, 0, user, Store.SavePackage(fileId, fileName, data), data);
             }
         }
 
@@ -62,7 +64,8 @@ namespace AudioText.FileService
         }
 
         /// <summary>
-        /// A later version; the caller must hold the file's lock.
+        /// A later version, built on the base version that the client sends last; the caller must
+        /// hold the file's lock, which the upload then releases.
         /// </summary>
         [WebMethod]
         public void updateFileWithVersion(byte[] data, string fileName, int fileId, int start, string hashName, int version, float size, int accent)
@@ -73,7 +76,8 @@ namespace AudioText.FileService
                 FileRecord file = Store.GetFile(fileId);
                 if (file.LockHolder != user || file.LockExpires < System.DateTime.Now)
                     throw Store.Refuse("File " + fileId + " is not locked by " + user);
-                Store.AddVersion(file, version, user, Store.SavePackage(fileId, fileName, data), data);
+                Store.AddVersion(file, version, accent, user, Store.SavePackage(fileId, fileName, data), data);
+                file.LockHolder = null;
             }
         }
 

@@ -59,9 +59,7 @@ namespace AudioText.FileVersionService
             {
                 VersionRecord record = Store.GetVersion(Store.GetFile(fileId), version);
                 ZipRelativePathHashHostCode location = new ZipRelativePathHashHostCode();
-                // The client fetches a version package from the file host that it names, by this
-                // path; nginx.conf serves the path from files/.
-                location.ZipRelativePath = "/up_load/deal_with_version_textrepository_shoulu" + record.Path.Substring("files".Length);
+                location.ZipRelativePath = Store.VersionPath(record);
                 location.Hash = record.Hash;
                 location.HostCode = string.Empty;
                 return location;
@@ -114,16 +112,17 @@ namespace AudioText.FileVersionService
         }
 
         /// <summary>
-        /// Stores a version file the editor exported; the caller must be logged in.
+        /// Stores the version file the editor exported beside the version's package; the caller
+        /// must be logged in.
         /// </summary>
         [WebMethod]
         public void SaveJst(byte[] data, int fileId, int version, string name)
         {
             lock (Store.Sync)
             {
-                string user = Store.RequireUser();
-                FileRecord file = Store.GetFile(fileId);
-                Store.AddVersion(file, version, user, Store.SaveFile(fileId, name, data), data);
+                Store.RequireUser();
+                Store.GetVersion(Store.GetFile(fileId), version);
+                Store.SaveFile(fileId, name, data);
             }
         }
     }

@@ -42,7 +42,6 @@ namespace AudioText.OtherService
         {
             lock (Store.Sync)
             {
-                Store.RequireUser();
                 if (!Store.Serials.Contains(serial))
                     Store.Serials.Add(serial);
             }

@@ -143,12 +143,12 @@ namespace AudioText
             return SaveFile(id, Path.ChangeExtension(name, ".frm"), data);
         }
 
-        public static void AddVersion(FileRecord file, int version, string user, string path, byte[] data)
+        public static void AddVersion(FileRecord file, int version, int parent, string user, string path, byte[] data)
         {
             file.Versions.RemoveAll(v => v.Version == version);
             VersionRecord record = new VersionRecord();
             record.Version = version;
-            record.Parent = file.LatestVersion;
+            record.Parent = parent;
             record.Userid = user;
             record.Path = path;
             // The client's HashHelper checks a download against this: SHA-1, upper-case hex.
@@ -158,28 +158,50 @@ namespace AudioText
         }
 
         /// <summary>
-        /// The rows of a search: one a file, newest first, from rangeStart (counted from 1) to
-        /// rangeEnd.
+        /// The rows of a search, one a file, newest first, from rangeStart (counted from 0) up to
+        /// rangeEnd (not included); a rangeEnd of 0 takes them all. The columns are the ones the
+        /// client's result grid reads by position: 2 the version, 3, 5, 6 and 7 the grade,
+        /// accent, major and need-help ids of its category lists, 11 the score, 12 the file id,
+        /// 13 the package path, 14 its hash and 15 the host code (empty: this host).
         /// </summary>
         public static DataTable SearchTable(IEnumerable<FileRecord> files, int rangeStart, int rangeEnd)
         {
             DataTable table = new DataTable("files");
             table.Columns.Add("name", typeof(string));
-            table.Columns.Add("fileId", typeof(int));
-            table.Columns.Add("introduction", typeof(string));
-            table.Columns.Add("grade", typeof(int));
-            table.Columns.Add("accent", typeof(int));
-            table.Columns.Add("major", typeof(int));
-            table.Columns.Add("needHelp", typeof(int));
             table.Columns.Add("owner", typeof(string));
+            table.Columns.Add("version", typeof(string));
+            table.Columns.Add("grade", typeof(string));
+            table.Columns.Add("introduction", typeof(string));
+            table.Columns.Add("accent", typeof(string));
+            table.Columns.Add("major", typeof(string));
+            table.Columns.Add("needHelp", typeof(string));
+            table.Columns.Add("wordsPerMinute", typeof(int));
+            table.Columns.Add("plays", typeof(int));
             table.Columns.Add("created", typeof(DateTime));
-            table.Columns.Add("latestVersion", typeof(int));
+            table.Columns.Add("score", typeof(string));
+            table.Columns.Add("fileId", typeof(int));
+            table.Columns.Add("path", typeof(string));
+            table.Columns.Add("hash", typeof(string));
+            table.Columns.Add("hostCode", typeof(string));
             IEnumerable<FileRecord> page = files.OrderByDescending(f => f.Id);
             if (rangeEnd > 0)
-                page = page.Skip(Math.Max(rangeStart - 1, 0)).Take(rangeEnd - Math.Max(rangeStart - 1, 0));
+                page = page.Skip(rangeStart).Take(rangeEnd - rangeStart);
             foreach (FileRecord f in page)
-                table.Rows.Add(f.Name, f.Id, f.Introduction, f.Grade, f.Accent, f.Major, f.NeedHelp, f.Owner, f.Created, f.LatestVersion);
+            {
+                VersionRecord latest = GetVersion(f, f.LatestVersion);
+                table.Rows.Add(f.Name, f.Owner, latest.Version.ToString(), f.Grade.ToString(), f.Introduction, f.Accent.ToString(), f.Major.ToString(), f.NeedHelp.ToString(),
+                    f.WordsPerMinute, f.Plays, f.Created, latest.AverageScore.ToString(), f.Id, VersionPath(latest), latest.Hash, string.Empty);
+            }
             return table;
+        }
+
+        /// <summary>
+        /// Where the client's version download finds a version's package: the file host's version
+        /// folder, which nginx.conf serves from files/.
+        /// </summary>
+        public static string VersionPath(VersionRecord record)
+        {
+            return "/up_load/deal_with_version_textrepository_shoulu" + record.Path.Substring("files".Length);
         }
 
         public static IEnumerable<FileRecord> Matching(string keyword)
