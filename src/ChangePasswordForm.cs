@@ -2,8 +2,8 @@ using System.Drawing;
 using System.Windows.Forms;
 
 /// <summary>
-/// The login dialog's change-password link: a new password typed twice. The services have no call
-/// that changes a password, so it is not sent anywhere.
+/// The login dialog's change-password link (open while the user is logged in): a new password
+/// typed twice, which the account service then takes for the user of the session.
 /// </summary>
 internal sealed class ChangePasswordForm : Form
 {
@@ -27,6 +27,17 @@ internal sealed class ChangePasswordForm : Form
             if (password.Text.Length == 0 || password.Text != repeat.Text)
             {
                 MessageBox.Show("The two passwords differ.");
+                return;
+            }
+            AudioText.OtherService.OtherWS account = new AudioText.OtherService.OtherWS();
+            account.CookieContainer = AppState.cookieJar;
+            try
+            {
+                account.ChangePassword(password.Text);
+            }
+            catch (System.Exception ex)
+            {
+                MessageBox.Show(ex.Message);
                 return;
             }
             DialogResult = DialogResult.OK;

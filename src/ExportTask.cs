@@ -291,7 +291,7 @@ internal sealed class ExportTask : BackgroundJob
         // version added.
         if(numbVersion != 1)
         {
-          result_file_size = FileCopier.ComputeSizeRatio(AppState.versionNodes);
+          result_file_size = FileCopier.GetTotalSize(AppState.versionNodes);
           PackageVersion sourceVersion = PackageVersion.Parse(AppState.sourceName);
           PackageVersion targetVersion = new PackageVersion(sourceVersion.GetName(), AppState.currentVersion, numbVersion);
           jstUrl_ = AppState.settings.storageFolder + StringResources.LookupString(1782700581) + Path.GetFileName(targetVersion.ToKey());

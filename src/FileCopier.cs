@@ -41,6 +41,23 @@ internal static class FileCopier
     }
 
     /// <summary>
+    /// The size of version nodes together: the characters of their XML; 0 when there are none.
+    /// </summary>
+    internal static float GetTotalSize(List<XmlElement> versions)
+    {
+        return versions == null ? 0f : versions.Sum(version => version.OuterXml.Length);
+    }
+
+    /// <summary>
+    /// A file's score from its version nodes: the size ratio that the client sends with a version
+    /// it uploads, against which the server's score for that version is compared.
+    /// </summary>
+    internal static float getScore(List<XmlElement> versions)
+    {
+        return ComputeSizeRatio(versions);
+    }
+
+    /// <summary>
     /// A number that names this machine.
     /// </summary>
     internal static string GetSerialNumber()

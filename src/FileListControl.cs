@@ -436,7 +436,7 @@ internal sealed class FileListControl : UserControl {
                 List<XmlElement> l = new List<XmlElement>(vidList.Count);
                 phase = 3;
                 foreach(XmlNode node in vidList) l.Add((XmlElement)node);
-                score = FileCopier.ComputeSizeRatio(l);
+                score = FileCopier.getScore(l);
             }
             string descpt = String.Empty;
             if(vidList.Count == 0) descpt = playLength;

@@ -5,7 +5,7 @@ namespace AudioText.OtherService
 {
     /// <summary>
     /// Client of the account web service: log in (the session cookie lands in the proxy's
-    /// CookieContainer), log out, register a serial number.
+    /// CookieContainer), change the logged-in user's password, log out, register a serial number.
     /// </summary>
     [WebServiceBinding(Name = "OtherWSSoap", Namespace = "http://tempuri.org/")]
     public class OtherWS : ServiceProxy
@@ -14,6 +14,12 @@ namespace AudioText.OtherService
         public bool AuthenticateUser(string userName, string password)
         {
             return (bool)Invoke("AuthenticateUser", new object[] { userName, password })[0];
+        }
+
+        [SoapDocumentMethod]
+        public void ChangePassword(string password)
+        {
+            Invoke("ChangePassword", new object[] { password });
         }
 
         [SoapDocumentMethod]

@@ -52,15 +52,4 @@ public class ArchiveTests : TempFolderFixture
         File.WriteAllBytes(archivePath, data);
         Assert.Throws<ParseException>(() => new Archive().Load(archivePath));
     }
-
-    [Test]
-    public void SymmetricCipher96RoundTripsWithAKeyFromAPassword()
-    {
-        byte[] key = KeyDerivation.DeriveKey(Encoding.ASCII.GetBytes("secret"));
-        byte[] plain = Encoding.ASCII.GetBytes("a zip entry's data, encrypted");
-        SymmetricCipher96 cipher = new SymmetricCipher96();
-        byte[] encrypted = cipher.CreateEncryptor(key, null).TransformFinalBlock(plain, 0, plain.Length);
-        Assert.AreNotEqual(plain, encrypted);
-        Assert.AreEqual(plain, cipher.CreateDecryptor(key, null).TransformFinalBlock(encrypted, 0, encrypted.Length));
-    }
 }

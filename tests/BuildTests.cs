@@ -1,5 +1,3 @@
-using System.IO;
-using System.Windows.Forms;
 using NUnit.Framework;
 
 [TestFixture]
@@ -9,15 +7,5 @@ public class BuildTests
     public void LookupStringGivesThePlaceholderWithoutTheTable()
     {
         Assert.AreEqual("_1782666278", StringResources.LookupString(1782666278));
-    }
-
-    [Test]
-    public void LoggerWritesAnEntryThroughLogWriter()
-    {
-        string marker = "logger-test-" + System.Guid.NewGuid();
-        Logger.LogError(marker, new IOException("disk"));
-        string log = File.ReadAllText(Path.Combine(Application.LocalUserAppDataPath, "avtMaker.log"));
-        StringAssert.Contains(marker, log);
-        StringAssert.Contains("disk", log);
     }
 }

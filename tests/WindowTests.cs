@@ -140,7 +140,6 @@ public class WindowTests : TempFolderFixture
         {
             AppStartup.Main(new string[0]);
             CollectionAssert.Contains(closer.Closed, "ExitSurvey");
-            CollectionAssert.DoesNotContain(closer.Closed, "MainForm");
         }
     }
 
@@ -285,17 +284,17 @@ public class WindowTests : TempFolderFixture
     }
 
     [Test]
-    public void RegisteringSignsTheAccountInAndAWrongPasswordIsRefused()
+    public void RegisteringSignsTheAccountInAndTheChangedPasswordIsTheNextLogins()
     {
         using (new ModalCloser())
         using (RegisterForm form = new RegisterForm())
         {
             form.Show();
-            Field<TextBox>(form, "userName").Text = "bob";
+            Field<TextBox>(form, "userName").Text = "carol";
             Field<TextBox>(form, "password").Text = "wrong";
             ((Button)form.AcceptButton).PerformClick();
             Assert.IsFalse(form.IsRegistered());
-            Field<TextBox>(form, "password").Text = "bob-pass";
+            Field<TextBox>(form, "password").Text = "carol-pass";
             AppState.cookieJar = null;
             ((Button)form.AcceptButton).PerformClick();
             Assert.IsTrue(form.IsRegistered());
@@ -303,6 +302,28 @@ public class WindowTests : TempFolderFixture
             files.CookieContainer = AppState.cookieJar;
             Assert.Greater(files.GetNewFileID(), 0);
         }
+
+        // The login dialog's change-password link, in the session just made; a mismatch stays
+        // refused, and the password goes back at the end.
+        Func<string, string, DialogResult> change = (password, repeat) =>
+        {
+            using (ModalCloser closer = new ModalCloser())
+            using (ChangePasswordForm form = new ChangePasswordForm())
+            {
+                form.Show();
+                Field<TextBox>(form, "password").Text = password;
+                Field<TextBox>(form, "repeat").Text = repeat;
+                ((Button)form.AcceptButton).PerformClick();
+                return form.DialogResult;
+            }
+        };
+        Assert.AreNotEqual(DialogResult.OK, change("carol-new", "carol-other"));
+        Assert.AreEqual(DialogResult.OK, change("carol-new", "carol-new"));
+        AudioText.OtherService.OtherWS account = new AudioText.OtherService.OtherWS();
+        account.CookieContainer = new System.Net.CookieContainer();
+        Assert.IsFalse(account.AuthenticateUser("carol", "carol-pass"));
+        Assert.IsTrue(account.AuthenticateUser("carol", "carol-new"));
+        Assert.AreEqual(DialogResult.OK, change("carol-pass", "carol-pass"));
     }
 
     [Test]

@@ -24,6 +24,16 @@ namespace AudioText.OtherService
             return true;
         }
 
+        /// <summary>
+        /// The logged-in user's new password, which the next login takes.
+        /// </summary>
+        [WebMethod]
+        public void ChangePassword(string password)
+        {
+            lock (Store.Sync)
+                Store.Passwords[Store.RequireUser()] = password;
+        }
+
         [WebMethod]
         public void LogOut()
         {

@@ -59,6 +59,8 @@ namespace AudioText
         public const int LockSeconds = 1800;
         public static readonly object Sync = new object();
         public static readonly Dictionary<string, string> Sessions = new Dictionary<string, string>();
+        // Passwords changed while the server runs, over those of App_Data/users.txt.
+        public static readonly Dictionary<string, string> Passwords = new Dictionary<string, string>();
         public static readonly Dictionary<int, FileRecord> Files = new Dictionary<int, FileRecord>();
         public static readonly Dictionary<int, PostRecord> Posts = new Dictionary<int, PostRecord>();
         public static readonly List<string> Serials = new List<string>();
@@ -74,6 +76,12 @@ namespace AudioText
 
         public static bool CheckPassword(string user, string password)
         {
+            lock (Sync)
+            {
+                string changed;
+                if (Passwords.TryGetValue(user, out changed))
+                    return changed == password;
+            }
             foreach (string line in File.ReadAllLines(Path.Combine(Root, "App_Data/users.txt")))
             {
                 string[] parts = line.Split(' ');
