@@ -177,16 +177,16 @@ namespace AudioText
             DataTable table = new DataTable("files");
             table.Columns.Add("name", typeof(string));
             table.Columns.Add("owner", typeof(string));
-            table.Columns.Add("version", typeof(string));
-            table.Columns.Add("grade", typeof(string));
+            table.Columns.Add("version", typeof(int));
+            table.Columns.Add("grade", typeof(int));
             table.Columns.Add("introduction", typeof(string));
-            table.Columns.Add("accent", typeof(string));
-            table.Columns.Add("major", typeof(string));
-            table.Columns.Add("needHelp", typeof(string));
+            table.Columns.Add("accent", typeof(int));
+            table.Columns.Add("major", typeof(int));
+            table.Columns.Add("needHelp", typeof(int));
             table.Columns.Add("wordsPerMinute", typeof(int));
             table.Columns.Add("plays", typeof(int));
             table.Columns.Add("created", typeof(DateTime));
-            table.Columns.Add("score", typeof(string));
+            table.Columns.Add("score", typeof(float));
             table.Columns.Add("fileId", typeof(int));
             table.Columns.Add("path", typeof(string));
             table.Columns.Add("hash", typeof(string));
@@ -197,8 +197,8 @@ namespace AudioText
             foreach (FileRecord f in page)
             {
                 VersionRecord latest = GetVersion(f, f.LatestVersion);
-                table.Rows.Add(f.Name, f.Owner, latest.Version.ToString(), f.Grade.ToString(), f.Introduction, f.Accent.ToString(), f.Major.ToString(), f.NeedHelp.ToString(),
-                    f.WordsPerMinute, f.Plays, f.Created, latest.AverageScore.ToString(), f.Id, VersionPath(latest), latest.Hash, string.Empty);
+                table.Rows.Add(f.Name, f.Owner, latest.Version, f.Grade, f.Introduction, f.Accent, f.Major, f.NeedHelp,
+                    f.WordsPerMinute, f.Plays, f.Created, latest.AverageScore, f.Id, VersionPath(latest), latest.Hash, string.Empty);
             }
             return table;
         }
