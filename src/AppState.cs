@@ -95,7 +95,7 @@ internal sealed class AppState {
       foreach (System.Xml.XmlElement element in versionNodes) {
          int id = int.Parse(element.Attributes[StringResources.LookupString(1782687552)].Value);
          if (id == ayaID) {
-            int chapID = int.Parse(element.Attributes["parentVersion"].Value);
+            int chapID = int.Parse(element.Attributes[StringResources.LookupString(1782663675)].Value);
             return chapID;
          }
       }
@@ -136,7 +136,7 @@ internal sealed class AppState {
       foreach (System.Xml.XmlElement element in versionNodes) {
          int id = int.Parse(element.Attributes[StringResources.LookupString(1782687552)].Value);
          if (id == ayaID) {
-            int chapID = int.Parse(element.Attributes["parentVersion"].Value);
+            int chapID = int.Parse(element.Attributes[StringResources.LookupString(1782663675)].Value);
             return chapID;
          }
       }

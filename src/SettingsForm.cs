@@ -39,6 +39,7 @@ internal sealed class SettingsForm : Form
         silenceDurationNumericUpDown.Value = (decimal)settings.interval;
         // Same rule applies here, with a range of 0 to 1000.
         silenceIntervalNumericUpDown.Value = settings.retries;
+        testPortTextBox.Text = settings.port.ToString();
         _mainForm = mainForm;
     }
 

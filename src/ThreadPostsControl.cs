@@ -129,6 +129,7 @@ internal sealed class ThreadPostsControl : UserControl
     private NodeLabel FindNode(string searchfor)
     {
         NodeLabel node;
+        NodeLabel next = null;
         foreach (Control node2 in postsPanel.Controls)
         {
             // The cast assumes postsPanel holds only NodeLabels; any other control would throw
@@ -137,16 +138,20 @@ internal sealed class ThreadPostsControl : UserControl
             int prevTopPostTestPositionFound = -1;
             if (foundNode != null)
                 prevTopPostTestPositionFound = foundNode.GetPosition();
-            if (node.GetPosition() > prevTopPostTestPositionFound && node.GetItem().Subject.IndexOf(searchfor) >= 0)
-            {
-                node.Select();
-                if (foundNode != null && foundNode.BackColor == Color.Bisque)
-                    foundNode.BackColor = Color.White;
-                node.BackColor = Color.Bisque;
-                return node;
-            }
+            // Replies are added at the end of the panel's controls, so the match nearest in list
+            // order is the one with the smallest position.
+            if (node.GetPosition() > prevTopPostTestPositionFound && node.GetItem().Subject.IndexOf(searchfor) >= 0
+                && (next == null || node.GetPosition() < next.GetPosition()))
+                next = node;
         }
-        return null;
+        if (next != null)
+        {
+            next.Select();
+            if (foundNode != null && foundNode.BackColor == Color.Bisque)
+                foundNode.BackColor = Color.White;
+            next.BackColor = Color.Bisque;
+        }
+        return next;
     }
 
     internal void SelectLabel(Label option)

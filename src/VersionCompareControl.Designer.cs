@@ -192,7 +192,7 @@ internal sealed partial class VersionCompareControl : System.Windows.Forms.UserC
             {
                 this.revisions.Add(
                     int.Parse(element.Attributes[StringResources.LookupString(1782687552)].Value),
-                    int.Parse(element.Attributes["ParentVersion"].Value));
+                    int.Parse(element.Attributes[StringResources.LookupString(1782663675)].Value));
             }
         }
 
@@ -586,7 +586,7 @@ internal sealed partial class VersionCompareControl : System.Windows.Forms.UserC
             version = int.Parse(element.Attributes[StringResources.LookupString(1782687552)].Value);
             voteDate = element.Attributes[StringResources.LookupString(1782667739)].Value;
             userName = element.Attributes[StringResources.LookupString(1782685885)].Value;
-            this.addVersionRow(version, userName, voteDate, -1, -1f, int.Parse(element.Attributes["ParentVersion"].Value));
+            this.addVersionRow(version, userName, voteDate, -1, -1f, int.Parse(element.Attributes[StringResources.LookupString(1782663675)].Value));
         }
 
         this.voteInfoDataGrid.RightToLeft = RightToLeft.No;

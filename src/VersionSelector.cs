@@ -48,8 +48,8 @@ internal sealed partial class VersionSelector : System.Windows.Forms.UserControl
                 XmlElement element = GetVersionElements()[i];
 
                 int version = int.Parse(element.Attributes[StringResources.LookupString(1782687552)].Value);
-                int parentVersion = int.Parse(element.Attributes["parentVersion"].Value);
-                string comboBoxDisplay = element.Attributes["reciterName"].Value;
+                int parentVersion = int.Parse(element.Attributes[StringResources.LookupString(1782663675)].Value);
+                string comboBoxDisplay = element.Attributes[StringResources.LookupString(1782685885)].Value;
 
                 pairs.Add(new VersionItem(version, parentVersion, comboBoxDisplay));
             }

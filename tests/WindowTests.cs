@@ -186,14 +186,16 @@ public class WindowTests : TempFolderFixture
         }
     }
 
-    [Test]
-    public void AnExportWritesTheVersionFileThatPatchXmlCodecReadsBackAndAudioOfAnotherHashIsRefused()
+    /// <summary>
+    /// Exports a two-line transcript of the given audio as version 1, as the Editor does.
+    /// </summary>
+    private ExportTask ExportFirstVersion(byte[] audio)
     {
         AppState.cookieJar = ServiceTests.LogIn("alice");
         AppState.appDataDirectory = folder;
         AppState.settings.storageFolder = folder;
         AppState.sourceOrigin = Path.Combine(folder, "talk.wav");
-        File.WriteAllBytes(AppState.sourceOrigin, new byte[] { 1, 2, 3, 4 });
+        File.WriteAllBytes(AppState.sourceOrigin, audio);
         AppState.userAgent = "alice";
         AppState.sourceUrl = "talk.wav";
         LyricsDocument lyrics = new LyricsDocument(new[] { new SubtitleLine(0, 1, 0.5, null), new SubtitleLine(1.5, 2, 0, null) });
@@ -201,6 +203,13 @@ public class WindowTests : TempFolderFixture
         ExportTask export = new ExportTask(lyrics, 1, 0, "first", true, true);
         export.Run();
         Assert.AreEqual(TaskState.Completed, export.GetState());
+        return export;
+    }
+
+    [Test]
+    public void AnExportWritesTheVersionFileThatPatchXmlCodecReadsBackAndAudioOfAnotherHashIsRefused()
+    {
+        ExportTask export = ExportFirstVersion(new byte[] { 1, 2, 3, 4 });
         byte[] written = FileCodec.ReadDecodedFile(export.GetOutputPath());
         XmlDocument document = PatchXmlCodec.ReadDocument(new XmlTextReader(new MemoryStream(written)));
         string[] lines = null;
@@ -222,6 +231,111 @@ public class WindowTests : TempFolderFixture
             Assert.IsFalse(main.LoadFile(export.GetOutputPath(), false));
             Assert.AreEqual(1, closer.Closed.Count);
         }
+    }
+
+    [Test]
+    public void ATranscriptWithVersionsOpensAtItsLastAndOffersEachWithItsParent()
+    {
+        WriteWav(Path.Combine(folder, "talk.wav"), 1, new short[16000]);
+        ExportTask export = ExportFirstVersion(File.ReadAllBytes(Path.Combine(folder, "talk.wav")));
+        string audio = folder + StringResources.LookupString(1782700581) + "/talk.wav";
+        Directory.CreateDirectory(Path.GetDirectoryName(audio));
+        File.Copy(AppState.sourceOrigin, audio);
+
+        // Versions 2 and 3 are added as the Editor's export writes them: 2 drops the last line of
+        // version 1, and 3, made from 2, has only the last line.
+        XmlDocument document = PatchXmlCodec.ReadDocument(new XmlTextReader(new MemoryStream(FileCodec.ReadDecodedFile(export.GetOutputPath()))));
+        string[] lines = null;
+        List<XmlElement> patches = null;
+        XmlElement first = (XmlElement)PatchXmlCodec.FindPatchNode(document, ref lines, ref patches);
+        // The export writes timings in a hidden number format that does not parse back (README).
+        int start = 0;
+        foreach (XmlElement line in first.ChildNodes[1].ChildNodes)
+        {
+            line.SetAttribute(StringResources.LookupString(1782689877), (start++).ToString());
+            line.SetAttribute(StringResources.LookupString(1782689861), "1");
+            line.SetAttribute(StringResources.LookupString(1782700138), "0");
+        }
+        XmlElement second = (XmlElement)first.Clone();
+        second.ChildNodes[1].RemoveChild(second.ChildNodes[1].LastChild);
+        second.SetAttribute(StringResources.LookupString(1782687552), "2");
+        XmlElement third = (XmlElement)first.Clone();
+        third.ChildNodes[1].RemoveChild(third.ChildNodes[1].FirstChild);
+        third.SetAttribute(StringResources.LookupString(1782687552), "3");
+        foreach (XmlElement[] pair in new[] { new[] { first, second }, new[] { second, third } })
+        {
+            XmlElement patch = PatchXmlCodec.DiffElements(pair[0], pair[1], document);
+            int parent = pair[0] == first ? 1 : 2;
+            patch.SetAttribute(StringResources.LookupString(1782687552), (parent + 1).ToString());
+            patch.SetAttribute(StringResources.LookupString(1782663675), parent.ToString());
+            patch.SetAttribute(StringResources.LookupString(1782667739), "version " + (parent + 1));
+            patch.SetAttribute(StringResources.LookupString(1782685885), "alice");
+            document.DocumentElement.AppendChild(patch);
+        }
+        FileCodec.WriteDecodedFile(System.Text.Encoding.UTF8.GetBytes(document.OuterXml), export.GetOutputPath());
+
+        using (new ModalCloser())
+        using (MainForm main = new MainForm())
+        {
+            Application.DoEvents();
+            main.Show();
+            Assert.IsTrue(main.LoadFile(export.GetOutputPath(), false));
+            AudioTextPlayer player = Field<AudioTextPlayer>(main, "player");
+            Assert.AreEqual("3", Field<Label>(player, "positionLabel").Text);
+            Assert.AreEqual("2", Field<Label>(player, "timeLabel2").Text);
+
+            // The version list offers 3 and 2 with their parents, then the fixed entry for 1.
+            VersionSelector selector = Field<VersionSelector>(player, "versionSelector");
+            ComboBox versions = Field<ComboBox>(selector, "versionComboBox");
+            List<string> offered = new List<string>();
+            for (int index = 0; index < versions.Items.Count; index++)
+            {
+                versions.SelectedIndex = index;
+                offered.Add(selector.GetSelectedVersion() + "<" + selector.GetSelectedParentVersion());
+            }
+            CollectionAssert.AreEqual(new[] { "3<2", "2<1", "1<1" }, offered);
+            versions.SelectedIndex = 1;
+            Field<ToolStripMenuItem>(player, "mnuLoadSelected").PerformClick();
+            Assert.AreEqual("2", Field<Label>(player, "positionLabel").Text);
+            Assert.AreEqual(1, player.GetTranscript().GetLines().Length);
+
+            // The Compare tab lists the three versions with their parents.
+            VersionCompareControl compare = Field<VersionCompareControl>(main, "versionCompare");
+            CollectionAssert.AreEqual(new Dictionary<int, int> { { 2, 1 }, { 3, 2 } }, Field<SortedList<int, int>>(compare, "revisions"));
+            try
+            {
+                Field<ToolStripMenuItem>(compare, "showVersionsToolStripMenuItem").PerformClick();
+            }
+            catch (NullReferenceException)
+            {
+                // The version tree, drawn after the list, has its root named by a hidden string
+                // (README).
+            }
+            DataGridView grid = Field<DataGridView>(compare, "voteInfoDataGrid");
+            CollectionAssert.AreEqual(new[] { "1<0", "2<1", "3<2" }, grid.Rows.Cast<DataGridViewRow>().Where(row => !row.IsNewRow).Select(row => row.Cells[0].Value + "<" + row.Cells[5].Value));
+        }
+    }
+
+    [Test]
+    public void SettingsOkAppliesAndSavesTheChangedFolder()
+    {
+        string changed = Path.Combine(folder, "elsewhere");
+        int answered = 0;
+        using (new ModalCloser(form =>
+        {
+            if (!(form is SettingsForm) || answered++ > 0)
+                return false;
+            Field<TextBox>(form, "pathTextBox").Text = changed;
+            Field<Button>(form, "saveButton").PerformClick();
+            return true;
+        }))
+        using (MainForm main = new MainForm())
+        {
+            Application.DoEvents();
+            Field<MenuItem>(main, "menuItemSettings").PerformClick();
+        }
+        Assert.AreEqual(changed, AppState.settings.storageFolder);
+        StringAssert.Contains(changed, File.ReadAllText(AppSettings.settingsFilePath));
     }
 
     [Test]
@@ -515,6 +629,47 @@ public class WindowTests : TempFolderFixture
     }
 
     [Test]
+    public void FindAndFindNextVisitThePostsInListOrderAfterAReplyIsAdded()
+    {
+        AppState.cookieJar = ServiceTests.LogIn("bob");
+        AppState.isLoggedIn = true;
+        AudioText.PostService.PostService posts = new AudioText.PostService.PostService();
+        posts.CookieContainer = AppState.cookieJar;
+        AppState.selectedIndex = new Random().Next(100000, 900000);
+        int thread = posts.InsertPost(AppState.selectedIndex, "body", "a thread");
+        posts.InsertPost(thread, "body", "reply A");
+        posts.InsertPost(thread, "body", "reply B");
+        List<string> found = new List<string>();
+        using (new ModalCloser(form =>
+        {
+            if (form is TextInputDialog)
+                Field<RichTextBox>(form, "textBox").Text = "reply";
+            if (form is CommentDialog || form is TextInputDialog)
+                Field<Button>(form, form is CommentDialog ? "replyBtn" : "buttonOK").PerformClick();
+            return form is CommentDialog || form is TextInputDialog;
+        }))
+        using (MainForm main = new MainForm())
+        {
+            Application.DoEvents();
+            ThreadPostsControl panel = main.GetTrainingPanel();
+            panel.LoadPosts(AppState.selectedIndex);
+            Panel postsPanel = Field<Panel>(panel, "postsPanel");
+            typeof(NodeLabel).GetMethod("OnExpandClick", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(postsPanel.Controls[0], new object[] { null, null });
+            panel.SavePost(postsPanel.Controls.OfType<NodeLabel>().Single(n => n.GetItem().Subject == "reply A"));
+
+            main.SelectTab(ViewState.Training);
+            Field<MenuItem>(main, "menuItemFind").PerformClick();
+            for (int step = 0; step < 4; step++)
+            {
+                NodeLabel node = Field<NodeLabel>(panel, "foundNode");
+                found.Add(node == null ? "not found" : node.GetItem().Subject);
+                Field<MenuItem>(main, "menuItemFindNext").PerformClick();
+            }
+        }
+        CollectionAssert.AreEqual(new[] { "reply A", "Reply to : reply A", "reply B", "not found" }, found);
+    }
+
+    [Test]
     public void ListDialogBuildsAQuestionFromAPasteRefusingAGapAndEmbeddedControlsFollowTheirRows()
     {
         OptionsQuestion question = new OptionsQuestion(new System.Collections.ArrayList());
@@ -586,8 +741,8 @@ public class WindowTests : TempFolderFixture
         {
             XmlElement element = doc.CreateElement("version");
             element.SetAttribute(StringResources.LookupString(1782687552), version.ToString());
-            element.SetAttribute("parentVersion", (version - 1).ToString());
-            element.SetAttribute("reciterName", "reader " + version);
+            element.SetAttribute(StringResources.LookupString(1782663675), (version - 1).ToString());
+            element.SetAttribute(StringResources.LookupString(1782685885), "reader " + version);
             versions.Add(element);
         }
         using (Form host = new Form())
