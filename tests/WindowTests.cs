@@ -143,18 +143,30 @@ public class WindowTests : TempFolderFixture
         }
     }
 
+    /// <summary>
+    /// Signs bob in and posts "a thread" on a new file, which becomes the selected one, with the
+    /// given replies under it; gives the thread's id.
+    /// </summary>
+    private static int PostThread(params string[] replies)
+    {
+        AppState.cookieJar = ServiceTests.LogIn("bob");
+        AppState.isLoggedIn = true;
+        AudioText.PostService.PostService posts = new AudioText.PostService.PostService();
+        posts.CookieContainer = AppState.cookieJar;
+        AppState.selectedIndex = new Random().Next(100000, 900000);
+        int thread = posts.InsertPost(AppState.selectedIndex, "body", "a thread");
+        foreach (string reply in replies)
+            posts.InsertPost(thread, "body", reply);
+        return thread;
+    }
+
     [Test]
     public void ThePostTreeLoadsThreadsAndExpandsReplies()
     {
-        AppState.cookieJar = ServiceTests.LogIn("bob");
-        AudioText.PostService.PostService posts = new AudioText.PostService.PostService();
-        posts.CookieContainer = AppState.cookieJar;
-        int fileId = new Random().Next(100000, 900000);
-        int thread = posts.InsertPost(fileId, "body", "a thread");
-        posts.InsertPost(thread, "reply body", "a reply");
+        PostThread("a reply");
 
         PostTreeView view = new PostTreeView();
-        view.LoadPosts(fileId, "file");
+        view.LoadPosts(AppState.selectedIndex, "file");
         TreeNode root = Field<TreeView>(view, "tree").Nodes[0];
         Assert.AreEqual(1, root.Nodes.Count);
         PostNode threadNode = (PostNode)root.Nodes[0];
@@ -166,12 +178,7 @@ public class WindowTests : TempFolderFixture
     [Test]
     public void ThePostsTabListsTheRepliesOfAThread()
     {
-        AppState.cookieJar = ServiceTests.LogIn("bob");
-        AudioText.PostService.PostService posts = new AudioText.PostService.PostService();
-        posts.CookieContainer = AppState.cookieJar;
-        int thread = posts.InsertPost(new Random().Next(100000, 900000), "body", "a thread");
-        posts.InsertPost(thread, "first body", "first reply");
-        posts.InsertPost(thread, "second body", "second reply");
+        int thread = PostThread("first reply", "second reply");
 
         using (new ModalCloser())
         using (MainForm main = new MainForm())
@@ -597,12 +604,7 @@ public class WindowTests : TempFolderFixture
     [Test]
     public void AReplyCountsOnItsPostWhichThenOpensIt()
     {
-        AppState.cookieJar = ServiceTests.LogIn("bob");
-        AppState.isLoggedIn = true;
-        AudioText.PostService.PostService posts = new AudioText.PostService.PostService();
-        posts.CookieContainer = AppState.cookieJar;
-        AppState.selectedIndex = new Random().Next(100000, 900000);
-        posts.InsertPost(AppState.selectedIndex, "body", "a thread");
+        PostThread();
         // The comment dialog is filled in and sent as a user does.
         using (new ModalCloser(form =>
         {
@@ -631,14 +633,7 @@ public class WindowTests : TempFolderFixture
     [Test]
     public void FindAndFindNextVisitThePostsInListOrderAfterAReplyIsAdded()
     {
-        AppState.cookieJar = ServiceTests.LogIn("bob");
-        AppState.isLoggedIn = true;
-        AudioText.PostService.PostService posts = new AudioText.PostService.PostService();
-        posts.CookieContainer = AppState.cookieJar;
-        AppState.selectedIndex = new Random().Next(100000, 900000);
-        int thread = posts.InsertPost(AppState.selectedIndex, "body", "a thread");
-        posts.InsertPost(thread, "body", "reply A");
-        posts.InsertPost(thread, "body", "reply B");
+        PostThread("reply A", "reply B");
         List<string> found = new List<string>();
         using (new ModalCloser(form =>
         {
