@@ -398,7 +398,7 @@ public class WindowTests : TempFolderFixture
             AudioText.FileVersionService.FileVersionService versions = new AudioText.FileVersionService.FileVersionService();
             string url = "http://files.example:88" + versions.GetSomeVersionFileLocation(id, 2).ZipRelativePath;
             panel.AddDownload(url, "0123456789ABCDEF0123456789ABCDEF01234567", "talk", 0);
-            Assert.IsTrue(Field<List<DownloadItem>>(panel, "hostDownloadItemList")[1].EnsureWorkerStarted().Join(30000));
+            Assert.IsTrue(Field<System.Threading.Thread>(Field<List<DownloadItem>>(panel, "hostDownloadItemList")[1], "controllerThread").Join(30000));
             Assert.IsFalse(File.Exists(unpacked));
             Assert.IsEmpty(Directory.GetFiles(folder, "*.frm"));
         }
@@ -597,7 +597,11 @@ public class WindowTests : TempFolderFixture
 
             grid.CurrentCell = grid.Rows[0].Cells[0];
             typeof(RecordSearchView).GetMethod("OnGridDoubleClick", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(search, new object[] { null, null });
-            Assert.AreEqual(1, Field<DataGridView>(Field<DownloadPanel>(main, "downloadPanel"), "NeedFileComplete").Rows.Count);
+            DownloadPanel downloads = Field<DownloadPanel>(main, "downloadPanel");
+            Assert.AreEqual(1, Field<DataGridView>(downloads, "NeedFileComplete").Rows.Count);
+            // The queued download fails at its hidden address and reports it in a box on its own
+            // thread, which the test waits for, so that the box does not outlive the test.
+            Field<System.Threading.Thread>(Field<List<DownloadItem>>(downloads, "hostDownloadItemList")[0], "controllerThread").Join(30000);
         }
     }
 
