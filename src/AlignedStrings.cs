@@ -239,8 +239,8 @@ internal sealed class AlignedStrings {
                if (word.EndsWithinWord(alignment)) {
                   int nextIndex = i+1;
                   // When the current segment is the last one, i+1 is past the end of the list and
-                  // indexing throws.
-                  SubtitleLine next =  (SubtitleLine) ownWords[nextIndex] ;
+                  // there is no next segment.
+                  SubtitleLine next = nextIndex < ownWords.Count ? (SubtitleLine) ownWords[nextIndex] : null;
                   if (next != null) {
                      string nextPartial = alignment.firstText.Substring(next.CharStart(), next.CharEnd()-next.CharStart()+1);
                      if (TextHelper.KeepLetters(nextPartial).Length <= 0) {
