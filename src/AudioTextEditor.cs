@@ -704,15 +704,6 @@ internal sealed partial class AudioTextEditor : System.Windows.Forms.UserControl
 			return;
 		}
 
-		// Before the lock is released, the version number is put back to the pre-session value
-		// kept in SessionEndsInLabel, which then clears it.
-		if (SessionEndsInLabel.Text.Trim().Length > 0)
-		{
-			versionNumber = int.Parse(SessionEndsInLabel.Text);
-			EndEditingSessionID.Text = versionNumber.ToString();
-		}
-		SessionEndsInLabel.Text = string.Empty;
-
 		bool release = true;
 		if (askUser)
 		{
@@ -728,6 +719,19 @@ internal sealed partial class AudioTextEditor : System.Windows.Forms.UserControl
 				// throws, the catch blocks leave fileLocked set and the editor still in editing
 				// mode.
 				ServiceHelper.CancelServiceLock(AppState.selectedIndex, true);
+
+				// Once the lock is released, the version number is put back to the pre-session
+				// value kept in SessionEndsInLabel, which then clears it.
+				if (SessionEndsInLabel.Text.Trim().Length > 0)
+				{
+					if (AppState.versionNodes != null && AppState.versionNodes.Count > 0
+						&& AppState.versionNodes[AppState.versionNodes.Count - 1].Attributes[StringResources.LookupString(1782687552)].Value.Equals(versionNumber.ToString()))
+						AppState.versionNodes.RemoveAt(AppState.versionNodes.Count - 1);
+					versionNumber = int.Parse(SessionEndsInLabel.Text);
+					EndEditingSessionID.Text = versionNumber.ToString();
+				}
+				SessionEndsInLabel.Text = string.Empty;
+
 				if (askUser)
 					MessageBox.Show(StringResources.LookupString(1782645232));
 
@@ -968,7 +972,7 @@ internal sealed partial class AudioTextEditor : System.Windows.Forms.UserControl
 						// example, a 130 s segment becomes six 20 s pieces plus a final 10 s
 						// piece.
 						for (double start = lines[i].StartTime(); start < lines[i].EndTime(); start += 20d)
-							split.Add(new SubtitleLine(start, 20d, 0d, audio));
+							split.Add(new SubtitleLine(start, Math.Min(20d, lines[i].EndTime() - start), 0d, audio));
 
 						// The last piece is stretched to end exactly where the original segment
 						// ended.
@@ -1096,11 +1100,12 @@ internal sealed partial class AudioTextEditor : System.Windows.Forms.UserControl
 		alignForm.Left = mainForm.Left + 400;
 		alignForm.Top = mainForm.Top + 400;
 
-		// On cancel the controls are left disabled; RestoreControls runs only from
+		// On cancel the controls are restored here; otherwise RestoreControls runs from
 		// OnAlignmentComplete.
 		if (alignForm.ShowDialog() == System.Windows.Forms.DialogResult.Cancel)
 		{
 			StatusLabel.Text = string.Empty;
+			RestoreControls();
 			return;
 		}
 
