@@ -41,6 +41,7 @@ internal sealed class BackgroundTaskForm : Form
         // 100 ms ticks; elapsedTicks counts them for the long-running prompt.
         t.Interval = 100;
         t.Tick += new EventHandler(timer_Tick);
+        this.FormClosed += delegate { StopTimer(); };
         t.Start();
         // Load bar function start
         this.job = job;
@@ -59,6 +60,10 @@ internal sealed class BackgroundTaskForm : Form
         if (disposing == true && this.components != null)
         {
             this.components.Dispose();
+        }
+        if (disposing == true)
+        {
+            StopTimer();
         }
         // Only a thread in the Running state is aborted; a sleeping or waiting worker is left
         // alive.
@@ -184,9 +189,9 @@ internal sealed class BackgroundTaskForm : Form
                 prompt = "Conversion is taking a long time to process.  Should we cancel the operation and show an error?\nNo indicates continue waiting.";
             }
             counter++;
-            // The No answer cancels the conversion here, not Yes, even though the prompt text
-            // reads the other way.
-            if (MessageBox.Show(prompt, StringResources.LookupString(1782690231), MessageBoxButtons.YesNo) == DialogResult.No)
+            // The Yes answer cancels the conversion here, as the prompt text
+            // reads.
+            if (MessageBox.Show(prompt, StringResources.LookupString(1782690231), MessageBoxButtons.YesNo) == DialogResult.Yes)
             {
                 try
                 {
