@@ -279,7 +279,7 @@ sealed class DatabaseAccess {
             String cmdText = StringResources.LookupString(1782627714) + integer +
                 StringResources.LookupString(1782640834) + firstSetting +
                 StringResources.LookupString(1782640693) + secondSetting +
-                StringResources.LookupString(1782627815) + m_volume +
+                StringResources.LookupString(1782627815) + m_volume.ToString(System.Globalization.CultureInfo.InvariantCulture) +
                 StringResources.LookupString(1782641561) + speed +
                 StringResources.LookupString(1782641543) + pitchValue +
                 StringResources.LookupString(1782642404) + m_currentSoundID;
