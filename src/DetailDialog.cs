@@ -302,6 +302,10 @@ using System.Xml;
                             segments.Add(m);
 
                             idx = t.IndexOf(StringResources.LookupString(1782655355));
+                            if (idx < 0)
+                            {
+                                return String.Empty;
+                            }
 
                             text = t.Substring(StringResources.LookupString(1782655245).Length, idx - StringResources.LookupString(1782655245).Length);
 							m = (DetailDialog.Segment)segments[segments.Count-1];
@@ -322,7 +326,7 @@ using System.Xml;
 						DetailDialog.Segment m = (DetailDialog.Segment)segments[i];
 						if (m.type == 1)
                         {
-							buf.Append(StringResources.LookupString(1782655245)).Append(m.text).Append(StringResources.LookupString(1782655343));
+							buf.Append(StringResources.LookupString(1782655245)).Append(System.Security.SecurityElement.Escape(m.text)).Append(StringResources.LookupString(1782655343));
 							if (i == 0)
 							{
 								buf.Append(StringResources.LookupString(1782698645));
@@ -330,7 +334,7 @@ using System.Xml;
 							else
 							{
 								DetailDialog.Segment M = (DetailDialog.Segment)segments[i - 1];
-								buf.Append(M.text);
+								buf.Append(System.Security.SecurityElement.Escape(M.text));
 							}
 							buf.Append(StringResources.LookupString(1782655334));
                         }
