@@ -123,7 +123,7 @@ internal sealed class DiffEngine {
     int frontWordRhsMatchedPosition = largestCoveredWordPosition + largestCoveredWordSize;
     int frontBkEndRhsMatchedPosition = matchedBkEndStartPosition + largestCoveredWordSize;
     //if there is something left on the right hand side of the match on both sides, go a level deeper
-    if (end1 > frontWordRhsMatchedPosition && end2 > frontBkEndRhsMatchedPosition) {
+    if (end1 >= frontWordRhsMatchedPosition && end2 >= frontBkEndRhsMatchedPosition) {
       MatchRegion(frontWordRhsMatchedPosition, end1, frontBkEndRhsMatchedPosition, end2);
     }
   }

@@ -48,6 +48,12 @@ public class ModelTests : TempFolderFixture
         Assert.AreEqual(second.OuterXml, PatchXmlCodec.ResolveElementAt(2, patches, baseLines).OuterXml);
         Assert.AreEqual(third.OuterXml, PatchXmlCodec.ResolveElementAt(3, patches, baseLines).OuterXml);
         Assert.Throws<ArgumentException>(() => PatchXmlCodec.ResolveElementAt(4, patches, baseLines));
+
+        // A line added before the last keeps that last line unchanged.
+        DiffEngine engine = new DiffEngine();
+        engine.CompareWithMode(new LineReader(new StringReader("a\nb\nd\n")), new LineReader(new StringReader("a\nb\nc\nd\n")), DiffMode.Thorough);
+        ArrayList hunks = engine.GetDifferences();
+        Assert.AreEqual(HunkKind.NoChange, ((DiffHunk)hunks[hunks.Count - 1]).GetKind());
     }
 
     [Test]
