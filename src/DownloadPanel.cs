@@ -143,6 +143,8 @@ internal sealed class DownloadPanel : System.Windows.Forms.UserControl
 		{
             try
             {
+                this.Invoke((MethodInvoker)delegate
+                {
                 int completeCount = 0;
                 foreach (DataGridViewRow dgv in NeedFileComplete.Rows)
                 {
@@ -163,6 +165,7 @@ internal sealed class DownloadPanel : System.Windows.Forms.UserControl
                     if (i >= NeedFileComplete.Rows.Count)
                     {
                         Logger.Warn("DataGridView下载项目没有和总任务列表保持共时。",hostDownloadItemList.Count + " 任务个数与 " + NeedFileComplete.Rows.Count + " 行数不等");
+                        isAllDownLoadComplete = true;
                         return;
                     }
                     DownloadItem item = hostDownloadItemList[i];
@@ -180,11 +183,13 @@ internal sealed class DownloadPanel : System.Windows.Forms.UserControl
                         NeedFileComplete.Rows[i].Cells[1].Value = 100;
                     }
                 }
+                });
                 Thread.Sleep(1000);
             }
             catch (Exception ex)
             {
                 Logger.Warn("可能网络中断,不能打开远程文件", ex);
+                isAllDownLoadComplete = true;
                 break;
             }
 		}
@@ -635,6 +640,7 @@ internal sealed class DownloadPanel : System.Windows.Forms.UserControl
         {
             if (NeedFileComplete.Rows[i] == NeedFileComplete.CurrentRow)
             {
+                hostDownloadItemList[i].Cancel();
                 NeedFileComplete.Rows.RemoveAt(i);
                 hostDownloadItemList.RemoveAt(i);
             }
