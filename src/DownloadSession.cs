@@ -63,6 +63,7 @@ internal sealed class DownloadSession
 			catch(System.IO.IOException e)
 			{
 				Logger.LogError(StringResources.LookupString(1782647187), e);
+				throw;
 			}
 			finally
 			{
