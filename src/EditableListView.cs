@@ -65,7 +65,12 @@ internal sealed class EditableListView : ListBaseControl {
     }
 
     private void m_oMenuSort_Click(object index, System.EventArgs e) {
-        SortRows();
+        try {
+            SortRows();
+        } catch (FormatException ex) {
+            Logger.logMessage(Logger.CATASTROPHIC, ex);
+            System.Windows.Forms.MessageBox.Show(ex.Message);
+        }
     }
 
     /// <summary>
