@@ -125,7 +125,7 @@ internal sealed class ExportTask : BackgroundJob
           dialog.SetPrompt(StringResources.LookupString(1782602076));
           dialog.SetText(b);
           dialog.SetReadOnly(true);
-          dialog.Show();
+          dialog.ShowDialog();
           state = TaskState.Failed;
           return;
         }
