@@ -353,7 +353,7 @@ sealed class DatabaseAccess {
             }
         }
     }
-    private static string EscapeSqlText(string value) {
+    internal static string EscapeSqlText(string value) {
         // Doubling single quotes keeps a value inside its SQL string literal. A null value passes
         // through as null.
         return value == null ? null : value.Replace("'", "''");

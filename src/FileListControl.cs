@@ -179,21 +179,21 @@ internal sealed class FileListControl : UserControl {
         OdbcConnection connection = null;
         try {
             connection = DatabaseAccess.OpenConnection();
-            string sql = StringResources.LookupString(1782640895) + fileName
+            string sql = StringResources.LookupString(1782640895) + DatabaseAccess.EscapeSqlText(fileName)
                 + StringResources.LookupString(1782640851) + label
                 + StringResources.LookupString(1782640834) + play
                 + StringResources.LookupString(1782640693) + comment
                 + StringResources.LookupString(1782640677) + vid
-                + StringResources.LookupString(1782640662) + score
+                + StringResources.LookupString(1782640662) + score.ToString(System.Globalization.CultureInfo.InvariantCulture)
                 + StringResources.LookupString(1782640765) + (authRequired ? StringResources.LookupString(1782687584) : StringResources.LookupString(1782701009))
-                + StringResources.LookupString(1782640739) + textFileName
-                + StringResources.LookupString(1782640711) + owner
-                + StringResources.LookupString(1782641590) + point
+                + StringResources.LookupString(1782640739) + DatabaseAccess.EscapeSqlText(textFileName)
+                + StringResources.LookupString(1782640711) + DatabaseAccess.EscapeSqlText(owner)
+                + StringResources.LookupString(1782641590) + point.ToString(System.Globalization.CultureInfo.InvariantCulture)
                 + StringResources.LookupString(1782641561) + minRevolution
                 + StringResources.LookupString(1782641558) + speechLength
                 + StringResources.LookupString(1782641543) + authFlag
-                + StringResources.LookupString(1782641643) + playLength
-                + StringResources.LookupString(1782641621) + description
+                + StringResources.LookupString(1782641643) + DatabaseAccess.EscapeSqlText(playLength)
+                + StringResources.LookupString(1782641621) + DatabaseAccess.EscapeSqlText(description)
                 + StringResources.LookupString(1782641471) + (responsible ? StringResources.LookupString(1782687584) : StringResources.LookupString(1782701009))
                 + StringResources.LookupString(1782642404) + versionNumber;
             OdbcCommand command = new OdbcCommand(sql, connection);
@@ -222,14 +222,14 @@ internal sealed class FileListControl : UserControl {
             sql.Append(StringResources.LookupString(1782641530));
             sql.Append(StringResources.LookupString(1782641474));
             sql.Append(StringResources.LookupString(1782641395));
-            sql.Append(StringResources.LookupString(1782641172)).Append(fileName);
+            sql.Append(StringResources.LookupString(1782641172)).Append(DatabaseAccess.EscapeSqlText(fileName));
             sql.Append(StringResources.LookupString(1782641158)).Append(label).Append(StringResources.LookupString(1782702016)).Append(vid);
-            sql.Append(StringResources.LookupString(1782702016)).Append(score).Append(StringResources.LookupString(1782702016)).Append(authRequired ? StringResources.LookupString(1782687584) : StringResources.LookupString(1782701009));
-            sql.Append(StringResources.LookupString(1782641265)).Append(textFileName);
-            sql.Append(StringResources.LookupString(1782641258)).Append(owner).Append(StringResources.LookupString(1782641158)).Append(versionNumber);
-            sql.Append(StringResources.LookupString(1782702016)).Append(point).Append(StringResources.LookupString(1782702016)).Append(minRevolution).Append(StringResources.LookupString(1782702016)).Append(speechLength);
+            sql.Append(StringResources.LookupString(1782702016)).Append(score.ToString(System.Globalization.CultureInfo.InvariantCulture)).Append(StringResources.LookupString(1782702016)).Append(authRequired ? StringResources.LookupString(1782687584) : StringResources.LookupString(1782701009));
+            sql.Append(StringResources.LookupString(1782641265)).Append(DatabaseAccess.EscapeSqlText(textFileName));
+            sql.Append(StringResources.LookupString(1782641258)).Append(DatabaseAccess.EscapeSqlText(owner)).Append(StringResources.LookupString(1782641158)).Append(versionNumber);
+            sql.Append(StringResources.LookupString(1782702016)).Append(point.ToString(System.Globalization.CultureInfo.InvariantCulture)).Append(StringResources.LookupString(1782702016)).Append(minRevolution).Append(StringResources.LookupString(1782702016)).Append(speechLength);
             sql.Append(StringResources.LookupString(1782702016)).Append(play).Append(StringResources.LookupString(1782702016)).Append(comment).Append(StringResources.LookupString(1782702016)).Append(authFlag);
-            sql.Append(StringResources.LookupString(1782641252)).Append(playLength).Append(StringResources.LookupString(1782641258)).Append(description).Append(StringResources.LookupString(1782641158));
+            sql.Append(StringResources.LookupString(1782641252)).Append(DatabaseAccess.EscapeSqlText(playLength)).Append(StringResources.LookupString(1782641258)).Append(DatabaseAccess.EscapeSqlText(description)).Append(StringResources.LookupString(1782641158));
             sql.Append(responsible ? StringResources.LookupString(1782687584) : StringResources.LookupString(1782701009)).Append(StringResources.LookupString(1782651965));
             OdbcCommand command = new OdbcCommand(sql.ToString(), connection);
             OdbcParameter parameter = new OdbcParameter();
@@ -719,7 +719,7 @@ internal sealed class FileListControl : UserControl {
         }
     }
     void searchFrom(string str, int startIndex) {
-        _serachWord=str;
+        _serachWord=str.ToLower();
         Boolean isfind = false;
         for(int i = startIndex; i < filesDataGridView.Rows.Count; i++) {
             DataGridViewRow _row = filesDataGridView.Rows[i];
