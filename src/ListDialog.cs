@@ -595,7 +595,7 @@ internal sealed class ListDialog : Form
         try
         {
             // double.Parse follows the current culture's decimal separator.
-            oCommand.Score = double.Parse(sPauseTime);
+            oCommand.Score = double.Parse(tbMinPauseTime.Text.Trim());
         }
 
         // if it's not a number, pop up error
@@ -621,8 +621,7 @@ internal sealed class ListDialog : Form
         // parse pause time as integer
         try
         {
-            // The same text is parsed again as an int, so "2.5" passes the Score parse but is
-            // rejected here; the pause must be a whole number.
+            // The pause is parsed as an int, so "2.5" is rejected here; it must be a whole number.
             oCommand.Multiplier = int.Parse(sPauseTime);
         }
 

@@ -696,7 +696,7 @@ public class WindowTests : TempFolderFixture
             Assert.AreSame(question, dialog.GetCurrentItem());
             CollectionAssert.AreEqual(new[] { "first", "second", "third" }, question.Options);
             CollectionAssert.AreEqual(new[] { 1 }, question.SelectedAnswers);
-            Assert.AreEqual(2.0, question.Score);
+            Assert.AreEqual(1.0, question.Score);
             Assert.AreEqual(3, question.MaxSelections);
         }
 
