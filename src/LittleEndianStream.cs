@@ -301,8 +301,8 @@ internal sealed class LittleEndianStream : Stream
       }
       else
       {
-        entry.SetLocalHeaderOffset(this.ReadInt32());
-        entry.SetCompressedSize(this.ReadInt32());
+        entry.SetLocalHeaderOffset((uint)this.ReadInt32());
+        entry.SetCompressedSize((uint)this.ReadInt32());
       }
     }
   }
