@@ -282,8 +282,13 @@ sealed class LoginDialog : Form
 
     private void AuthenticateWorker()
     {
-        string userName = this.txtAccount.Text.Trim();
-        string password = this.txtPassword.Text.Trim();
+        string userName = null;
+        string password = null;
+        this.Invoke((MethodInvoker)delegate
+        {
+            userName = this.txtAccount.Text.Trim();
+            password = this.txtPassword.Text.Trim();
+        });
 
         OtherWS svc = new OtherWS();
 
@@ -316,18 +321,24 @@ sealed class LoginDialog : Form
 
         LogWriter.WriteLog(StringResources.LookupString(1782625049) + ((System.DateTime.Now.Ticks - dtStart.Ticks) / 10000).ToString() + StringResources.LookupString(1782625035));
 
-        if (this.chkSaveAccount.Checked)
+        this.BeginInvoke((MethodInvoker)delegate
         {
-            if (!this.savedAccount.Equals(this.txtAccount.Text.Trim()) || !this.savedPassword.Equals(this.txtPassword.Text.Trim()))
+            if (this.authenticated && this.chkSaveAccount.Checked)
             {
-                DatabaseAccess.WriteLog(this.GetUserName(), this.txtPassword.Text.Trim());
+                if (!this.savedAccount.Equals(userName) || !this.savedPassword.Equals(password))
+                {
+                    DatabaseAccess.WriteLog(userName, password);
+                }
             }
-        }
 
-        this.DialogResult = System.Windows.Forms.DialogResult.OK;
-        this.Close();
-        this.progressTimer.Stop();
-        this.progressTimer.Dispose();
+            this.progressTimer.Stop();
+            this.progressTimer.Dispose();
+            if (this.authenticated)
+            {
+                this.DialogResult = System.Windows.Forms.DialogResult.OK;
+                this.Close();
+            }
+        });
     }
 
     private void ProgressTimerTick(object sender, EventArgs e)

@@ -445,6 +445,31 @@ public class WindowTests : TempFolderFixture
         Assert.IsFalse(account.AuthenticateUser("carol", "carol-pass"));
         Assert.IsTrue(account.AuthenticateUser("carol", "carol-new"));
         Assert.AreEqual(DialogResult.OK, change("carol-pass", "carol-pass"));
+
+        // A wrong password leaves the login dialog open for another try.
+        AppState.isLoggedIn = false;
+        using (new ModalCloser())
+        using (LoginDialog login = new LoginDialog(null))
+        {
+            login.Show();
+            Func<string, bool> logIn = password =>
+            {
+                Field<TextBox>(login, "txtAccount").Text = "carol";
+                Field<TextBox>(login, "txtPassword").Text = password;
+                Field<Button>(login, "okButton").PerformClick();
+                for (int wait = 0; wait < 300 && Field<System.Threading.Thread>(login, "loginThread").IsAlive; wait++)
+                {
+                    Application.DoEvents();
+                    System.Threading.Thread.Sleep(100);
+                }
+                Application.DoEvents();
+                return login.IsAuthenticated();
+            };
+            Assert.IsFalse(logIn("wrong"));
+            Assert.AreNotEqual(DialogResult.OK, login.DialogResult);
+            Assert.IsTrue(logIn("carol-pass"));
+            Assert.AreEqual(DialogResult.OK, login.DialogResult);
+        }
     }
 
     [Test]
