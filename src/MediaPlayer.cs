@@ -102,6 +102,7 @@ internal sealed class MediaPlayer
 		mciCommand = "close avtSpeech";
 		mciSendString( mciCommand, (StringBuilder)null, 0, System.IntPtr.Zero);
 		timer.Enabled = false;
+		hasFile = false;
 	}
 
 	internal void Close()
@@ -149,7 +150,7 @@ internal sealed class MediaPlayer
    /// <PARAM name="path"></PARAM>
     internal void Open(string path)
     {
-    	if( GetMode() == "playing" )
+    	if( hasFile )
 		{
 			Stop();
 		}
@@ -158,11 +159,11 @@ internal sealed class MediaPlayer
 		// Quotes are removed so the path cannot end the quoted MCI argument early. A null path
 		// becomes an empty file name.
 		mciCommand = "open \"" + (path ?? string.Empty).Replace("\"", string.Empty) + "\" type waveaudio alias avtSpeech";
-        // The return code is not checked, so hasFile is set even when the open failed.
-        mciSendString(mciCommand, (StringBuilder)null, 0, System.IntPtr.Zero);        
+        // hasFile is set only when the open succeeded.
+        long openResult = mciSendString(mciCommand, (StringBuilder)null, 0, System.IntPtr.Zero);        
 
 
-		hasFile = true;
+		hasFile = (int)openResult == 0;
 	}
 
 	internal void Resume()
@@ -186,7 +187,7 @@ internal sealed class MediaPlayer
 	internal void Seek(int _position)
     {
     	currentPosition = _position;
-        mciCommand = "setaudio avtSpeech volume to " + currentPosition.ToString();
+        mciCommand = "seek avtSpeech to " + currentPosition.ToString();
         mciSendString( mciCommand, (StringBuilder)null, 0, System.IntPtr.Zero );
     }
 	
@@ -225,7 +226,7 @@ internal sealed class MediaPlayer
 		// An empty mode reply means the alias is not open, so 0 is returned instead of parsing.
 		if( GetMode() != string.Empty )
 		{
-			mciSendString( "status avtSpeech position", bla, bla.Capacity, System.IntPtr.Zero );
+			mciSendString( "status avtSpeech length", bla, bla.Capacity, System.IntPtr.Zero );
 			return int.Parse( bla.ToString() );
 		}
 		return 0;
@@ -236,14 +237,14 @@ internal sealed class MediaPlayer
     /// </SUMMARY>
     internal void SetVolume(int _value)
     {
-		if(_value <= 1000)
+		if(_value >= 0 && _value <= 1000)
 		{
-			mciSendString("play avtSpeech from " + _value.ToString(), (StringBuilder)null, 0, System.IntPtr.Zero );
+			mciSendString("setaudio avtSpeech volume to " + _value.ToString(), (StringBuilder)null, 0, System.IntPtr.Zero );
 		}
 		else
 		{
-			// Values above 1000 are not sent; only a message box is shown.
-			MessageBox.Show("Position must be 0 - 1000" );
+			// Values outside 0 - 1000 are not sent; only a message box is shown.
+			MessageBox.Show("Volume must be 0 - 1000" );
 		}
 	}
 	
