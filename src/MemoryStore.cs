@@ -69,7 +69,9 @@ sealed class MemoryStore : IStore
 			// The base path is kept lower-case and the name is lowered only for this test, so the
 			// prefix match ignores case while the rest keeps its casing. With base "c:\\in", the
 			// name "C:\\In\\A.txt" leaves "\\A.txt".
-			if( basePath != null && lowerName.IndexOf( basePath ) == 0 )
+			if( basePath != null && lowerName.IndexOf( basePath ) == 0 &&
+				( lowerName.Length == basePath.Length || basePath.EndsWith( "/" ) || basePath.EndsWith( "\\" ) ||
+				  lowerName[basePath.Length] == '/' || lowerName[basePath.Length] == '\\' ) )
 				name = name.Substring( basePath.Length );
 
 			// Backslashes become '/' first, so the trimming and collapsing below only meet '/'.
