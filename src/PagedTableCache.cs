@@ -7,9 +7,9 @@ using System.Data;
 /// </summary>
 sealed class PagedTableCache {
 	/// <summary>
-	/// Static, so every new cache resets the page size for all instances.
+	/// Page size of this cache instance.
 	/// </summary>
-	static int countPerPage;
+	int countPerPage;
 	List<DataTable> cachedDatas;
 	ITableSource booker;
 	internal PagedTableCache(ITableSource b, int count) {
@@ -44,10 +44,10 @@ sealed class PagedTableCache {
 		return fillAndGetContent(startRow, field);
 	}
 	private void CheckAndAddData() {
-		// If LoadTable returned null, the Rows check below would throw.
+		// If LoadTable returned null, nothing is cached and no further page is loaded.
 		DataTable resultDts = booker.LoadTable(0, countPerPage);
 		if (resultDts != null && resultDts.Rows.Count > 0) cachedDatas.Add(resultDts);
-		if (resultDts.Rows.Count == countPerPage) {
+		if (resultDts != null && resultDts.Rows.Count == countPerPage) {
 			resultDts = booker.LoadTable(countPerPage, countPerPage);
 			if (resultDts != null && resultDts.Rows.Count > 0)
 				cachedDatas.Add(resultDts);
