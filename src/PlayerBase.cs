@@ -84,13 +84,10 @@ internal abstract partial class PlayerBase : IDisposable
             GetPlayState() != PlaybackState.Paused)
         {
             LogWriter.WriteLog("MediaPlayer.Media_PlayStateChange - " + GetPlayState());
+            if (GetPlayState() == PlaybackState.Stopped && PollTimer.Enabled != false)
+                PollTimer.Enabled = false;
             return;
         }
-
-        // Because of the early return above, Stopped never reaches this check, so the timer is not
-        // disabled here.
-        if (GetPlayState() == PlaybackState.Stopped && PollTimer.Enabled != false)
-            PollTimer.Enabled = false;
 
         PositionEventArgs args = new PositionEventArgs(GetPosition());
         // Copying is not done, so a handler removed between the check and the call could still
