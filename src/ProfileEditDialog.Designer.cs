@@ -109,6 +109,14 @@ internal ProfileEditDialog(bool localOnly, int grade, int accent, int major, int
 						break;
 					}
 				}
+				for (int i=0; i<needHelpComboBox.Items.Count; i++)
+				{
+					if (needId==Int32.Parse(((ComboItem)needHelpComboBox.Items[i]).Value))
+					{
+						needHelpComboBox.SelectedIndex=i;
+						break;
+					}
+				}
 				introTextBox.Text=intro;
 			}
 			catch (SoapException ex)
