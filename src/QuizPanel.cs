@@ -284,9 +284,7 @@ internal sealed class QuizPanel : UserControl {
 				// The first option starts checked, so a submit with no user action still records
 				// option A.
 				bool flag7 = i == 0;
-				if (flag7) {
-					checkBox.Checked = true;
-				}
+				checkBox.Checked = flag7;
 			} else {
 				checkBox.Visible = false;
 				radioButton.Visible = true;
