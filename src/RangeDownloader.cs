@@ -42,8 +42,8 @@ internal sealed class RangeDownloader : ByteRange
         // 一个完整的请求应该包含起始点信息。
         try
         {
-            // A range already at End makes no request at all, so finished stays false.
-            if (tempPos < End)
+            // A range already past End makes no request at all, so finished stays false.
+            if (tempPos <= End)
             {
                 if (this.taskFile.GetSourcePath().ToLower().StartsWith(@"http://"))
                 {
@@ -70,7 +70,7 @@ internal sealed class RangeDownloader : ByteRange
                 int temp1 = 0;
                 while (true)
                 {
-                    if (tempPos >= End)
+                    if (tempPos > End)
                     {
                         finished = true;
                         break;
@@ -97,12 +97,14 @@ internal sealed class RangeDownloader : ByteRange
                     this.hasWorks = true;
                     tempPos += temp1;
                     written += temp1;
-                    // After a cut, tempPos would be End + 1. Holding it at End makes the loop's
-                    // exit test pass on the next pass.
+                    // Once the byte at End is written, tempPos would be End + 1. It is held at End
+                    // and the loop ends.
                     if (tempPos > End)
                     {
                         // 可能出现死循环！tempPos超过包长的情形。
                         tempPos = End;
+                        finished = true;
+                        break;
                     }
                 }
             }

@@ -68,6 +68,15 @@ public class StateTests : TempFolderFixture
         Assert.IsTrue(done.WaitOne(30000));
         Assert.IsTrue(item.IsFinished());
         Assert.AreEqual(data, File.ReadAllBytes(downloaded));
+
+        // A file of one byte is one range whose start is its end.
+        byte[] one = RandomData(1);
+        DownloadItem single = new DownloadItem(new DownloadSession(Publish(one, out md5), folder, string.Empty), 3);
+        done.Reset();
+        single.AddCompletedHandler(delegate(object sender, FileEntry e) { downloaded = e.GetText(); done.Set(); });
+        single.EnsureWorkerStarted();
+        Assert.IsTrue(done.WaitOne(10000));
+        Assert.AreEqual(one, File.ReadAllBytes(downloaded));
     }
 
     [Test]
