@@ -294,7 +294,7 @@ internal sealed class RecordListView : ListBaseControl
                            kind == ItemKind.QuestionOptionsAnswer)
                         {
                            OptionsQuestion question = (OptionsQuestion)element;
-                           if(question.Priority < 0)
+                           if(question.MinSelections < 0)
                            {
                               return editor.GetStepIndex();
                            }
@@ -543,8 +543,8 @@ internal sealed class RecordListView : ListBaseControl
             lines = (SubtitleLine[])listTemp.ToArray(typeof(SubtitleLine));
             layout.SetLines(lines);
             statusStripMessageLabel.Text = StringResources.LookupString(1782641808);
-            // Starts at lineIndex + 2 because the two new parts take lineIndex and lineIndex + 1.
-            ShiftCellsInRow(lineIndex + 2, i, true);
+            // Starts at lineIndex + 1 because every old line from lineIndex + 1 on moves up by one.
+            ShiftCellsInRow(lineIndex + 1, i, true);
             // The row grows by one cell, so its range ends one step later.
             rowPanel.AddItems(firstStepInRow, lastStepInRow + 1, lines);
             statusStripMessageLabel.Text = StringResources.LookupString(1782641797);
