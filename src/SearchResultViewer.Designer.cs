@@ -43,6 +43,8 @@ internal sealed class SearchResultViewer : System.Windows.Forms.UserControl
 		contentTextBox.HideSelection=false;
 		
 		int index=spanListBox.SelectedIndex;
+		if (index<0)
+			return;
 		// highlight text
 		contentTextBox.Select(spans[index].Start, spans[index].Text.Length);
 		selectionLabel.Text=StringResources.LookupString(1782661629) + spans[index].Category;
