@@ -262,13 +262,15 @@ internal sealed class ServiceHelper
                 LogWriter.WriteLog("还没有将MP3上传");
                 fileService.updateFileWithVersion(File.ReadAllBytes(wavfilepath), Path.GetFileName(wavfilepath), end, start, renameFile,
                     level, normal, accent);
-                // This success message ignores isSilent and always shows.
-                MessageBox.Show("资料添加成功.");
+                // This success message shows only when not silent.
+                if (!isSilent)
+                {
+                    MessageBox.Show("资料添加成功.");
+                }
             }
             catch (SoapException ex)
             {
-                // This failure message also ignores isSilent.
-                MessageBox.Show("发生异常的函数:ServiceHelper.UploadFileToService\r\n资料添加不成功." + ex.Message);
+                ExportTask.ShowMessage("发生异常的函数:ServiceHelper.UploadFileToService\r\n资料添加不成功." + ex.Message, isSilent);
                 File.Delete(wavfilepath);
                 return false;
             }
