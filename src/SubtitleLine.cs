@@ -1557,7 +1557,7 @@ internal sealed class SubtitleLine
 				p[i].SyncStartWithPrevious(p, i, lines);
 				p[i].ResolveEndPosition(lines, m, p, i);
 			}
-			else if (i < p.Length - 1 && p[i].FirstLine() >= 0 && p[i+1].FirstLine() >= 0)
+			else if (i < p.Length - 1 && p[i].FirstLine() >= 0 && p[i+1] != null && p[i+1].FirstLine() >= 0)
 			{
 				p[i].SyncEndWithNext(p, i, lines);
 				p[i].ResolveEndPosition(lines, m, p, i);
@@ -1585,7 +1585,7 @@ internal sealed class SubtitleLine
 				{
 					p[i].ResolveEndPosition(lines, m, p, i);
 				}
-				else if (i > 0 && i < p.Length - 1 && p[i-1] != null && p[i-1].LastLine() >= 0 && p[i+1].FirstLine() >= 0)
+				else if (i > 0 && i < p.Length - 1 && p[i-1] != null && p[i-1].LastLine() >= 0 && p[i+1] != null && p[i+1].FirstLine() >= 0)
 				{
 					// start right after the previous part
 					if (p[i-1].LastWord() == lines[p[i-1].LastLine()].Words().Length - 1)
@@ -1621,6 +1621,7 @@ internal sealed class SubtitleLine
 	internal void AlignReferenceWords()
 	{
 		String[] base_text = referenceText.Split(StringResources.LookupString(1782698645).ToCharArray());
+		Words();
 		SequenceAligner compare = null;
 		// The longer word list is always passed first. The aligner result is not kept in either
 		// branch, so only side effects of Align() matter.
