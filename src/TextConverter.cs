@@ -22,7 +22,7 @@ sealed class TextConverter
 			string sDecimal = sNum.Substring( index+1 );
 			// The cast truncates toward zero, so -3.25 reads its integer part as -3, which becomes
 			// "負三".
-			StringBuilder sRet = new StringBuilder( ToWords( (int)num ) );
+			StringBuilder sRet = new StringBuilder( ( num < 0 && (int)num == 0 ? "負" : "" ) + ToWords( (int)num ) );
 
 			sRet.Append( "點" );
 			for( int i=0; i<sDecimal.Length; i++ )
@@ -54,6 +54,8 @@ sealed class TextConverter
 	/// </summary>
 	private static string TranslateNumber( int number )
 	{
+		if( number == int.MinValue )
+			return "負" + TranslateNumber( -(number / 1000000000) ) + "十億虛" + TranslateNumber( -(number % 1000000000) );
 		if( number < 0 )
 			return "負" + TranslateNumber( -number );
 		if( number == 0 )
