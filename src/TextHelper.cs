@@ -137,13 +137,12 @@ internal sealed class TextHelper
                 arrayList.Add(line + Environment.NewLine);
             }
             // When the text does not end in a line break, the newline added to the last line is
-            // removed again; the cut of 2 characters assumes Environment.NewLine is two characters
-            // long.
+            // removed again; the cut is as long as Environment.NewLine.
             if (!text.EndsWith(StringResources.LookupString(1782701049)) && !text.EndsWith(Environment.NewLine))
             {
                 // Requires at least one line in the list, which holds because the empty text case
                 // returned above.
-                arrayList[arrayList.Count - 1] = arrayList[arrayList.Count - 1].Substring(0, arrayList[arrayList.Count - 1].Length - 2);
+                arrayList[arrayList.Count - 1] = arrayList[arrayList.Count - 1].Substring(0, arrayList[arrayList.Count - 1].Length - Environment.NewLine.Length);
             }
             char[] splitChar = StringResources.LookupString(1782698645).ToCharArray();
             foreach (string lineString in arrayList)
