@@ -388,8 +388,7 @@ public class WindowTests : TempFolderFixture
             panel.DownloadVersion(id, 2, "talk");
             // Where the File list opens a stored transcript from (FileListControl).
             string unpacked = AppState.settings.storageFolder + "\\" + "talk.ar";
-            for (int wait = 0; wait < 300 && !File.Exists(unpacked); wait++)
-                System.Threading.Thread.Sleep(100);
+            Assert.IsTrue(Field<System.Threading.Thread>(Field<List<DownloadItem>>(panel, "hostDownloadItemList")[0], "controllerThread").Join(30000));
             Assert.AreEqual("<lyrics/>", File.ReadAllText(unpacked));
             Assert.IsEmpty(Directory.GetFiles(folder, "*.frm"));
 
