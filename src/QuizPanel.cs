@@ -225,10 +225,8 @@ internal sealed class QuizPanel : UserControl {
 	/// running.
 	/// </summary>
 	internal void PauseCountdown() {
-		bool flag = this.timer == null;
-		if (!flag) {
-			bool flag2 = !this.timer.Enabled;
-			if (!flag2) {
+		if (this.timer != null) {
+			if (this.timer.Enabled) {
 				LogWriter.WriteLog(StringResources.LookupString(1782670169) + this.question.GetIndex());
 				this.timer.Enabled = false;
 			}
@@ -240,31 +238,26 @@ internal sealed class QuizPanel : UserControl {
 		this.timer.Enabled = false;
 		this.correctLabel.Text = string.Empty;
 		this.selectionLabel.Text = string.Empty;
-		bool flag = this.showText;
-		if (flag) {
+		if (this.showText) {
 			StringBuilder stringBuilder = new StringBuilder(100);
 			stringBuilder.Append(this.question.PendingIndex);
-			bool flag2 = this.question.HasScore;
-			if (flag2) {
+			if (this.question.HasScore) {
 				stringBuilder.Append(StringResources.LookupString(1782670002)).Append(this.question.MaxSelections);
 			}
-			bool flag3 = this.question.ShowText && this.question.Prompt != null && this.question.Prompt.Length > 0;
-			if (flag3) {
+			if (this.question.ShowText && this.question.Prompt != null && this.question.Prompt.Length > 0) {
 				stringBuilder.Append(this.question.Prompt);
 			}
 			this.questionLabel.Text = stringBuilder.ToString();
 		} else {
-			StringBuilder stringBuilder2 = new StringBuilder(100);
-			stringBuilder2.Append(this.question.PendingIndex);
-			bool flag4 = this.question.HasScore;
-			if (flag4) {
-				stringBuilder2.Append(StringResources.LookupString(1782670002)).Append(this.question.MaxSelections);
+			StringBuilder stringBuilder = new StringBuilder(100);
+			stringBuilder.Append(this.question.PendingIndex);
+			if (this.question.HasScore) {
+				stringBuilder.Append(StringResources.LookupString(1782670002)).Append(this.question.MaxSelections);
 			}
-			bool flag5 = this.question.Prompt != null && this.question.Prompt.Length > 0;
-			if (flag5) {
-				stringBuilder2.Append(this.question.Prompt);
+			if (this.question.Prompt != null && this.question.Prompt.Length > 0) {
+				stringBuilder.Append(this.question.Prompt);
 			}
-			this.questionLabel.Text = stringBuilder2.ToString();
+			this.questionLabel.Text = stringBuilder.ToString();
 		}
 		// There are five slots, A to E, found by a name prefix plus the letter (65 is 'A').
 		// Control names must keep that pattern, and a question may have at most five options.
@@ -277,27 +270,23 @@ internal sealed class QuizPanel : UserControl {
 			RadioButton radioButton = (RadioButton)this.Controls[StringResources.LookupString(1782669962) + c];
 			// Checkboxes are used only when more than one answer is already recorded. Otherwise
 			// radio buttons are used. Submit makes the same choice, so the two must stay in step.
-			bool flag6 = this.question.SelectedAnswers.Count > 1;
-			if (flag6) {
+			if (this.question.SelectedAnswers.Count > 1) {
 				checkBox.Visible = true;
 				radioButton.Visible = false;
 				// The first option starts checked, so a submit with no user action still records
 				// option A.
-				bool flag7 = i == 0;
-				checkBox.Checked = flag7;
+				checkBox.Checked = i == 0;
 			} else {
 				checkBox.Visible = false;
 				radioButton.Visible = true;
-				bool flag8 = i == 0;
-				if (flag8) {
+				if (i == 0) {
 					radioButton.Checked = true;
 				}
 			}
 		}
 		// Slots past the last option are hidden so that choices from an earlier question do not
 		// stay visible.
-		bool flag9 = this.question.Options.Count < 5;
-		if (flag9) {
+		if (this.question.Options.Count < 5) {
 			for (int j = this.question.Options.Count; j < 5; j++) {
 				char c2 = (char)(65 + j);
 				Label label2 = (Label)this.Controls[StringResources.LookupString(1782670323) + c2];
@@ -309,8 +298,7 @@ internal sealed class QuizPanel : UserControl {
 			}
 		}
 		// The picks and the correct answers are shown only when the question text is not shown.
-		bool flag10 = this.showSelection && !this.showText;
-		if (flag10) {
+		if (this.showSelection && !this.showText) {
 			this.selectionCaptionLabel.Visible = true;
 			this.selectionLabel.Visible = true;
 			for (int k = 0; k < this.question.SelectedAnswers.Count; k++) {
@@ -320,8 +308,7 @@ internal sealed class QuizPanel : UserControl {
 			this.selectionCaptionLabel.Visible = false;
 			this.selectionLabel.Visible = false;
 		}
-		bool flag11 = this.showCorrect && this.question.CorrectAnswers != null && !this.showText;
-		if (flag11) {
+		if (this.showCorrect && this.question.CorrectAnswers != null && !this.showText) {
 			this.correctCaptionLabel.Visible = true;
 			this.correctLabel.Visible = true;
 			for (int l = 0; l < this.question.CorrectAnswers.Count; l++) {
@@ -363,14 +350,12 @@ internal sealed class QuizPanel : UserControl {
 	/// The list is created if it is null.
 	/// </summary>
 	internal void Submit() {
-		bool flag = this.question.CorrectAnswers == null;
-		if (flag) {
+		if (this.question.CorrectAnswers == null) {
 			this.question.CorrectAnswers = new List<int>();
 		} else {
 			this.question.CorrectAnswers.Clear();
 		}
-		bool flag2 = this.question.SelectedAnswers == null;
-		if (flag2) {
+		if (this.question.SelectedAnswers == null) {
 			Logger.ShowMessage(StringResources.LookupString(1782669957), string.Empty);
 		}
 		// Indices are zero based: A is 0, so picking B and D stores 1 and 3.
@@ -378,10 +363,8 @@ internal sealed class QuizPanel : UserControl {
 			char c = (char)(65 + i);
 			CheckBox checkBox = (CheckBox)this.Controls[StringResources.LookupString(1782669968) + c];
 			RadioButton radioButton = (RadioButton)this.Controls[StringResources.LookupString(1782669962) + c];
-			bool flag3 = this.question.SelectedAnswers.Count > 1;
-			if (flag3) {
-				bool flag4 = checkBox.Checked;
-				if (flag4) {
+			if (this.question.SelectedAnswers.Count > 1) {
+				if (checkBox.Checked) {
 					this.question.CorrectAnswers.Add(i);
 				}
 			} else {
@@ -391,8 +374,7 @@ internal sealed class QuizPanel : UserControl {
 				}
 			}
 		}
-		bool flag5 = this.timer != null;
-		if (flag5) {
+		if (this.timer != null) {
 			this.timer.Enabled = false;
 		}
 		// This hands control back to the hosting player, which must have been set by ShowQuestion.
