@@ -415,7 +415,7 @@ internal sealed class WaveformView : UserControl {
 		// samples per pixel
 		this.extraValue = (int)(this.viSoFile.Samples().Length / graphics.VisibleClipBounds.Width / (this.vScrollBar1.Maximum + 1) * this.vScrollBar1.LargeChange);
 		// middle of height
-		int num = (int)visibleClipBounds.Height / 2;
+		int middleY = (int)visibleClipBounds.Height / 2;
 		// Left edge of the view in samples: the scroll range splits the file into Maximum+1 equal
 		// pages. For example, 441000 samples, Maximum 20 and Value 7 give 7*441000/21 = 147000.
 		this.lastUpperLeftValue = (long)this.vScrollBar1.Value * (long)this.viSoFile.Samples().Length / (this.vScrollBar1.Maximum + 1);
@@ -436,48 +436,48 @@ internal sealed class WaveformView : UserControl {
 				if (index < this.viSoFile.Samples().Length) {
 					// A sample plus 16384 is scaled by height/32768. Level 0 lands on the middle
 					// line, because the transform above flips the y axis.
-					int num7 = (int)((this.viSoFile.Samples()[index] + 16384) * visibleClipBounds.Height / 32768f);
-					graphics.DrawLine(pen, i, num, i, num7);
+					int sampleY = (int)((this.viSoFile.Samples()[index] + 16384) * visibleClipBounds.Height / 32768f);
+					graphics.DrawLine(pen, i, middleY, i, sampleY);
 				}
 			}
 			else {
-				int num3 = -999999999;
-				int num4 = 999999999;
+				int highest = -999999999;
+				int lowest = 999999999;
 				// Pixel i covers samples i*extraValue up to (i+1)*extraValue-1 from the left edge.
 				// Only the largest and smallest of them are kept, so peaks stay visible when
 				// zoomed out.
 				for (int j = i * this.extraValue; j < (this.extraValue * (i + 1)); j++) {
-					long num6 = this.lastUpperLeftValue + j;
+					long sampleIndex = this.lastUpperLeftValue + j;
 					// skip if index is too big
-					if (num6 >= this.viSoFile.Samples().Length) {
+					if (sampleIndex >= this.viSoFile.Samples().Length) {
 						break;
 					}
 					try {
-						if (this.viSoFile.Samples()[num6] > num3) {
-							num3 = this.viSoFile.Samples()[num6];
+						if (this.viSoFile.Samples()[sampleIndex] > highest) {
+							highest = this.viSoFile.Samples()[sampleIndex];
 						}
-						if (this.viSoFile.Samples()[num6] < num4) {
-							num4 = this.viSoFile.Samples()[num6];
+						if (this.viSoFile.Samples()[sampleIndex] < lowest) {
+							lowest = this.viSoFile.Samples()[sampleIndex];
 						}
 					}
 					catch (IndexOutOfRangeException exception) {
 						Logger.StackTrace(StringResources.LookupString(1782621564), exception);
 						System.Console.Error.WriteLine(exception.StackTrace);
-						MessageBox.Show(StringResources.LookupString(1782656019) + num6 + StringResources.LookupString(1782621533) + this.viSoFile.Samples().Length + StringResources.LookupString(1782621516));
+						MessageBox.Show(StringResources.LookupString(1782656019) + sampleIndex + StringResources.LookupString(1782621533) + this.viSoFile.Samples().Length + StringResources.LookupString(1782621516));
 					}
 				}
-				int y = (int) (((num3 + 16384) * visibleClipBounds.Height) / 32768f);
-				int num8 = (int) (((num4 + 16384) * visibleClipBounds.Height) / 32768f);
+				int highY = (int) (((highest + 16384) * visibleClipBounds.Height) / 32768f);
+				int lowY = (int) (((lowest + 16384) * visibleClipBounds.Height) / 32768f);
 				// When the whole column is below zero, the top end is clamped to the middle line.
 				// When the whole column is above zero, the bottom end is clamped to it. This way
 				// every column touches the centre.
-				if (num3 < 0) {
-					y = num;
+				if (highest < 0) {
+					highY = middleY;
 				}
-				else if (num4 > 0) {
-					num8 = num;
+				else if (lowest > 0) {
+					lowY = middleY;
 				}
-				graphics.DrawLine(pen, i, num8, i, y);
+				graphics.DrawLine(pen, i, lowY, i, highY);
 			}
 			// For two channel data every second pixel column is skipped.
 			if (this.viSoFile.Channels() == 2) {
@@ -551,14 +551,14 @@ internal sealed class WaveformView : UserControl {
 		graphics.DrawLine(pen, 0f, 10f, visibleClipBounds.Width, 10f);
 		long value = 0L;
 		// left most time
-		int num2 = (int)(this.lastUpperLeftValue / (long)this.viSoFile.RateHz());
+		int second = (int)(this.lastUpperLeftValue / (long)this.viSoFile.RateHz());
 		// The first mark goes on the first whole second at or after the left edge.
-		if (num2 * (long)this.viSoFile.RateHz() < this.lastUpperLeftValue) {
-			num2++;
-			value = (int)this.viSoFile.RateHz() * num2;
+		if (second * (long)this.viSoFile.RateHz() < this.lastUpperLeftValue) {
+			second++;
+			value = (int)this.viSoFile.RateHz() * second;
 		}
 		else {
-			value = (int)(num2 * (long)this.viSoFile.RateHz());
+			value = (int)(second * (long)this.viSoFile.RateHz());
 		}
 		Font font = new Font(StringResources.LookupString(1782621440), 10f);
 		SolidBrush brush = new SolidBrush(Color.Black);
@@ -566,52 +566,52 @@ internal sealed class WaveformView : UserControl {
 			return;
 		}
 		// length consumed by one second
-		int num3 = (int)this.viSoFile.RateHz() / this.extraValue;
+		int secondWidth = (int)this.viSoFile.RateHz() / this.extraValue;
 		int x = (int)(value - this.lastUpperLeftValue) / this.extraValue;
 		// drawing marks per seconds
 		while (x < graphics.VisibleClipBounds.Width) {
 
 			graphics.DrawLine(pen, x, 5, x, 15);
-			graphics.DrawString(System.Convert.ToString(num2), font, brush, x, 16f);
-			num2++;
-			x += num3;
+			graphics.DrawString(System.Convert.ToString(second), font, brush, x, 16f);
+			second++;
+			x += secondWidth;
 		}
 		graphics.DrawLine(pen, 15f, 0f, 15f, visibleClipBounds.Height);
 
 		// height of a half
-		int num4 = (int)(visibleClipBounds.Height / 2f);
+		int tickY = (int)(visibleClipBounds.Height / 2f);
 		// A level tick every 2048 units, which is 1/16 of the 32768 range shown over the full
 		// height. Only every second tick is labelled.
-		int num6 = (int) ((visibleClipBounds.Height * 2048f) / 32768f);
-		int num7 = 0;
+		int tickSpacing = (int) ((visibleClipBounds.Height * 2048f) / 32768f);
+		int tickCount = 0;
 		while (true) {
-			num4 -= num6;
-			num7++;
-			if (num4 <= 0) {
+			tickY -= tickSpacing;
+			tickCount++;
+			if (tickY <= 0) {
 				break;
 			}
-			if ((num7 % 2) == 0) {
-				graphics.DrawString((num7 / 2).ToString(), font, brush, 21f, (float)(num4 - 10));
-				graphics.DrawLine(pen, 10, num4, 20, num4);
+			if ((tickCount % 2) == 0) {
+				graphics.DrawString((tickCount / 2).ToString(), font, brush, 21f, (float)(tickY - 10));
+				graphics.DrawLine(pen, 10, tickY, 20, tickY);
 			}
 			else {
-				graphics.DrawLine(pen, 13, num4, 17, num4);
+				graphics.DrawLine(pen, 13, tickY, 17, tickY);
 			}
 		}
-		num4 = (int)(visibleClipBounds.Height / 2f);
-		num7 = 0;
+		tickY = (int)(visibleClipBounds.Height / 2f);
+		tickCount = 0;
 		while (true) {
-			num4 += num6;
-			num7++;
-			if (num4 >= visibleClipBounds.Height) {
+			tickY += tickSpacing;
+			tickCount++;
+			if (tickY >= visibleClipBounds.Height) {
 				break;
 			}
-			if ((num7 % 2) == 0) {
-				graphics.DrawString((-num7 / 2).ToString(), font, brush, 21f, (float)(num4 - 10));
-				graphics.DrawLine(pen, 10, num4, 20, num4);
+			if ((tickCount % 2) == 0) {
+				graphics.DrawString((-tickCount / 2).ToString(), font, brush, 21f, (float)(tickY - 10));
+				graphics.DrawLine(pen, 10, tickY, 20, tickY);
 			}
 			else {
-				graphics.DrawLine(pen, 13, num4, 17, num4);
+				graphics.DrawLine(pen, 13, tickY, 17, tickY);
 			}
 		}
 		pen.Dispose();
