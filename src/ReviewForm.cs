@@ -28,10 +28,10 @@ internal sealed class ReviewForm : Form
     internal ReviewForm(List<RangeEntry> sUsers)
     {
         Users = sUsers;
-        int num = 0;
+        int finishedCount = 0;
         // Grid and labels exist only after this call, so it must run before the rows are filled.
         InitializeComponent();
-        int num2 = 0;
+        int keySum = 0;
 
         foreach (RangeEntry user in Users)
         {
@@ -46,11 +46,11 @@ internal sealed class ReviewForm : Form
 
             if (user.GetSource().SelectedAnswers != null && user.GetSource().SelectedAnswers.Count > 0)
             {
-                int[] _somethingistdazwischen = user.GetSource().SelectedAnswers.ToArray();
-                for (var i = 0; i < _somethingistdazwischen.Length; i++)
+                int[] selected = user.GetSource().SelectedAnswers.ToArray();
+                for (var i = 0; i < selected.Length; i++)
                 {
                     // Maps each number to a letter from A: 0 gives "A", 2 gives "C".
-                    Falsche.Append((char)(65 + _somethingistdazwischen[i])).Append(StringResources.LookupString(1782702016));
+                    Falsche.Append((char)(65 + selected[i])).Append(StringResources.LookupString(1782702016));
                 }
                 // Drops the last character, which comes from the separator after the final letter;
                 // the non-empty check above keeps this off an empty builder.
@@ -62,10 +62,10 @@ internal sealed class ReviewForm : Form
             }
 
             var Weg = new System.Text.StringBuilder(10);
-            int[] _somethingmorestuff = user.GetSource().CorrectAnswers == null ? new int[0] : user.GetSource().CorrectAnswers.ToArray();
-            for (var i = 0; i < _somethingmorestuff.Length; i++)
+            int[] correct = user.GetSource().CorrectAnswers == null ? new int[0] : user.GetSource().CorrectAnswers.ToArray();
+            for (var i = 0; i < correct.Length; i++)
             {
-                Weg.Append((char)(65 + _somethingmorestuff[i])).Append(StringResources.LookupString(1782702016));
+                Weg.Append((char)(65 + correct[i])).Append(StringResources.LookupString(1782702016));
             }
             if (Weg.Length > 0)
                 Weg.Remove(Weg.Length - 1, 1);
@@ -78,13 +78,13 @@ internal sealed class ReviewForm : Form
             // total counts every entry.
             if (user.GetSource().AnswersAreCorrect())
             {
-                num++;
-                num2 = num2 + user.GetSource().Multiplier;
+                finishedCount++;
+                keySum = keySum + user.GetSource().Multiplier;
             }
         }
         lblGesamt.Text = Users.Count.ToString();
-        lblEntdeckt.Text = num.ToString();
-        label5.Text = num2.ToString();
+        lblEntdeckt.Text = finishedCount.ToString();
+        label5.Text = keySum.ToString();
     }
 
     private void btnSchließen_Click(object sender, EventArgs e)

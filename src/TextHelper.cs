@@ -405,34 +405,34 @@ internal sealed class TextHelper
                     length--;
                     continue;
                 }
-                int num = i + 1;
+                int next = i + 1;
                 // Every following equal word is nulled and subtracted from length; for "b a b" the
                 // sorted "a b b" keeps "a" and one "b", so length ends at 2.
-                while (num < sourceArray.Length && sourceArray[i].Equals(sourceArray[num]))
+                while (next < sourceArray.Length && sourceArray[i].Equals(sourceArray[next]))
                 {
-                    sourceArray[num] = null;
+                    sourceArray[next] = null;
                     length--;
-                    num++;
+                    next++;
                 }
                 // Skips past the run of duplicates; the loop's i++ then lands on the next distinct
                 // word.
-                i = num - 1;
+                i = next - 1;
             }
         }
         // length now equals the number of non-null entries, so the copy fills the array exactly.
-        string[] strArray2 = new string[length];
-        int num3 = 0;
-        int num4 = 0;
-        while (num3 < sourceArray.Length)
+        string[] distinct = new string[length];
+        int readIndex = 0;
+        int writeIndex = 0;
+        while (readIndex < sourceArray.Length)
         {
-            if (sourceArray[num3] != null)
+            if (sourceArray[readIndex] != null)
             {
-                strArray2[num4] = sourceArray[num3];
-                num4++;
+                distinct[writeIndex] = sourceArray[readIndex];
+                writeIndex++;
             }
-            num3++;
+            readIndex++;
         }
-        return strArray2;
+        return distinct;
     }
 
     /// <summary>
