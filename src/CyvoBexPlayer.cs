@@ -1477,14 +1477,14 @@ internal sealed partial class AudioTextPlayer : UserControl
         questionDetailPanel.PauseCountdown();
         questionDetailPanel.Visible = false;
 
-        double x5 = player.GetPosition() + 5;
-        if (x5 > player.Duration())
+        double target = player.GetPosition() + 5;
+        if (target > player.Duration())
         {
             player.SetPosition(player.Duration());
         }
         else
         {
-            player.SetPosition(x5);
+            player.SetPosition(target);
         }
 
         if (player.GetPlayState() == PlaybackState.Paused ||
@@ -1504,14 +1504,14 @@ internal sealed partial class AudioTextPlayer : UserControl
         {
             player.Play();
         }
-        double x5 = player.GetPosition() - 5;
-        if (x5 < 0)
+        double target = player.GetPosition() - 5;
+        if (target < 0)
         {
-            x5 = 0;
+            target = 0;
         }
         questionDetailPanel.PauseCountdown();
         questionDetailPanel.Visible = false;
-        player.SetPosition(x5);
+        player.SetPosition(target);
     }
 
     private void OnClearAnsLinks(object sender, EventArgs e)

@@ -213,24 +213,24 @@ sealed class DatabaseAccess {
     /// 把从数据库中获得的语言菜单进行调整
     /// </summary>
     private static void MoveRegionsToFront() {
-        System.Collections.Generic.List<ComboItem> vlaues = new System.Collections.Generic.List<ComboItem>(AppState.pendingItems.Count);
+        System.Collections.Generic.List<ComboItem> values = new System.Collections.Generic.List<ComboItem>(AppState.pendingItems.Count);
         for (int i = 0; i < AppState.pendingItems.Count; i++) {
             if (AppState.pendingItems[i].Value.Equals(StringResources.LookupString(1782638359)) || AppState.pendingItems[i].Value.Equals(StringResources.LookupString(1782638441)) ||
                 AppState.pendingItems[i].Value.Equals(StringResources.LookupString(1782638416)) || AppState.pendingItems[i].Value.Equals(StringResources.LookupString(1782612545)) ||
                 AppState.pendingItems[i].Value.Equals(StringResources.LookupString(1782627769)) || AppState.pendingItems[i].Value.Equals(StringResources.LookupString(1782627760)) ||
                 AppState.pendingItems[i].Value.Equals(StringResources.LookupString(1782627754)) || AppState.pendingItems[i].Value.Equals(StringResources.LookupString(1782627748)) ||
                 AppState.pendingItems[i].Value.Equals(StringResources.LookupString(1782627742)) || AppState.pendingItems[i].Value.Equals(StringResources.LookupString(1782627720))) {
-                vlaues.Add(AppState.pendingItems[i]);
+                values.Add(AppState.pendingItems[i]);
                 // The index is decremented after RemoveAt so that the item which shifted into this
                 // slot is checked too.
                 AppState.pendingItems.RemoveAt(i);
                 i--;
             }
         }
-        vlaues.AddRange(AppState.pendingItems);
+        values.AddRange(AppState.pendingItems);
         // The list is replaced by a new instance. Any reference to the old list taken before this
         // point no longer sees the result.
-        AppState.pendingItems = vlaues;
+        AppState.pendingItems = values;
     }
     /// <summary>
     /// 执行不需要返回数据的数据库操作

@@ -719,13 +719,13 @@ internal sealed class FileListControl : UserControl {
         }
     }
     void searchFrom(string str, int startIndex) {
-        _serachWord=str.ToLower();
+        _searchWord=str.ToLower();
         Boolean isfind = false;
         for(int i = startIndex; i < filesDataGridView.Rows.Count; i++) {
             DataGridViewRow _row = filesDataGridView.Rows[i];
-            if(_row.Cells[12].Value.ToString().ToLower().IndexOf(_serachWord) >= 0
-            || _row.Cells[3].Value.ToString().ToLower().IndexOf(_serachWord) >= 0
-            || _row.Cells[1].Value.ToString().ToLower().IndexOf(_serachWord) >= 0)
+            if(_row.Cells[12].Value.ToString().ToLower().IndexOf(_searchWord) >= 0
+            || _row.Cells[3].Value.ToString().ToLower().IndexOf(_searchWord) >= 0
+            || _row.Cells[1].Value.ToString().ToLower().IndexOf(_searchWord) >= 0)
             {
                 _row.Selected = true;
                searching = i;
@@ -738,15 +738,15 @@ internal sealed class FileListControl : UserControl {
         }
     }
 
-    string _serachWord;
+    string _searchWord;
     internal void FindNext() {
-        if(_serachWord == null) {
+        if(_searchWord == null) {
             Search();
             return;
         }
         int nxt = 1;
         if(searching >= 0)  nxt = searching + 1;
-        searchFrom(_serachWord, nxt);
+        searchFrom(_searchWord, nxt);
     }
 
     private void CheckVersionUpper(int vno, int vid, string nickname, bool quietly) {

@@ -21,7 +21,7 @@ internal sealed class MediaPlayer
     /// One reply buffer is shared by every status query, so a later query overwrites the text of an
     /// earlier one.
     /// </summary>
-    private StringBuilder bla = new StringBuilder(128);
+    private StringBuilder reply = new StringBuilder(128);
 
 	#region Private global variables
 
@@ -195,10 +195,10 @@ internal sealed class MediaPlayer
 	internal int GetPosition()
     {
 		mciCommand = "status avtSpeech position";    
-        mciSendString( mciCommand, bla, bla.Capacity, System.IntPtr.Zero );
+        mciSendString( mciCommand, reply, reply.Capacity, System.IntPtr.Zero );
 		// int.Parse throws FormatException when the reply is empty or not numeric, for example
 		// when no file is open.
-		currentPosition = int.Parse( bla.ToString() );
+		currentPosition = int.Parse( reply.ToString() );
 		return currentPosition;
     }
 	
@@ -206,8 +206,8 @@ internal sealed class MediaPlayer
 	internal int GetLength()
     {
         mciCommand = "status avtSpeech length";
-        mciSendString( mciCommand, bla, 128, System.IntPtr.Zero );            
-        int length = int.Parse( bla.ToString() );;
+        mciSendString( mciCommand, reply, 128, System.IntPtr.Zero );            
+        int length = int.Parse( reply.ToString() );;
         return length;
 	}
 
@@ -215,8 +215,8 @@ internal sealed class MediaPlayer
 	//<summary>possible values [stopped, paused, playing]</summary>
 	internal string GetMode()
     {
-		mciSendString( "status avtSpeech mode", bla, bla.Capacity, System.IntPtr.Zero );
-		return bla.ToString();
+		mciSendString( "status avtSpeech mode", reply, reply.Capacity, System.IntPtr.Zero );
+		return reply.ToString();
 	}
 
 	
@@ -226,8 +226,8 @@ internal sealed class MediaPlayer
 		// An empty mode reply means the alias is not open, so 0 is returned instead of parsing.
 		if( GetMode() != string.Empty )
 		{
-			mciSendString( "status avtSpeech length", bla, bla.Capacity, System.IntPtr.Zero );
-			return int.Parse( bla.ToString() );
+			mciSendString( "status avtSpeech length", reply, reply.Capacity, System.IntPtr.Zero );
+			return int.Parse( reply.ToString() );
 		}
 		return 0;
 	}

@@ -67,7 +67,7 @@ internal sealed class RangeDownloader : ByteRange
                 byte[] buffer = new byte[1024 * 4];
                 int offset = 0;
                 int written = 0;
-                int temp1 = 0;
+                int toWrite = 0;
                 while (true)
                 {
                     if (tempPos > End)
@@ -85,18 +85,18 @@ internal sealed class RangeDownloader : ByteRange
                         break;
                     }
                     // 只复制下载段的数据到下载文件中。
-                    temp1 = offset;
+                    toWrite = offset;
                     // A read that runs past End is cut so that no byte beyond End is written. For
                     // example, with tempPos 90, End 99 and 4096 bytes read, only 10 bytes are
                     // written.
                     if (tempPos + offset > End)
                     {
-                        temp1 = End - tempPos + 1;
+                        toWrite = End - tempPos + 1;
                     }
-                    taskFile.WriteAt(tempPos, buffer, 0, temp1);
+                    taskFile.WriteAt(tempPos, buffer, 0, toWrite);
                     this.hasWorks = true;
-                    tempPos += temp1;
-                    written += temp1;
+                    tempPos += toWrite;
+                    written += toWrite;
                     // Once the byte at End is written, tempPos would be End + 1. It is held at End
                     // and the loop ends.
                     if (tempPos > End)

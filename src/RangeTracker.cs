@@ -27,20 +27,20 @@ internal sealed class RangeTracker
 		
 	internal int GetSign()
 	{
-		int num;
+		int sign;
 		if (count>0)
 		{
-			num=count;
+			sign=count;
 		}
 		else if (count==0)
 		{
-			num=1;
+			sign=1;
 		}
 		else
 		{
-			num=0;
+			sign=0;
 		}
-		return num;
+		return sign;
 	}
 
 	internal RangeKind GetKind()

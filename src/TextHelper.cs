@@ -451,7 +451,7 @@ internal sealed class TextHelper
         {
             return null;
         }
-        bool flag = true;
+        bool matches = true;
         // A start beyond the last index throws, even when validate is empty.
         if (startIndex >= original.Length)
         {
@@ -465,17 +465,17 @@ internal sealed class TextHelper
             {
                 break;
             }
-            flag = true;
+            matches = true;
             for (int j = 0; j < validate.Length; j++)
             {
                 // Words are compared with ordinal, case-sensitive Equals.
                 if (!original[i + j].Equals(validate[j]))
                 {
-                    flag = false;
+                    matches = false;
                     break;
                 }
             }
-            if (flag)
+            if (matches)
             {
                 // Records each start index; with first set only the earliest match is returned,
                 // otherwise overlapping matches are all listed.
