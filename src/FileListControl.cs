@@ -588,7 +588,7 @@ internal sealed class FileListControl : UserControl {
     }
 
     private void filesDataGridView_DoubleClick(object sender, EventArgs e) {
-        startToolStripMenuItem_Click((object)null, (EventArgs)null);
+        startToolStripMenuItem_Click(null, null);
     }
 
     internal Boolean CanReplace(int vno, int vid, double score) {
@@ -631,7 +631,7 @@ internal sealed class FileListControl : UserControl {
         int editor = (int)filesDataGridView.CurrentRow.Cells[2].Value;
         MainForm main = (MainForm)this.FindForm();
         main.ClearCaches();
-        startToolStripMenuItem_Click((object)null, (EventArgs)null);
+        startToolStripMenuItem_Click(null, null);
         if(AppState.selectedIndex < 0 || !File.Exists(AppState.sourceOrigin)) {
             MessageBox.Show(StringResources.LookupString(1782640380));
             return;

@@ -363,13 +363,13 @@ sealed class LoginDialog : Form
             else
             {
                 this.authenticated = false;
-                this.CancelButtonClick((object)null, (System.EventArgs)null);
+                this.CancelButtonClick(null, null);
             }
         }
         else
         {
             this.authenticated = false;
-            this.CancelButtonClick((object)null, (System.EventArgs)null);
+            this.CancelButtonClick(null, null);
         }
     }
 

@@ -100,7 +100,7 @@ internal sealed class MediaPlayer
 	internal void Stop()
 	{
 		mciCommand = "close avtSpeech";
-		mciSendString( mciCommand, (StringBuilder)null, 0, System.IntPtr.Zero);
+		mciSendString( mciCommand, null, 0, System.IntPtr.Zero);
 		timer.Enabled = false;
 		hasFile = false;
 	}
@@ -109,7 +109,7 @@ internal sealed class MediaPlayer
 	{
 		Seek(0);
 		mciCommand = "stop avtSpeech";
-		mciSendString( mciCommand, (StringBuilder)null, 0, System.IntPtr.Zero);
+		mciSendString( mciCommand, null, 0, System.IntPtr.Zero);
 		timer.Enabled = false;
 	}
 	
@@ -140,7 +140,7 @@ internal sealed class MediaPlayer
 			mciCommand = "resume avtSpeech";
 			timer.Enabled = true;
 		}
-		mciSendString(mciCommand, (StringBuilder)null, 0, System.IntPtr.Zero);
+		mciSendString(mciCommand, null, 0, System.IntPtr.Zero);
     }
 
     
@@ -160,7 +160,7 @@ internal sealed class MediaPlayer
 		// becomes an empty file name.
 		mciCommand = "open \"" + (path ?? string.Empty).Replace("\"", string.Empty) + "\" type waveaudio alias avtSpeech";
         // hasFile is set only when the open succeeded.
-        long openResult = mciSendString(mciCommand, (StringBuilder)null, 0, System.IntPtr.Zero);        
+        long openResult = mciSendString(mciCommand, null, 0, System.IntPtr.Zero);        
 
 
 		hasFile = (int)openResult == 0;
@@ -177,7 +177,7 @@ internal sealed class MediaPlayer
 				mciCommand += " notify";
 			}
 			//forward the position every 200 ms
-			mciSendString( mciCommand, (StringBuilder)null, 0, System.IntPtr.Zero );
+			mciSendString( mciCommand, null, 0, System.IntPtr.Zero );
         	timer.Enabled = true;		
     	}
     }
@@ -188,7 +188,7 @@ internal sealed class MediaPlayer
     {
     	currentPosition = _position;
         mciCommand = "seek avtSpeech to " + currentPosition.ToString();
-        mciSendString( mciCommand, (StringBuilder)null, 0, System.IntPtr.Zero );
+        mciSendString( mciCommand, null, 0, System.IntPtr.Zero );
     }
 	
 	//Get current position
@@ -239,7 +239,7 @@ internal sealed class MediaPlayer
     {
 		if(_value >= 0 && _value <= 1000)
 		{
-			mciSendString("setaudio avtSpeech volume to " + _value.ToString(), (StringBuilder)null, 0, System.IntPtr.Zero );
+			mciSendString("setaudio avtSpeech volume to " + _value.ToString(), null, 0, System.IntPtr.Zero );
 		}
 		else
 		{
