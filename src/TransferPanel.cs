@@ -232,6 +232,7 @@ sealed class TransferPanel : UserControl {
 	private void checkingProgress() {
 		while (!bExit) {
 			try {
+				this.Invoke((MethodInvoker)delegate {
 				int tdFinished = 0;
 				foreach (ListViewItem item in listView1.Items) {
 					if (item != null && item.SubItems[3].Text.Equals(StringResources.LookupString(1782700557))) {
@@ -247,7 +248,7 @@ sealed class TransferPanel : UserControl {
 				checkCount++;
 				if (tdFinished >= listView1.Items.Count) {
 					bExit = true;
-					break;
+					return;
 				}
 				for (int i = 0; i < playerArrayList.Count; i++) {
 					DownloadItem job = (DownloadItem)playerArrayList[i];
@@ -274,6 +275,7 @@ sealed class TransferPanel : UserControl {
 					}
 					msgLabel.Text = ((DownloadItem)playerArrayList[playingSelectIndex]).GetInfo();
 				}
+				});
 				if (bExit) {
 					break;
 				}
