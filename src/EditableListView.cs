@@ -213,17 +213,17 @@ internal sealed class EditableListView : ListBaseControl {
         DetailBox l_oTextArea = (DetailBox)sender;
         int l_iPos = this.GetRow(l_oTextArea);
 
-        DetailDialog l_oComboBox = new DetailDialog(l_oTextArea, (ZoomableView)GetItem(PanelColumn, l_iPos));
+        DetailDialog l_oDetailDialog = new DetailDialog(l_oTextArea, (ZoomableView)GetItem(PanelColumn, l_iPos));
 
-        l_oComboBox.ShowDialog();
+        l_oDetailDialog.ShowDialog();
     }
 
     private void l_oListDemos_DoubleClick(object sender, System.EventArgs e) {
         ListBox l_oListDemos = (ListBox)sender;
 
-        SettingsEditorForm segmentVarFiles = new SettingsEditorForm(l_oListDemos);
+        SettingsEditorForm l_oSettingsEditor = new SettingsEditorForm(l_oListDemos);
 
-        segmentVarFiles.ShowDialog();
+        l_oSettingsEditor.ShowDialog();
     }
 
     internal void SortRows() {
