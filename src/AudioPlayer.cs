@@ -22,8 +22,8 @@ internal sealed class AudioPlayer : PlayerBase {
     private StringBuilder m_oStringBuilder = new StringBuilder(128);
 
     // The media types the player opens: MPEG audio, and the rest through the video device.
-    private const string Extension1 = ".mp3";
-    private const string Extension2 = ".wav";
+    private const string Mp3Extension = ".mp3";
+    private const string WavExtension = ".wav";
 
     // --------------------------
     internal AudioPlayer()
@@ -75,10 +75,10 @@ internal sealed class AudioPlayer : PlayerBase {
         this.m_sPlayerName = "MediaFile" + m_iInstanceNumber.ToString();
 
         String l_sType;
-        // Extension2 is tested before Extension1, so a path matching both opens as mpegvideo.
-        if (p_sPath.ToLower().EndsWith(Extension2)) {
+        // WavExtension is tested before Mp3Extension, so a path matching both opens as mpegvideo.
+        if (p_sPath.ToLower().EndsWith(WavExtension)) {
             l_sType = "mpegvideo";
-        } else if (p_sPath.ToLower().EndsWith(Extension1)) {
+        } else if (p_sPath.ToLower().EndsWith(Mp3Extension)) {
             l_sType = "MPEGAudio";
         } else {
             Logger.logMessage("The given MediaExtension: " + p_sPath, string.Empty);
