@@ -70,11 +70,6 @@ internal sealed class RangeDownloader : ByteRange
                 int toWrite = 0;
                 while (true)
                 {
-                    if (tempPos > End)
-                    {
-                        finished = true;
-                        break;
-                    }
                     if (shouldStop)
                     {
                         break;
