@@ -1330,22 +1330,22 @@ internal sealed class MainForm : Form
 			byte[] decoded = FileCodec.ReadDecodedFile(filename);
 			string text = System.Text.Encoding.UTF8.GetString(decoded);
 
-			XmlTextReader tr1 = new XmlTextReader(new System.IO.StringReader(text));
-			tr1.Normalization = false;
-			XmlDocument zr = PatchXmlCodec.ReadDocument (tr1);
+			XmlTextReader reader = new XmlTextReader(new System.IO.StringReader(text));
+			reader.Normalization = false;
+			XmlDocument document = PatchXmlCodec.ReadDocument (reader);
 			
-			int idFromClipboard = int.Parse(zr.GetElementsByTagName(StringResources.LookupString(1782664779))[0].Attributes[StringResources.LookupString(1782665579)].Value);
+			int idFromClipboard = int.Parse(document.GetElementsByTagName(StringResources.LookupString(1782664779))[0].Attributes[StringResources.LookupString(1782665579)].Value);
 			
-			bool isUsingLocalPath = (zr.GetElementsByTagName(StringResources.LookupString(1782664638))[0].Attributes[StringResources.LookupString(1782687600)].Value.Equals(StringResources.LookupString(1782687584)));
+			bool isUsingLocalPath = (document.GetElementsByTagName(StringResources.LookupString(1782664638))[0].Attributes[StringResources.LookupString(1782687600)].Value.Equals(StringResources.LookupString(1782687584)));
 			if (!isUsingLocalPath)
 			{
 				MessageBox.Show(StringResources.LookupString(1782663615));
 				return;
 			}
 
-			string[] convert_root = null;
-			System.Collections.Generic.List<XmlElement> ys = null;
-			XmlElement zr_src = (XmlElement)PatchXmlCodec.FindPatchNode(zr, ref convert_root, ref ys);
+			string[] lines = null;
+			System.Collections.Generic.List<XmlElement> patches = null;
+			XmlElement patchNode = (XmlElement)PatchXmlCodec.FindPatchNode(document, ref lines, ref patches);
 
 			int versionFromClipboard = 1;
 			int updateStartColumn = 0;
@@ -1353,16 +1353,16 @@ internal sealed class MainForm : Form
 			string useridFromClipboard = null;
 			// With no version nodes, the document counts as version 1 with start column 0 and
 			// scale 1.0, and its owner is the root's author.
-			if (ys.Count > 0)
+			if (patches.Count > 0)
 			{
-				versionFromClipboard = int.Parse(ys[ys.Count - 1].Attributes[StringResources.LookupString(1782687552)].Value);
-				updateStartColumn = int.Parse(ys[ys.Count - 1].Attributes[StringResources.LookupString(1782663675)].Value);
-				playbackScale = FileCopier.ComputeSizeRatio(ys);
-				useridFromClipboard = ys[ys.Count - 1].Attributes[StringResources.LookupString(1782685885)].Value;
+				versionFromClipboard = int.Parse(patches[patches.Count - 1].Attributes[StringResources.LookupString(1782687552)].Value);
+				updateStartColumn = int.Parse(patches[patches.Count - 1].Attributes[StringResources.LookupString(1782663675)].Value);
+				playbackScale = FileCopier.ComputeSizeRatio(patches);
+				useridFromClipboard = patches[patches.Count - 1].Attributes[StringResources.LookupString(1782685885)].Value;
 			}
 			else
 			{
-				useridFromClipboard = zr.GetElementsByTagName(StringResources.LookupString(1782664638))[0].Attributes[StringResources.LookupString(1782685885)].Value;
+				useridFromClipboard = document.GetElementsByTagName(StringResources.LookupString(1782664638))[0].Attributes[StringResources.LookupString(1782685885)].Value;
 			}
 
 			if (!useridFromClipboard.Equals(AppState.userAgent))
@@ -1375,17 +1375,17 @@ internal sealed class MainForm : Form
 			// words per minute with truncation. For example, 300 words over 120 seconds gives 150,
 			// and a total duration of 0 gives a rate of 0.
 			System.Text.StringBuilder compositeSb = new System.Text.StringBuilder(500);
-			XmlNodeList otn = zr_src.GetElementsByTagName(StringResources.LookupString(1782689882));
+			XmlNodeList lineNodes = patchNode.GetElementsByTagName(StringResources.LookupString(1782689882));
 			double totalDuration = 0;
-			foreach (XmlElement u in otn)
+			foreach (XmlElement lineNode in lineNodes)
 			{
-				XmlNodeList kj = u.GetElementsByTagName(StringResources.LookupString(1782690738));
-				if (kj.Count > 0)
+				XmlNodeList textNodes = lineNode.GetElementsByTagName(StringResources.LookupString(1782690738));
+				if (textNodes.Count > 0)
 				{
-					if (kj[0].InnerText.Trim().Length > 0)
+					if (textNodes[0].InnerText.Trim().Length > 0)
 					{
-						compositeSb.Append(kj[0].InnerText + StringResources.LookupString(1782698645));
-						totalDuration = totalDuration + double.Parse(u.Attributes[StringResources.LookupString(1782689861)].Value);
+						compositeSb.Append(textNodes[0].InnerText + StringResources.LookupString(1782698645));
+						totalDuration = totalDuration + double.Parse(lineNode.Attributes[StringResources.LookupString(1782689861)].Value);
 					}
 				}
 			}
@@ -1397,7 +1397,7 @@ internal sealed class MainForm : Form
 				rate = (int)((words.Length * 60) / totalDuration);
 			}
 
-			bool isPlaybackToSather = false;
+			bool isUploadMP3 = false;
 			AudioText.FileVersionService.FileVersionService versionService;
 
 			int[] versions = null;
@@ -1470,7 +1470,7 @@ internal sealed class MainForm : Form
 			{
 				if (versions.Length == 0 || versions[0] == -1)
 				{
-					isPlaybackToSather = true;
+					isUploadMP3 = true;
 
 					record = new ProfileEditDialog(true, profileId, profileCategory, profileMode, profileOption, description, this);
 					// The dialog saves what the user entered where the Editor reads it too.
@@ -1518,7 +1518,7 @@ internal sealed class MainForm : Form
 			// previous form.
 			PatchXmlCodec.ToggleCommentBlock(false, filename);
 			System.Threading.Thread.Sleep(200);
-			if(ServiceHelper.UploadFileToService(filename, rate, idFromClipboard, profileId, versionFromClipboard, playbackScale, description, isPlaybackToSather, updateStartColumn, profileCategory, profileMode, profileOption, false))
+			if(ServiceHelper.UploadFileToService(filename, rate, idFromClipboard, profileId, versionFromClipboard, playbackScale, description, isUploadMP3, updateStartColumn, profileCategory, profileMode, profileOption, false))
 			{
 				string code = ActivityKind.SaveVersion;
 
@@ -1557,13 +1557,13 @@ internal sealed class MainForm : Form
 
 	private void LoginClick(object sender, EventArgs e)
 	{
-		LoginDialog q = new LoginDialog(this);
-		if ((q.ShowDialog() == System.Windows.Forms.DialogResult.OK) &&
-			(q.IsAuthenticated()))
+		LoginDialog loginDialog = new LoginDialog(this);
+		if ((loginDialog.ShowDialog() == System.Windows.Forms.DialogResult.OK) &&
+			(loginDialog.IsAuthenticated()))
 		{
-			AppState.userAgent = q.GetUserName();
+			AppState.userAgent = loginDialog.GetUserName();
 			AppState.isLoggedIn = true;
-			this.Text = q.GetUserName() + StringResources.LookupString(1782663852);
+			this.Text = loginDialog.GetUserName() + StringResources.LookupString(1782663852);
 		}
 	}
 
@@ -1573,12 +1573,12 @@ internal sealed class MainForm : Form
 		// valid.
 		editor.ReleaseLock(false);
 
-        AudioText.OtherService.OtherWS ny = new AudioText.OtherService.OtherWS();
-		ny.CookieContainer = AppState.cookieJar;
+        AudioText.OtherService.OtherWS otherService = new AudioText.OtherService.OtherWS();
+		otherService.CookieContainer = AppState.cookieJar;
 
 		try
 		{
-			ny.LogOut();
+			otherService.LogOut();
 			AppState.isLoggedIn = false;
 			AppState.userAgent = string.Empty;
 			MessageBox.Show(StringResources.LookupString(1782663824));
