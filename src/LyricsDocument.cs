@@ -30,14 +30,14 @@ internal sealed class LyricsDocument
 		if (element.Name.Equals (StringResources.LookupString (1782664638))) {
 			XmlNodeList sentenceElements = element.GetElementsByTagName(StringResources.LookupString (1782689882));
 			ArrayList sentencesList = new ArrayList (100);
-			int ptStart = 1;
+			int pendingIndex = 1;
 			foreach (XmlNode node in sentenceElements) {
 				SubtitleLine sentence = SubtitleLine.FromXml (node);
 				for (int i = 0; i < sentence.Elements().Count; i++) {
 					if (sentence.Elements()[i] is OptionsQuestion) {
-						OptionsQuestion pt = (OptionsQuestion) sentence.Elements()[i];
-						pt.PendingIndex = ptStart;
-						ptStart++;
+						OptionsQuestion question = (OptionsQuestion) sentence.Elements()[i];
+						question.PendingIndex = pendingIndex;
+						pendingIndex++;
 					}
 				}
 				sentencesList.Add (sentence);
@@ -685,14 +685,14 @@ internal sealed class LyricsDocument
 		}
 
 
-		ArrayList x2 = new ArrayList(lines);			//Convert the array to an ArrayList
+		ArrayList lineList = new ArrayList(lines);			//Convert the array to an ArrayList
 		//Find any of them that have been set to null and remove them from the collection.
-		for (int i = x2.Count - 1; i >= 0; i--) {
-			if (x2[i] == null) {
-				x2.RemoveAt (i);
+		for (int i = lineList.Count - 1; i >= 0; i--) {
+			if (lineList[i] == null) {
+				lineList.RemoveAt (i);
 			}
 		}
-		lines = (SubtitleLine[])x2.ToArray (typeof (SubtitleLine));		//Turn it back into an array
+		lines = (SubtitleLine[])lineList.ToArray (typeof (SubtitleLine));		//Turn it back into an array
 
 		Regex r = new Regex (StringResources.LookupString (1782694506));
 		for (int i = 0; i < lines.Length; i++) {
@@ -735,29 +735,29 @@ internal sealed class LyricsDocument
 								theSentence.Annotation ()[j] == '!' || 
 								theSentence.Annotation ()[j] == '?') {
 							//Ensure that the string that follows the punct exists
-							string s2 = theSentence.Annotation ().Substring (j + 1);
-							s2 = TextHelper.KeepLetters (s2);
+							string tailLetters = theSentence.Annotation ().Substring (j + 1);
+							tailLetters = TextHelper.KeepLetters (tailLetters);
 							// The line is split only if letters follow the punctuation; a final
 							// ".", or "," followed by spaces only, leaves the line whole.
-							if (j < theSentence.Annotation ().Length - 1 && s2.Length > 0) {
-								string s3 = TextHelper.KeepLetters (theSentence.Annotation ());
+							if (j < theSentence.Annotation ().Length - 1 && tailLetters.Length > 0) {
+								string letters = TextHelper.KeepLetters (theSentence.Annotation ());
 								// Time is shared out by letters. Example: 4 s, 12 letters, 3 after
 								// the mark gives the tail 4 * 3 / 12 = 1 s and the head 3 s.
-								double dur1 = theSentence.Duration () * ((double)s2.Length / s3.Length);
-								SubtitleLine s4 = new SubtitleLine (theSentence.StartTime (), theSentence.Duration () - dur1, 0, theSentence.Audio ());
-								s4.Annotation (theSentence.Annotation ().Substring (0, j + 1));
-								s4.ReferenceText (TextHelper.NormalizeWords (s4.Annotation ().Trim ()));
-								s4.Delimiter (theSentence.Annotation ()[j]);
+								double tailDuration = theSentence.Duration () * ((double)tailLetters.Length / letters.Length);
+								SubtitleLine head = new SubtitleLine (theSentence.StartTime (), theSentence.Duration () - tailDuration, 0, theSentence.Audio ());
+								head.Annotation (theSentence.Annotation ().Substring (0, j + 1));
+								head.ReferenceText (TextHelper.NormalizeWords (head.Annotation ().Trim ()));
+								head.Delimiter (theSentence.Annotation ()[j]);
 
 								// The tail starts when the head ends and keeps the original gap,
 								// so the line's total span stays the same.
-								SubtitleLine s5 = new SubtitleLine (s4.EndTime (), dur1, theSentence.TrailingGap(), theSentence.Audio ());
-								s5.Annotation (theSentence.Annotation ().Substring (j + 1));
-								s5.ReferenceText (TextHelper.NormalizeWords (s5.Annotation ().Trim ()));
+								SubtitleLine tail = new SubtitleLine (head.EndTime (), tailDuration, theSentence.TrailingGap(), theSentence.Audio ());
+								tail.Annotation (theSentence.Annotation ().Substring (j + 1));
+								tail.ReferenceText (TextHelper.NormalizeWords (tail.Annotation ().Trim ()));
 								insertedNewSentence = true;
 								wordMatching.RemoveAt (i);
-								wordMatching.Insert (i, s4);
-								wordMatching.Insert (i + 1, s5);
+								wordMatching.Insert (i, head);
+								wordMatching.Insert (i + 1, tail);
 								// After a split, the loop goes on with the tail line, which may be
 								// split again at its own next punctuation mark.
 								i++;
@@ -1050,10 +1050,10 @@ internal sealed class LyricsDocument
 				if (segment1.EndIndex != segment2.StartIndex) {
 					int next_next_first_char = lines[segment2.StartIndex].CharStart () - 1;
 					int z = next_next_first_char;
-					string x11 = TextHelper.KeepLetters (segment1.Text);
+					string segmentLetters = TextHelper.KeepLetters (segment1.Text);
 					for (; z >= lines[segment1.StartIndex].CharStart (); z--) {
 						string secString = tempmaster.GetFirstText().Substring (z, next_next_first_char - z + 1);
-						if (TextHelper.KeepLetters (secString).Equals (x11)) {
+						if (TextHelper.KeepLetters (secString).Equals (segmentLetters)) {
 							string secondSecString = tempmaster.GetSecondText().Substring (z, next_next_first_char - z + 1);
 							int letterCount = TextHelper.KeepLetters (secondSecString).Length;
 							if (letterCount == 0) {
@@ -1099,11 +1099,11 @@ internal sealed class LyricsDocument
 					int next_first_char = lines[segment1.EndIndex].CharStart () + 1;
 					int r = next_first_char;
 
-					StringBuilder zl = new StringBuilder (10);
-					string x11 = TextHelper.KeepLetters (lastSegment.Text);
+					StringBuilder firstTextPart = new StringBuilder (10);
+					string segmentLetters = TextHelper.KeepLetters (lastSegment.Text);
 					for (; r <= lines[lastSegment.EndIndex].CharEnd (); r++) {
-						zl.Append (tempmaster.GetFirstText()[r]);
-						if (TextHelper.KeepLetters (zl.ToString()).Equals (x11)) {
+						firstTextPart.Append (tempmaster.GetFirstText()[r]);
+						if (TextHelper.KeepLetters (firstTextPart.ToString()).Equals (segmentLetters)) {
 							string secondSecString = tempmaster.GetSecondText().Substring (next_first_char, r + 1 - next_first_char);
 							int letterCount = TextHelper.KeepLetters (secondSecString).Length;
 							if (letterCount == 0) {
@@ -1545,9 +1545,9 @@ internal sealed class LyricsDocument
 						}
 					}
 				}
-				RepeatedPhrase ct = new RepeatedPhrase (string.Join (StringResources.LookupString (1782698645), phraseWords), lineCoords, groupCoords);
+				RepeatedPhrase phrase = new RepeatedPhrase (string.Join (StringResources.LookupString (1782698645), phraseWords), lineCoords, groupCoords);
 
-				phrases.Add(ct);
+				phrases.Add(phrase);
 			}
 		}
 
