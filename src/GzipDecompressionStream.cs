@@ -9,17 +9,17 @@ internal sealed class GzipDecompressionStream : BufferedReadStream
     protected bool isFinished;
     private bool headerRead;
 
-    internal GzipDecompressionStream(System.IO.Stream sm) : this(sm, 0x1000)
+    internal GzipDecompressionStream(System.IO.Stream stream) : this(stream, 0x1000)
     {
     }
 
     protected Crc32Calculator crc = new Crc32Calculator();
 
-    internal GzipDecompressionStream(System.IO.Stream sm, int i) : base(sm, new BufferReader(true), i)
+    internal GzipDecompressionStream(System.IO.Stream stream, int bufferSize) : base(stream, new BufferReader(true), bufferSize)
     {
     }
 
-    public override int Read(byte[] b, int o, int c)
+    public override int Read(byte[] buffer, int offset, int count)
     {
         // The header is parsed lazily, on the first Read.
         if (!headerRead)
@@ -30,10 +30,10 @@ internal sealed class GzipDecompressionStream : BufferedReadStream
         {
             return 0;
         }
-        int i = base.Read(b, o, c);
-        if (i > 0)
+        int read = base.Read(buffer, offset, count);
+        if (read > 0)
         {
-            crc.Update(b, o, i);
+            crc.Update(buffer, offset, read);
         }
         // The trailer is checked in the same call that returned the last bytes, so a mismatch
         // throws from the call that delivers the final data.
@@ -41,52 +41,52 @@ internal sealed class GzipDecompressionStream : BufferedReadStream
         {
             ReadFooter();
         }
-        return i;
+        return read;
     }
 
     private void ReadHeader()
     {
         // Collects the header bytes as they are read, for the optional header checksum.
-        Crc32Calculator tt = new Crc32Calculator();
-        int id1 = BaseStream.ReadByte();
-        if (id1 < 0)
+        Crc32Calculator headerCrc = new Crc32Calculator();
+        int magic = BaseStream.ReadByte();
+        if (magic < 0)
         {
             throw new System.IO.EndOfStreamException(StringResources.LookupString(1782624233));
         }
-        tt.Update(id1);
+        headerCrc.Update(magic);
         // Gzip requires 31 and 139 as identification bytes and 8 (deflate) as the method.
-        if (id1 != 31)
+        if (magic != 31)
         {
             throw new CorruptDataException(StringResources.LookupString(1782624215));
         }
-        id1 = BaseStream.ReadByte();
-        if (id1 < 0)
+        magic = BaseStream.ReadByte();
+        if (magic < 0)
         {
             throw new System.IO.EndOfStreamException(StringResources.LookupString(1782624233));
         }
-        if (id1 != 139)
+        if (magic != 139)
         {
             throw new CorruptDataException(StringResources.LookupString(1782624031));
         }
-        tt.Update(id1);
-        int id2 = BaseStream.ReadByte();
-        if (id2 < 0)
+        headerCrc.Update(magic);
+        int method = BaseStream.ReadByte();
+        if (method < 0)
         {
             throw new System.IO.EndOfStreamException(StringResources.LookupString(1782624233));
         }
-        if (id2 != 8)
+        if (method != 8)
         {
             throw new CorruptDataException(StringResources.LookupString(1782624089));
         }
-        tt.Update(id2);
-        int id3 = BaseStream.ReadByte();
-        if (id3 < 0)
+        headerCrc.Update(method);
+        int flags = BaseStream.ReadByte();
+        if (flags < 0)
         {
             throw new System.IO.EndOfStreamException(StringResources.LookupString(1782624233));
         }
-        tt.Update(id3);
+        headerCrc.Update(flags);
         // The top three flag bits are reserved and must be zero.
-        if ((id3 & 0xe0) != 0)
+        if ((flags & 0xe0) != 0)
         {
             throw new CorruptDataException(StringResources.LookupString(1782623917));
         }
@@ -94,88 +94,88 @@ internal sealed class GzipDecompressionStream : BufferedReadStream
         // header checksum.
         for (int i = 0; i < 6; i++)
         {
-            int id4 = BaseStream.ReadByte();
-            if (id4 < 0)
+            int headerByte = BaseStream.ReadByte();
+            if (headerByte < 0)
             {
                 throw new System.IO.EndOfStreamException(StringResources.LookupString(1782624233));
             }
-            tt.Update(id4);
+            headerCrc.Update(headerByte);
         }
-        if ((id3 & 4) != 0)
+        if ((flags & 4) != 0)
         {
             for (int j = 0; j < 2; j++)
             {
-                int id5 = BaseStream.ReadByte();
-                if (id5 < 0)
+                int subfieldByte = BaseStream.ReadByte();
+                if (subfieldByte < 0)
                 {
                     throw new System.IO.EndOfStreamException(StringResources.LookupString(1782624233));
                 }
-                tt.Update(id5);
+                headerCrc.Update(subfieldByte);
             }
             if (BaseStream.ReadByte() < 0 || BaseStream.ReadByte() < 0)
             {
                 throw new System.IO.EndOfStreamException(StringResources.LookupString(1782624233));
             }
-            int id6 = BaseStream.ReadByte();
-            int id7 = BaseStream.ReadByte();
-            if (id6 < 0 || id7 < 0)
+            int extraLengthHigh = BaseStream.ReadByte();
+            int extraLengthLow = BaseStream.ReadByte();
+            if (extraLengthHigh < 0 || extraLengthLow < 0)
             {
                 throw new System.IO.EndOfStreamException(StringResources.LookupString(1782624233));
             }
-            tt.Update(id6);
-            tt.Update(id7);
-            for (int e = (id6 << 8) | id7, f = 0; f < e; f++)
+            headerCrc.Update(extraLengthHigh);
+            headerCrc.Update(extraLengthLow);
+            for (int extraLength = (extraLengthHigh << 8) | extraLengthLow, k = 0; k < extraLength; k++)
             {
-                int id8 = BaseStream.ReadByte();
-                if (id8 < 0)
+                int extraByte = BaseStream.ReadByte();
+                if (extraByte < 0)
                 {
                     throw new System.IO.EndOfStreamException(StringResources.LookupString(1782624233));
                 }
-                tt.Update(id8);
+                headerCrc.Update(extraByte);
             }
         }
-        if ((id3 & 8) != 0)
+        if ((flags & 8) != 0)
         {
-            int fd;
+            int nameByte;
             // Zero-terminated name; the terminating zero also goes into the checksum, and end of
             // stream before it throws.
-            while ((fd = BaseStream.ReadByte()) > 0)
+            while ((nameByte = BaseStream.ReadByte()) > 0)
             {
-                tt.Update(fd);
+                headerCrc.Update(nameByte);
             }
-            if (fd < 0)
+            if (nameByte < 0)
             {
                 throw new System.IO.EndOfStreamException(StringResources.LookupString(1782624233));
             }
-            tt.Update(fd);
+            headerCrc.Update(nameByte);
         }
-        if ((id3 & 16) != 0)
+        if ((flags & 16) != 0)
         {
-            int gd;
-            while ((gd = BaseStream.ReadByte()) > 0)
+            int commentByte;
+            while ((commentByte = BaseStream.ReadByte()) > 0)
             {
-                tt.Update(gd);
+                headerCrc.Update(commentByte);
             }
-            if (gd < 0)
+            if (commentByte < 0)
             {
                 throw new System.IO.EndOfStreamException(StringResources.LookupString(1782624233));
             }
-            tt.Update(gd);
+            headerCrc.Update(commentByte);
         }
-        if ((id3 & 2) != 0)
+        if ((flags & 2) != 0)
         {
-            int hc2 = BaseStream.ReadByte();
-            if (hc2 < 0)
+            int storedCrc = BaseStream.ReadByte();
+            if (storedCrc < 0)
             {
                 throw new System.IO.EndOfStreamException(StringResources.LookupString(1782624233));
             }
-            int hd4 = BaseStream.ReadByte();
-            if (hd4 < 0)
+            int storedCrcLow = BaseStream.ReadByte();
+            if (storedCrcLow < 0)
             {
                 throw new System.IO.EndOfStreamException(StringResources.LookupString(1782624233));
             }
-            hc2 = (hc2 << 8) | hd4;
-            if (hc2 != ((int)tt.GetValue() & 0xffff))
+            storedCrc = (storedCrc << 8) | storedCrcLow;
+            if (storedCrc != ((int)headerCrc.GetValue() & 0xffff))
             {
                 throw new CorruptDataException(StringResources.LookupString(1782623992));
             }
@@ -185,37 +185,37 @@ internal sealed class GzipDecompressionStream : BufferedReadStream
 
     private void ReadFooter()
     {
-        byte[] tx = new byte[8];
+        byte[] trailer = new byte[8];
         // The inflater may leave the start of the trailer unconsumed in its input buffer; those
         // bytes come from the buffer's tail and the rest from the base stream. Example: 3 bytes
         // left buffered means 5 more are read. Buffered bytes past the first 8 are ignored.
-        int dn = ReadState.RemainingBytes();
-        if (dn > 8)
+        int buffered = ReadState.RemainingBytes();
+        if (buffered > 8)
         {
-            dn = 8;
+            buffered = 8;
         }
-        System.Array.Copy(Buffer.GetRawData(), Buffer.GetRawLength() - ReadState.RemainingBytes(), tx, 0, dn);
-        int lf = 8 - dn;
-        while (lf > 0)
+        System.Array.Copy(Buffer.GetRawData(), Buffer.GetRawLength() - ReadState.RemainingBytes(), trailer, 0, buffered);
+        int missing = 8 - buffered;
+        while (missing > 0)
         {
-            int n = BaseStream.Read(tx, 8 - lf, lf);
+            int n = BaseStream.Read(trailer, 8 - missing, missing);
             if (n <= 0)
             {
                 throw new System.IO.EndOfStreamException(StringResources.LookupString(1782623960));
             }
-            lf = lf - n;
+            missing = missing - n;
         }
         // The trailer is little-endian: CRC-32 first, then the length.
-        int crcik = ((tx[0] & 0xFF) | ((tx[1] & 0xFF) << 8) | ((tx[2] & 0xFF) << 16) | (tx[3] << 24));
-        if (crcik != (int)crc.GetValue())
+        int storedCrc = ((trailer[0] & 0xFF) | ((trailer[1] & 0xFF) << 8) | ((trailer[2] & 0xFF) << 16) | (trailer[3] << 24));
+        if (storedCrc != (int)crc.GetValue())
         {
             throw new CorruptDataException(StringResources.LookupString(1782623942) +
-            crcik + StringResources.LookupString(1782623772) + (int)crc.GetValue());
+            storedCrc + StringResources.LookupString(1782623772) + (int)crc.GetValue());
         }
-        uint value = (((uint)tx[4] & 0xFF) | (((uint)tx[5] & 0xFF) << 8) | (((uint)tx[6] & 0xFF) << 16) | (((uint)tx[7] & 0xFF) << 24));
+        uint storedLength = (((uint)trailer[4] & 0xFF) | (((uint)trailer[5] & 0xFF) << 8) | (((uint)trailer[6] & 0xFF) << 16) | (((uint)trailer[7] & 0xFF) << 24));
         // The stored length is the size modulo 2^32, so only the low 32 bits of the output count
         // are compared; 4 GiB plus 5 bytes matches a stored 5.
-        if ((ReadState.TotalOutput() & 0xffffffffL) != value)
+        if ((ReadState.TotalOutput() & 0xffffffffL) != storedLength)
         {
             throw new CorruptDataException(StringResources.LookupString(1782623745));
         }
