@@ -154,9 +154,9 @@ internal sealed class FileListControl : UserControl {
 
     internal Boolean ContainsFile(string value) {
         int length = 0;
-        string val2 = Path.GetFileName(value);
-        foreach(DataGridViewRow row1 in filesDataGridView.Rows) {
-            if(row1.Cells[0].Value.ToString().Equals(val2)) length++;
+        string fileName = Path.GetFileName(value);
+        foreach(DataGridViewRow row in filesDataGridView.Rows) {
+            if(row.Cells[0].Value.ToString().Equals(fileName)) length++;
         }
         if(length == 0) {
             return false;
@@ -166,8 +166,8 @@ internal sealed class FileListControl : UserControl {
 
     internal bool ContainsId(int value) {
         int length = 0;
-        foreach(DataGridViewRow row1 in filesDataGridView.Rows) {
-            if((int)row1.Cells[17].Value == value) length++;
+        foreach(DataGridViewRow row in filesDataGridView.Rows) {
+            if((int)row.Cells[17].Value == value) length++;
         }
         if(length == 0) {
             return false;
@@ -496,17 +496,17 @@ internal sealed class FileListControl : UserControl {
             {
                 lock (locker) {
                     try {
-                        foreach(DataGridViewRow row1 in filesDataGridView.Rows) {
-                            int cno = (int)row1.Cells[2].Value;
+                        foreach(DataGridViewRow row in filesDataGridView.Rows) {
+                            int currentOnServer = (int)row.Cells[2].Value;
                             phase = 12;
-                            if((int)row1.Cells[17].Value == versionNumber) {
-                                if(cno < vid) {
+                            if((int)row.Cells[17].Value == versionNumber) {
+                                if(currentOnServer < vid) {
                                     result = FileStatus.UPDATED;
                                     break;
                                 }
-                                else if(cno == vid) {
-                                    double score2 = (double)row1.Cells[14].Value;
-                                    if(score2 <= score) {
+                                else if(currentOnServer == vid) {
+                                    double rowScore = (double)row.Cells[14].Value;
+                                    if(rowScore <= score) {
                                         result = FileStatus.UPDATED;
                                         break;
                                     }
@@ -522,9 +522,9 @@ internal sealed class FileListControl : UserControl {
                         else if(result == FileStatus.UPDATED) {
                             phase = 14;
                             InsertRecord(name, label, vid, score, authrequired, nickName, name + StringResources.LookupString(1782701144), owner, versionNumber, point, minRevolution, speechLen, play, comment, authFlag, playLength, descpt, isContinuous);
-                            foreach(DataGridViewRow row1 in filesDataGridView.Rows) {
-                                if((int)row1.Cells[17].Value == versionNumber) {
-                                    setRowValues(row1, isOwnFile, name, label, vid, (double)score, authrequired, nickName, owner, versionNumber, point, minRevolution, speechLen, play, comment, authFlag, playLength, descpt, isContinuous);
+                            foreach(DataGridViewRow row in filesDataGridView.Rows) {
+                                if((int)row.Cells[17].Value == versionNumber) {
+                                    setRowValues(row, isOwnFile, name, label, vid, (double)score, authrequired, nickName, owner, versionNumber, point, minRevolution, speechLen, play, comment, authFlag, playLength, descpt, isContinuous);
                                 }
                             }
                         }
@@ -599,8 +599,8 @@ internal sealed class FileListControl : UserControl {
                 int currentOnserver = (int)cells[2].Value;
                 if(currentOnserver > vid) return false;
                 else if(currentOnserver == vid) {
-                    double s2 = (double)cells[14].Value;
-                    if(s2 >= score) return false;
+                    double rowScore = (double)cells[14].Value;
+                    if(rowScore >= score) return false;
                 }
                 else return true;
             }
