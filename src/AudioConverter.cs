@@ -435,7 +435,7 @@ internal sealed partial class AudioConverter
 		}
 
 
-		TextFragment[] ret2 = ParsedRecord.BuildSegments(flist.ToArray()
+		TextFragment[] segments = ParsedRecord.BuildSegments(flist.ToArray()
 		, (int) RateHz()
 		, Samples()
 		, thrshold  );
@@ -443,28 +443,28 @@ internal sealed partial class AudioConverter
 
 		System.Collections.ArrayList tempChunkList = new System.Collections.ArrayList(50);
 	
-		for (int i = 0; i < ret2.Length; i++)
+		for (int i = 0; i < segments.Length; i++)
 		{
 
 			//has silence
-			if (ret2[i].GetChildren() != null)
+			if (segments[i].GetChildren() != null)
 			{
-				if (ret2[i].GetChildren().Length > 0)
+				if (segments[i].GetChildren().Length > 0)
 				{
-					for (int j = 0; j < ret2[i].GetChildren().Length; j++)
+					for (int j = 0; j < segments[i].GetChildren().Length; j++)
 					{
-						if ( ret2[i].GetChildren()[j].GetText().Trim().Length > 0)
+						if ( segments[i].GetChildren()[j].GetText().Trim().Length > 0)
 						{
-							SubtitleLine t = new SubtitleLine(ret2[i].GetChildren()[j], this);
+							SubtitleLine t = new SubtitleLine(segments[i].GetChildren()[j], this);
 							tempChunkList.Add(t);
 						}
 					}
 				}
 
 				//do not add silence-only chunks to list
-				else if (!(Math.Abs(ret2[i].GetEnd()-ret2[i].GetStart()) < 0.01) && ret2[i].GetText().Trim().Length > 0)
+				else if (!(Math.Abs(segments[i].GetEnd()-segments[i].GetStart()) < 0.01) && segments[i].GetText().Trim().Length > 0)
 				{
-					SubtitleLine t = new SubtitleLine(ret2[i], this);
+					SubtitleLine t = new SubtitleLine(segments[i], this);
 					tempChunkList.Add(t);
 				}
 			}

@@ -293,21 +293,21 @@ internal sealed partial class VersionCompareControl : System.Windows.Forms.UserC
             return;
         }
 
-        int tts1 = int.Parse(this.comboBox2.SelectedItem.ToString());
+        int firstLineIndex = int.Parse(this.comboBox2.SelectedItem.ToString());
         waveViewer1.DisplayStep(
-            this.firstDocument.GetLines()[tts1],
-            tts1);
+            this.firstDocument.GetLines()[firstLineIndex],
+            firstLineIndex);
 
-        int tts2 = int.Parse(this.comboBox1.SelectedItem.ToString());
+        int secondLineIndex = int.Parse(this.comboBox1.SelectedItem.ToString());
         waveViewer2.DisplayStep(
-            this.secondDocument.GetLines()[tts2],
-            tts2);
+            this.secondDocument.GetLines()[secondLineIndex],
+            secondLineIndex);
 
         this.waveViewer2.SetReadOnly(true);
         this.waveViewer1.SetReadOnly(true);
 
         this.ttsText.Text
-            = this.firstDocument.GetLines()[tts1].DifferenceFrom(this.secondDocument.GetLines()[tts2]);
+            = this.firstDocument.GetLines()[firstLineIndex].DifferenceFrom(this.secondDocument.GetLines()[secondLineIndex]);
     }
 
     private void onUttCheckBoxChanged(object sender, System.EventArgs e)
