@@ -125,21 +125,21 @@ sealed internal partial class RepeatedPhrase : IComparable {
     /// <summary>
     /// Tells whether the list holds a record with the given sentence.
     /// </summary>
-    /// <param name="str1">The sentence to look for.</param>
-    /// <param name="vector1">The list of records.</param>
+    /// <param name="sentence">The sentence to look for.</param>
+    /// <param name="phrases">The list of records.</param>
     /// <returns>True if a record with the same sentence is found.</returns>
-    internal static bool ContainsLabel(String str1, ArrayList vector1) {
+    internal static bool ContainsLabel(String sentence, ArrayList phrases) {
         // A null list or a null sentence returns false instead of throwing.
-        if(vector1==null)
+        if(phrases==null)
             return false;
-        if(str1==null)
+        if(sentence==null)
             return false;
-        for(int i = 0; i < vector1.Count; i++) {
+        for(int i = 0; i < phrases.Count; i++) {
             // Every element must be a RepeatedPhrase, or the cast throws InvalidCastException.
-            RepeatedPhrase temp1 = (RepeatedPhrase)vector1[i];
+            RepeatedPhrase phrase = (RepeatedPhrase)phrases[i];
             // String.Equals(String) is ordinal and case-sensitive, so sentences that differ only
             // in case do not match.
-            if(str1.Equals(temp1.label))
+            if(sentence.Equals(phrase.label))
                 return true;
         }
         return false;

@@ -1778,10 +1778,10 @@ internal sealed class SubtitleLine
 	
 	public override int GetHashCode() 
 	{
-		double dub = StartTime();
+		double start = StartTime();
 		// Uses the same fields as Equals, so equal parts hash equally. Elements are combined by
 		// XOR, so swapping two elements gives the same hash even though Equals then differs.
-		int result = dub.GetHashCode()^ EndTime().GetHashCode()^duration.GetHashCode()^(annotation == null ? 0 : annotation.GetHashCode());
+		int result = start.GetHashCode()^ EndTime().GetHashCode()^duration.GetHashCode()^(annotation == null ? 0 : annotation.GetHashCode());
 		
 		if (elements != null)
 		{

@@ -130,11 +130,11 @@ internal sealed class ThreadPostsControl : UserControl
     {
         NodeLabel node;
         NodeLabel next = null;
-        foreach (Control node2 in postsPanel.Controls)
+        foreach (Control control in postsPanel.Controls)
         {
             // The cast assumes postsPanel holds only NodeLabels; any other control would throw
             // here.
-            node = (NodeLabel)node2;
+            node = (NodeLabel)control;
             int prevTopPostTestPositionFound = -1;
             if (foundNode != null)
                 prevTopPostTestPositionFound = foundNode.GetPosition();

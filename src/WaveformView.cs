@@ -490,11 +490,11 @@ internal sealed class WaveformView : UserControl {
 		// selection left of the view is hidden.
 		this.fowardValue = (int)(this.xSelected - this.lastUpperLeftValue) / this.extraValue;
 		if (this.fowardValue > 0) {
-			Pen pen2 = new Pen(Color.Blue, 2f);
+			Pen forwardPen = new Pen(Color.Blue, 2f);
 			// selected line
-			graphics.DrawLine(pen2, (float)(this.fowardValue), (float)(0), (float)(this.fowardValue), visibleClipBounds.Height);
-			pen2.Dispose();
-			pen2 = null;
+			graphics.DrawLine(forwardPen, (float)(this.fowardValue), (float)(0), (float)(this.fowardValue), visibleClipBounds.Height);
+			forwardPen.Dispose();
+			forwardPen = null;
 		}
 		this.DrawPosition(graphics, this.vScrollBar1);
 		brush2.Dispose();
