@@ -37,8 +37,8 @@ internal sealed class RangeDownloader : ByteRange
     internal void Download()
     {
         Stream stream = null;
-        HttpWebRequest wreq1 = null;
-        FtpWebRequest wreq = null;
+        HttpWebRequest httpRequest = null;
+        FtpWebRequest ftpRequest = null;
         // 一个完整的请求应该包含起始点信息。
         try
         {
@@ -48,21 +48,21 @@ internal sealed class RangeDownloader : ByteRange
                 if (this.taskFile.GetSourcePath().ToLower().StartsWith(@"http://"))
                 {
                     int slash = this.taskFile.GetSourcePath().LastIndexOf('/');
-                    string temp = this.taskFile.GetSourcePath().Substring(0, slash + 1) + this.taskFile.GetSourcePath().Substring(slash + 1);
-                    wreq1 = (HttpWebRequest)WebRequest.Create(temp);
+                    string url = this.taskFile.GetSourcePath().Substring(0, slash + 1) + this.taskFile.GetSourcePath().Substring(slash + 1);
+                    httpRequest = (HttpWebRequest)WebRequest.Create(url);
                     // The HTTP request asks only for this range, inclusive at both ends.
-                    wreq1.AddRange(Start, End);
-                    stream = wreq1.GetResponse().GetResponseStream();
+                    httpRequest.AddRange(Start, End);
+                    stream = httpRequest.GetResponse().GetResponseStream();
                 }
                 else if (this.taskFile.GetSourcePath().ToLower().StartsWith(@"ftp://"))
                 {
                     // ftp 协议的支持。
-                    wreq = (FtpWebRequest)WebRequest.Create(this.taskFile.GetSourcePath());
-                    wreq.Method = WebRequestMethods.Ftp.DownloadFile;
-                    wreq.UseBinary = true;
+                    ftpRequest = (FtpWebRequest)WebRequest.Create(this.taskFile.GetSourcePath());
+                    ftpRequest.Method = WebRequestMethods.Ftp.DownloadFile;
+                    ftpRequest.UseBinary = true;
                     // The FTP request sets no start offset, so the stream starts at byte 0 of the
                     // file, not at Start.
-                    stream = wreq.GetResponse().GetResponseStream();
+                    stream = ftpRequest.GetResponse().GetResponseStream();
                 }
                 byte[] buffer = new byte[1024 * 4];
                 int offset = 0;
@@ -129,21 +129,21 @@ internal sealed class RangeDownloader : ByteRange
                 {
                 }
             }
-            if (wreq1 != null)
+            if (httpRequest != null)
             {
                 try
                 {
-                    wreq1.Abort();
+                    httpRequest.Abort();
                 }
                 catch (Exception)
                 {
                 }
             }
-            if (wreq != null)
+            if (ftpRequest != null)
             {
                 try
                 {
-                    wreq.Abort();
+                    ftpRequest.Abort();
                 }
                 catch (Exception)
                 {

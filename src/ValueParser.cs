@@ -70,8 +70,8 @@ internal sealed class ValueParser
 				return false;
 			}
 
-			string s1 = word + StringResources.LookupString(1782698367);
-			position = page.IndexOf(s1);
+			string marker = word + StringResources.LookupString(1782698367);
+			position = page.IndexOf(marker);
 			// A match at index 0 also counts as missing.
 			if(position < 1)
 			{
@@ -79,17 +79,17 @@ internal sealed class ValueParser
 				return false;
 			}
 
-			s1 = StringResources.LookupString(1782671397);
+			marker = StringResources.LookupString(1782671397);
 			// The second marker is searched only after the first, and the end marker only after
 			// the second.
-			position = page.IndexOf(s1, position);
+			position = page.IndexOf(marker, position);
 			if(position < 1)
 			{
 				meaning = string.Empty;
 				return false;
 			}
 
-			startIndex = position + s1.Length;
+			startIndex = position + marker.Length;
 
 			posEnd = page.IndexOf(StringResources.LookupString(1782671487), startIndex);
 			if(posEnd < 1)
