@@ -246,8 +246,8 @@ internal sealed class LittleEndianStream : Stream
   }
 
   /// <summary>
-  /// Writes only when the bit value 8 of egn() is set. Returns the bytes written: 24 with cld(), 16
-  /// without, 0 when skipped.
+  /// Writes only when the bit value 8 of GetFlags() is set. Returns the bytes written: 24 with
+  /// RequiresZip64(), 16 without, 0 when skipped.
   /// </summary>
   internal int WriteZip64ExtraField (FileInfoRecord fileEntry) 
   {

@@ -883,7 +883,7 @@ internal sealed class SequenceEditor
     /// <summary>
     /// This returns the chosen later step, or -1 after telling the user why. On success, it writes
     /// this step's index into the target's scored options (MinSelections) or its first translation
-    /// (dml), which is the back-reference that RemoveEntryByName clears.
+    /// (LineIndex), which is the back-reference that RemoveEntryByName clears.
     /// </summary>
     internal static int PromptLinkTarget(ItemKind kind, int suggested, SubtitleLine[] lines, int currentIndex, RecordListView list)
     {
