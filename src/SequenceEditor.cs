@@ -91,8 +91,8 @@ internal sealed class SequenceEditor
             return;
         }
 
-        // With samples per pixel set to a hundredth of dyw(), the width below works out to about
-        // 100 pixels per second whatever dyw() returns. For example, a 3.5 second step plus gap
+        // With samples per pixel set to a hundredth of RateHz(), the width below works out to about
+        // 100 pixels per second whatever RateHz() returns. For example, a 3.5 second step plus gap
         // gives a row about 350 pixels wide.
         waveform.SetSamplesPerPixel((int)waveform.GetSegment().Audio().RateHz() / 100);
 
