@@ -180,9 +180,9 @@ sealed internal class CompressionLevelOption {
     /// <summary>
     /// Changes the stream's compression strategy.
     /// </summary>
-    /// <param name="newse">The new strategy to set.</param>
-    internal void SetStrategy(FlushMode newse) {
-        engine.SetStrategy(newse);
+    /// <param name="strategy">The new strategy to set.</param>
+    internal void SetStrategy(FlushMode strategy) {
+        engine.SetStrategy(strategy);
     }
 
     /// <summary>

@@ -288,20 +288,20 @@ internal sealed class DownloadPanel : System.Windows.Forms.UserControl
                                     if (FileNameTemp.EndsWith(".dll"))
                                     {
                                         index = 9;
-                                        PackageVersion be = PackageVersion.Parse(fileNameList[i]);
+                                        PackageVersion newVersion = PackageVersion.Parse(fileNameList[i]);
                                         index = 10;
-                                        string[] fs2 = Directory.GetFiles(AppState.settings.storageFolder, Path.GetFileName(be.GetName()) + ".*");
-                                        if (fs2.Length > 0)
+                                        string[] storedFiles = Directory.GetFiles(AppState.settings.storageFolder, Path.GetFileName(newVersion.GetName()) + ".*");
+                                        if (storedFiles.Length > 0)
                                         {
-                                            foreach (string sVal in fs2)
+                                            foreach (string storedFile in storedFiles)
                                             {
                                                 index = 11;
-                                                if (!sVal.EndsWith(be.ToKey()))
+                                                if (!storedFile.EndsWith(newVersion.ToKey()))
                                                 {
-                                                    PackageVersion bdern = null;
+                                                    PackageVersion storedVersion = null;
                                                     try
                                                     {
-                                                        bdern = PackageVersion.Parse(sVal);
+                                                        storedVersion = PackageVersion.Parse(storedFile);
                                                         index = 12;
 
                                                     }
@@ -311,7 +311,7 @@ internal sealed class DownloadPanel : System.Windows.Forms.UserControl
                                                         continue;
                                                     }
 
-                                                    if (!be.IsNewerThan(bdern))
+                                                    if (!newVersion.IsNewerThan(storedVersion))
                                                     {
                                                         canNew = false;
                                                         break;

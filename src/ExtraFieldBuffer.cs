@@ -77,23 +77,23 @@ internal sealed class ExtraFieldBuffer : IDisposable
         return zInt;
     }
 
-    static private ExtraField CreateField(short type, byte[] array, int pos, int de)
+    static private ExtraField CreateField(short type, byte[] array, int pos, int length)
     {
-        ExtraField adn = null;
+        ExtraField field = null;
         switch (type)
         {
             case 0xA:
-                adn = new NtfsExtraField();
+                field = new NtfsExtraField();
                 break;
             case 0x5455:
-                adn = new ExtendedTimestamp();
+                field = new ExtendedTimestamp();
                 break;
             default:
-                adn = new GenericExtraField(type);
+                field = new GenericExtraField(type);
                 break;
         }
-        adn.Import(array, pos, de);
-        return adn;
+        field.Import(array, pos, length);
+        return field;
     }
 
     internal int GetFieldDataLength()
@@ -149,13 +149,13 @@ internal sealed class ExtraFieldBuffer : IDisposable
         return zReturn;
     }
 
-    internal void WriteField(ExtraField erx)
+    internal void WriteField(ExtraField field)
     {
-        if (erx == null)
+        if (field == null)
         {
             throw new ArgumentNullException(StringResources.LookupString(1782674777));
         }
-        this.AddField((int)erx.ID, erx.Export());
+        this.AddField((int)field.ID, field.Export());
     }
 
     internal void AddField(int type, byte[] daArray)

@@ -1134,13 +1134,13 @@ internal sealed class LyricsDocument
 			}
 		}
 
-		ArrayList alles = new ArrayList (10);
+		ArrayList segmentList = new ArrayList (10);
 		for (int i = 0; i < segments.Count; i++) {
 			TextSegment segment1 = (TextSegment)segments[i];
 			// Single-line boundary segments are kept as they are. Other runs, up to the next
 			// boundary or gap, are aligned again word by word.
 			if ((segment1.IsBoundary == true) && (segment1.StartIndex == segment1.EndIndex)) {
-				alles.Add (segment1);
+				segmentList.Add (segment1);
 			} else {
 				int si = i + 1;
 				for (; si < segments.Count; si++) {
@@ -1164,7 +1164,7 @@ internal sealed class LyricsDocument
 				}
 				if ((i == si) && segment1.StartIndex == segment1.EndIndex) {
 					segment1.IsBoundary = true;
-					alles.Add (segment1);
+					segmentList.Add (segment1);
 				} else {
 					for (int jj = i; jj <= si; jj++) {
 						TextSegment sentmt = (TextSegment)segments[jj];
@@ -1187,17 +1187,17 @@ internal sealed class LyricsDocument
 					if (textWords.Length > sourceWords.Length) {
 						aligner = new SequenceAligner (textWords, sourceWords);
 						aligner.Align();
-						alles.AddRange (TextSegment.Build (firstIndex, lastIndex, aligner.AlignedSecond(), aligner.AlignedFirst(), lines));
+						segmentList.AddRange (TextSegment.Build (firstIndex, lastIndex, aligner.AlignedSecond(), aligner.AlignedFirst(), lines));
 					} else {
 						aligner = new SequenceAligner (sourceWords, textWords);
 						aligner.Align();
-						alles.AddRange (TextSegment.Build (firstIndex, lastIndex, aligner.AlignedFirst(), aligner.AlignedSecond(), lines));
+						segmentList.AddRange (TextSegment.Build (firstIndex, lastIndex, aligner.AlignedFirst(), aligner.AlignedSecond(), lines));
 					}
 					i = si;
 				}
 			}
 		}
-		TextSegment[] collectedSegments = (TextSegment[])alles.ToArray (typeof (TextSegment));
+		TextSegment[] collectedSegments = (TextSegment[])segmentList.ToArray (typeof (TextSegment));
 		TextSegment[] mergedSegments = TextSegment.Merge (collectedSegments, lines, articles, tempmaster, true);
 
 		//Join the texts of consecutive segments of the same line into that line's reference text.
@@ -1374,7 +1374,7 @@ internal sealed class LyricsDocument
 	private RepeatedPhrase[] FindSingleWords (LyricWordGroup[] passages, SubtitleLine[] sentences)
 	{
 		string[] splittedText = TextHelper.UniqueSortedWords (fullText);
-		ArrayList arrli = new ArrayList (splittedText.Length);
+		ArrayList phraseList = new ArrayList (splittedText.Length);
 
 		for (int i = 0; i < splittedText.Length; i++) {
 			ArrayList allpassages = new ArrayList (10);
@@ -1417,10 +1417,10 @@ internal sealed class LyricsDocument
 					done[j, 0] = (int)addedTimeSentences[j];
 					done[j, 1] = (int)addedWordSentences[j];
 				}
-				arrli.Add (new RepeatedPhrase (splittedText[i], done, outp));
+				phraseList.Add (new RepeatedPhrase (splittedText[i], done, outp));
 			}
 		}
-		RepeatedPhrase[] found = (RepeatedPhrase[])arrli.ToArray (typeof (RepeatedPhrase));
+		RepeatedPhrase[] found = (RepeatedPhrase[])phraseList.ToArray (typeof (RepeatedPhrase));
        System.Array.Sort(found);
 
 		return found;

@@ -121,13 +121,13 @@ internal sealed class PackageVersion
     /// then loads macroName. Files that fail to parse are logged and skipped, and newer or equal
     /// versions are only logged.
     /// </summary>
-    internal static void RemoveOlderVersions(string macroName, MainForm awe)
+    internal static void RemoveOlderVersions(string macroName, MainForm mainForm)
     {
         // Case-insensitive prefix check; the package must sit under the macro folder.
         if (!macroName.ToLower().StartsWith(AppState.settings.storageFolder.ToLower()))
             throw new ApplicationException(StringResources.LookupString(1782653157) + AppState.settings.storageFolder + StringResources.LookupString(1782653130));
 
-        if (awe == null)
+        if (mainForm == null)
             throw new ArgumentNullException(StringResources.LookupString(1782652989));
 
         PackageVersion verToBackup = Parse(macroName);
@@ -168,6 +168,6 @@ internal sealed class PackageVersion
                 }
             }
         }
-        awe.GetScorePanel().ValidateFile(macroName, true, true);
+        mainForm.GetScorePanel().ValidateFile(macroName, true, true);
     }
 }

@@ -155,20 +155,20 @@ sealed internal class ParsedRecord : IComparable {
                     // the following criteria.
                     //
                     if(input[i-1].recordKind!=input[i].recordKind||!input[i-1].recordText.Equals(input[i].recordText)) {
-                        TextFragment swr = new TextFragment(currentTime);
-                        swr.SetEnd(input[i].recordTime);
-                        swr.SetText(TextHelper.NormalizeWords(input[i].recordText).ToLower());
+                        TextFragment fragment = new TextFragment(currentTime);
+                        fragment.SetEnd(input[i].recordTime);
+                        fragment.SetText(TextHelper.NormalizeWords(input[i].recordText).ToLower());
                         //
                         // Handle the null phones.
                         //
-                        if(swr.GetText().Trim().Length!=0) {
+                        if(fragment.GetText().Trim().Length!=0) {
                             // winThreshold is passed in the sample-rate position of
                             // TrimToThreshold.
-                            swr.TrimToThreshold(winThreshold, winArray, silThreshold);
+                            fragment.TrimToThreshold(winThreshold, winArray, silThreshold);
                             // A fragment shorter than 0.01 s after trimming is dropped, and
                             // currentTime is not advanced.
-                            if(!(Math.Abs(swr.GetEnd()-swr.GetStart())<0.01)) {
-                                AppendFragment(tempList, sequenceBuffer, swr);
+                            if(!(Math.Abs(fragment.GetEnd()-fragment.GetStart())<0.01)) {
+                                AppendFragment(tempList, sequenceBuffer, fragment);
                                 // This moves to the untrimmed boundary time, not the trimmed end,
                                 // so the next word starts where this boundary was marked.
                                 currentTime = input[i].recordTime;

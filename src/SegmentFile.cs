@@ -135,11 +135,11 @@ internal sealed class SegmentFile {
         }
       }
 
-      SegmentFile jst = new SegmentFile(lengthMillSec, speaker, downloadedDoc, segmentCount, notes);
+      SegmentFile segmentFile = new SegmentFile(lengthMillSec, speaker, downloadedDoc, segmentCount, notes);
 
-      jst.slicesInit  = segmList;
+      segmentFile.slicesInit  = segmList;
 
-      return jst;
+      return segmentFile;
     }
     catch(Exception e)
     {

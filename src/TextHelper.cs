@@ -692,13 +692,13 @@ internal sealed class TextHelper
     {
         // Divides by the longer length, so length differences lower the score; two empty strings
         // divide 0 by 0 and give NaN.
-        int slag = validate.Length;
+        int longerLength = validate.Length;
         if (validate.Length < original.Length)
         {
-            slag = original.Length;
+            longerLength = original.Length;
         }
 
-        double percent = (double)TextHelper.CountCommonChars(validate, original) / (double)slag; 
+        double percent = (double)TextHelper.CountCommonChars(validate, original) / (double)longerLength; 
         return percent;
     }
 
