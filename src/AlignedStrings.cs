@@ -32,17 +32,17 @@ internal sealed class AlignedStrings {
    /// tail with '-', and returns equal-length lowercase strings.
    /// </summary>
    protected internal static AlignedStrings BuildAlignment( LyricWordGroup[] verses, SubtitleLine[] ownWords ) {
-      StringBuilder nummerr = new StringBuilder(100);
+      StringBuilder keyBuilder = new StringBuilder(100);
 
       for (int t = 0; t < verses.Length; t++) {
-         nummerr.Append(verses[t].FirstWordIndex()).Append('_');
+         keyBuilder.Append(verses[t].FirstWordIndex()).Append('_');
       }
-      string rightSide = nummerr.ToString().ToUpper();
-      nummerr.Remove(0, nummerr.Length);
+      string rightSide = keyBuilder.ToString().ToUpper();
+      keyBuilder.Remove(0, keyBuilder.Length);
       for (int j = 0; j < ownWords.Length; j++)
          if (ownWords[j].SearchKey() != null)
-            nummerr.Append(ownWords[j].SearchKey()).Append('_');
-      string leftSide = nummerr.ToString().ToUpper();
+            keyBuilder.Append(ownWords[j].SearchKey()).Append('_');
+      string leftSide = keyBuilder.ToString().ToUpper();
 
       Alignment alignStrings = new Alignment(
          rightSide

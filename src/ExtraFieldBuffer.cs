@@ -129,24 +129,24 @@ internal sealed class ExtraFieldBuffer : IDisposable
         int zIntType = zFieldStart;
         // Starting below the wanted tag makes the first tag test fail, so only the length check
         // can skip the loop.
-        int zPntrA  = type - 1;
+        int zTag  = type - 1;
         // Four bytes left means neither header read in the loop can hit the end check.
-        while (zPntrA != type && zArrIndex < zByt.Length - 3)
+        while (zTag != type && zArrIndex < zByt.Length - 3)
         {
-            zPntrA = ReadHeaderValue();
+            zTag = ReadHeaderValue();
             zIntType = ReadHeaderValue();
-            if (zPntrA != type)
+            if (zTag != type)
             {
                 zArrIndex += zIntType;
             }
         }
-        bool zReturn = (zPntrA == type) && !(zArrIndex + zIntType > zByt.Length);
-        if (zReturn)
+        bool zFound = (zTag == type) && !(zArrIndex + zIntType > zByt.Length);
+        if (zFound)
         {
             zFieldStart = zArrIndex;
             zFieldLength = zIntType;
         }
-        return zReturn;
+        return zFound;
     }
 
     internal void WriteField(ExtraField field)
@@ -249,19 +249,19 @@ internal sealed class ExtraFieldBuffer : IDisposable
 
     internal bool RemoveField(int type)
     {
-        bool zReturn = false;
+        bool zFound = false;
         if (FindField(type))
         {
-            zReturn = true;
-            int zIndAn = zFieldStart - 4;
+            zFound = true;
+            int zRecordStart = zFieldStart - 4;
             byte[] daArray = new byte[zByt.Length - (GetFieldDataLength() + 4)];
-            System.Array.Copy(zByt, 0, daArray, 0, zIndAn);
-            int zDataSize = zIndAn + GetFieldDataLength() + 4;
-            System.Array.Copy(zByt, zDataSize, daArray, zIndAn, zByt.Length - zDataSize);
+            System.Array.Copy(zByt, 0, daArray, 0, zRecordStart);
+            int zDataSize = zRecordStart + GetFieldDataLength() + 4;
+            System.Array.Copy(zByt, zDataSize, daArray, zRecordStart, zByt.Length - zDataSize);
             zByt = daArray;
         }
 
-        return zReturn;
+        return zFound;
     }
 
     internal long ReadUInt64()

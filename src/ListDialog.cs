@@ -686,11 +686,11 @@ internal sealed class ListDialog : Form
         {
             if ((oCommand.GetItems())[i] is OptionsQuestion)
             {
-                OptionsQuestion oComano = (OptionsQuestion)(oCommand.GetItems())[i];
+                OptionsQuestion oOptions = (OptionsQuestion)(oCommand.GetItems())[i];
 
                 // Any nested OptionsQuestion with HasScore set blocks the switch, and a message
                 // box is shown before returning false.
-                if (oComano.HasScore)
+                if (oOptions.HasScore)
                 {
                     ++iNonBareTextCommandCount;
                 }

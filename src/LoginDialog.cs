@@ -313,10 +313,10 @@ sealed class LoginDialog : Form
                 MessageBox.Show(StringResources.LookupString(1782625216));
             }
         }
-        catch (Exception exa)
+        catch (Exception ex)
         {
             this.authenticated = false;
-            MessageBox.Show(exa.Message);
+            MessageBox.Show(ex.Message);
         }
 
         LogWriter.WriteLog(StringResources.LookupString(1782625049) + ((System.DateTime.Now.Ticks - dtStart.Ticks) / 10000).ToString() + StringResources.LookupString(1782625035));

@@ -831,11 +831,11 @@ internal sealed class LyricsDocument
 						if (testerIndex - lastIndex >= 0) {
 							lines[i].Annotation(fullText.Substring (lastIndex + 1, testerIndex - lastIndex));
 						} else {
-							string elitst = string.Format (StringResources.LookupString (1782671888),
+							string message = string.Format (StringResources.LookupString (1782671888),
 											i, nextNonNullSentence, lines.Length, testerIndex,
 											lastIndex, ntns_char_index, lines[i].ReferenceText(),
 											lowercased_input_string.Substring (lastIndex + 1));
-							Logger.LogError (StringResources.LookupString (1782670729), elitst);
+							Logger.LogError (StringResources.LookupString (1782670729), message);
 
 							lines[i].Annotation(string.Empty);
 						}
@@ -1349,12 +1349,12 @@ internal sealed class LyricsDocument
 		return segmentsAdded;
 	}
 
-	private string NormalizeSpacing (string inputr)
+	private string NormalizeSpacing (string input)
 	{
-		if (inputr.Length == 0) {
-			return inputr;
+		if (input.Length == 0) {
+			return input;
 		}
-		StringBuilder builder = new StringBuilder (inputr);
+		StringBuilder builder = new StringBuilder (input);
 		if (builder[0] == ' ') {
 			builder.Remove (0, 1);
 		}
@@ -1485,13 +1485,13 @@ internal sealed class LyricsDocument
 				phraseWords = new string[j - i + 1];
 				Array.Copy (lineWords, i, phraseWords, 0, phraseWords.Length);
 				if (! RepeatedPhrase.ContainsLabel(string.Join (StringResources.LookupString (1782698645), phraseWords), phrases)) {
-					int compo = 0;
+					int searchStart = 0;
 					// Each longer search starts at the previous match, since a longer phrase
 					// cannot occur before its shorter start.
 					if (matchIndexes != null) {
-						compo = matchIndexes[0];
+						searchStart = matchIndexes[0];
 					}
-					matchIndexes = TextHelper.FindSequenceIndices (phraseWords, groupWords, compo, true);
+					matchIndexes = TextHelper.FindSequenceIndices (phraseWords, groupWords, searchStart, true);
 					//Once the phrase no longer occurs in the input text, keep the phrase
 					// one word shorter and record where it occurs.
 					if (matchIndexes == null) {

@@ -1864,11 +1864,11 @@ internal sealed class MainForm : Form
 
 	private void PasteClick(object sender, EventArgs e)
 	{
-		string wheree = TextInputDialog.ShowInputDialog(StringResources.LookupString(1782662486), StringResources.LookupString(1782662290), string.Empty);
+		string keyword = TextInputDialog.ShowInputDialog(StringResources.LookupString(1782662486), StringResources.LookupString(1782662290), string.Empty);
 		// Pasted text is used only after the first prompt receives the expected keyword. Parsing
 		// needs audio already converted for the open file, and the root element must have the
 		// expected name.
-		if (wheree.Trim().Equals(StringResources.LookupString(1782662392)))
+		if (keyword.Trim().Equals(StringResources.LookupString(1782662392)))
 		{
 			string content = TextInputDialog.ShowInputDialog(StringResources.LookupString(1782662390), StringResources.LookupString(1782662336), string.Empty);
 			content = content.Trim();

@@ -11,9 +11,9 @@ sealed class PagedTableCache {
 	/// </summary>
 	int countPerPage;
 	List<DataTable> cachedDatas;
-	ITableSource booker;
-	internal PagedTableCache(ITableSource b, int count) {
-		booker = b;
+	ITableSource source;
+	internal PagedTableCache(ITableSource source, int count) {
+		this.source = source;
 		countPerPage = count;
 		// The constructor preloads page 0, then page 1 only when page 0 came back full.
 		cachedDatas = new List<DataTable>(3);
@@ -45,10 +45,10 @@ sealed class PagedTableCache {
 	}
 	private void CheckAndAddData() {
 		// If LoadTable returned null, nothing is cached and no further page is loaded.
-		DataTable resultDts = booker.LoadTable(0, countPerPage);
+		DataTable resultDts = source.LoadTable(0, countPerPage);
 		if (resultDts != null && resultDts.Rows.Count > 0) cachedDatas.Add(resultDts);
 		if (resultDts != null && resultDts.Rows.Count == countPerPage) {
-			resultDts = booker.LoadTable(countPerPage, countPerPage);
+			resultDts = source.LoadTable(countPerPage, countPerPage);
 			if (resultDts != null && resultDts.Rows.Count > 0)
 				cachedDatas.Add(resultDts);
 		}
@@ -60,7 +60,7 @@ sealed class PagedTableCache {
 		// Jumping past the end pads the list with nulls so the list index still equals the page
 		// number.
 		if (pageno >= cachedDatas.Count) {
-			moreDt = booker.LoadTable(pageno * countPerPage, countPerPage);
+			moreDt = source.LoadTable(pageno * countPerPage, countPerPage);
 			// An empty or null page is not cached, so the same row queries again on the next call.
 			if (moreDt == null || moreDt.Rows.Count == 0) return null;
 			for (int i = cachedDatas.Count; i < pageno; i++) {
@@ -68,7 +68,7 @@ sealed class PagedTableCache {
 			}
 			cachedDatas.Add(moreDt);
 		} else if (cachedDatas[pageno] == null) {
-			moreDt = booker.LoadTable(pageno * countPerPage, countPerPage);
+			moreDt = source.LoadTable(pageno * countPerPage, countPerPage);
 			if (moreDt == null || moreDt.Rows.Count == 0) return null;
 			cachedDatas[pageno] = moreDt;
 		} else {
