@@ -267,11 +267,9 @@ internal sealed partial class AudioConverter
 
 		SubtitleLine[] feedbackArray = new SubtitleLine[ret.Count];
 		
-		int counter = 0; foreach(SubtitleLine fdback in ret)
+		int counter = 0; foreach(SubtitleLine line in ret)
 		{
-			SubtitleLine fb = (SubtitleLine) fdback;
-			
-			feedbackArray[counter] = fb;
+			feedbackArray[counter] = line;
 			counter++;
 			
 		}
