@@ -52,7 +52,7 @@ internal sealed class DeflateEngine
 
     static DeflateEngine()
     {
-        int length = 3;
+        int length = MinMatch;
         for (int code = 0; code < 28; code++)
         {
             LengthExtra[code] = code < 8 ? 0 : (code >> 2) - 1;
