@@ -28,10 +28,10 @@ internal sealed class ReviewForm : Form
     internal ReviewForm(List<RangeEntry> sUsers)
     {
         Users = sUsers;
-        int finishedCount = 0;
+        int correctCount = 0;
         // Grid and labels exist only after this call, so it must run before the rows are filled.
         InitializeComponent();
-        int keySum = 0;
+        int multiplierSum = 0;
 
         foreach (RangeEntry user in Users)
         {
@@ -74,17 +74,17 @@ internal sealed class ReviewForm : Form
 
             dgvUser.Rows.Add(row);
 
-            // Only finished entries count toward the finished total and the key sum; the overall
-            // total counts every entry.
+            // Only entries answered correctly count toward the correct total and the multiplier
+            // sum; the overall total counts every entry.
             if (user.GetSource().AnswersAreCorrect())
             {
-                finishedCount++;
-                keySum = keySum + user.GetSource().Multiplier;
+                correctCount++;
+                multiplierSum = multiplierSum + user.GetSource().Multiplier;
             }
         }
         lblGesamt.Text = Users.Count.ToString();
-        lblEntdeckt.Text = finishedCount.ToString();
-        label5.Text = keySum.ToString();
+        lblEntdeckt.Text = correctCount.ToString();
+        label5.Text = multiplierSum.ToString();
     }
 
     private void btnSchließen_Click(object sender, EventArgs e)
