@@ -293,7 +293,7 @@ internal sealed partial class AudioConverter
 		int length = endSample - beginSample + 1;
 		short[] partSamples = new short[length];
 		Array.Copy(Samples(), beginSample, partSamples, 0, length);
-		AudioConverter part = new AudioConverter(this, partSamples, (double)beginSample);
+		AudioConverter part = new AudioConverter(this, partSamples, beginSample / RateHz());
 		return part;
 	}
 
@@ -676,7 +676,7 @@ internal sealed partial class AudioConverter
 		AudioConverter joined = new AudioConverter(this, joinedSamples);
 		joined.filename = targetFile;
 		joined.Save();
-		return other;
+		return joined;
 	}
 
 	internal string GetPath()

@@ -128,6 +128,10 @@ public class ModelTests : TempFolderFixture
         slice.Save();
         Assert.AreEqual("1 8000 16000", PythonWaveInfo(slice.GetPath()));
         Assert.AreEqual(16000, new AudioConverter(slice.GetPath()).Samples().Length);
+
+        // A line's part starts at the line's time, and a join is as long as both parts.
+        Assert.AreEqual(2.0, mono.Extract(parts[1]).StartTime(), 0.01);
+        Assert.AreEqual(5.0, slice.Concatenate(mono, Path.Combine(folder, "joined.wav")).Duration());
     }
 
     [Test]
