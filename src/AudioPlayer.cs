@@ -15,6 +15,7 @@ internal sealed class AudioPlayer : PlayerBase {
     private bool m_bMixerOff;
     private string m_sCurrentApplication;
     private int m_iInstanceNumber;
+    private static int m_iInstanceCount;
 
     [DllImport("winmm.dll", EntryPoint = "mciSendString")]
     private static extern long mciSendString(string p_sCommand, StringBuilder p_oReturn, int p_iReturnLength, IntPtr p_hCallback);
@@ -28,8 +29,9 @@ internal sealed class AudioPlayer : PlayerBase {
     // --------------------------
     internal AudioPlayer()
         : base() {
-        // The counter is per instance and starts at 0, so every instance gets alias "MediaFile1".
-        m_iInstanceNumber++;
+        // The count is shared by all instances, so each gets its own alias: "MediaFile1",
+        // "MediaFile2" and so on.
+        m_iInstanceNumber = ++m_iInstanceCount;
     }
 
     internal override void Close() {
@@ -67,9 +69,9 @@ internal sealed class AudioPlayer : PlayerBase {
     }
 
     internal override void Open(string p_sPath) {
-        // An alias still playing is released first so it can be reopened under the same alias.
-        if (this.GetPlayState() == PlaybackState.Playing) {
-            this.ReleaseAll();
+        // An open alias is closed first so it can be reopened under the same alias.
+        if (this.m_bIsOpen) {
+            this.Close();
         }
 
         this.m_sPlayerName = "MediaFile" + m_iInstanceNumber.ToString();
@@ -85,12 +87,11 @@ internal sealed class AudioPlayer : PlayerBase {
             throw new FormatException("Media format not recognised: " + p_sPath);
         }
 
-        // The path is quoted so MCI accepts paths with spaces; the return code of the open is not
-        // checked, so m_bIsOpen becomes true even when MCI rejected the file.
+        // The path is quoted so MCI accepts paths with spaces; m_bIsOpen becomes true only when MCI
+        // accepted the file (a return code of 0).
         this.m_sCommand = "open \"" + p_sPath + "\" type " + l_sType + " alias " + this.m_sPlayerName;
-        mciSendString(this.m_sCommand, null, 0, IntPtr.Zero);
+        this.m_bIsOpen = (int)mciSendString(this.m_sCommand, null, 0, IntPtr.Zero) == 0;
 
-        this.m_bIsOpen = true;
         this.m_sCurrentApplication = p_sPath;
     }
 

@@ -122,7 +122,22 @@ public class PlayerTests : TempFolderFixture
         Assert.Greater(player.GetPosition(), 0.2);
         player.Pause();
         Assert.AreEqual(PlaybackState.Paused, player.GetPlayState());
+
+        // A second player has its own media, and a paused player opens another file in its place;
+        // a file that cannot be opened leaves the player closed.
+        string longer = Path.Combine(folder, "longer.wav");
+        WriteWav(longer, 1, new short[32000]);
+        AudioPlayer other = new AudioPlayer();
+        other.Open(longer);
+        Assert.AreEqual(4.0, other.Duration());
+        Assert.AreEqual(PlaybackState.Paused, player.GetPlayState());
+        player.Open(longer);
+        Assert.AreEqual(4.0, player.Duration());
+        player.Open(Path.Combine(folder, "missing.wav"));
+        Assert.IsFalse(Field<bool>(player, "m_bIsOpen"));
+        player.Open(wav);
         player.Dispose();
+        other.Dispose();
     }
 
     [Test]

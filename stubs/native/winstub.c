@@ -1,7 +1,9 @@
 /* Stand-in for the Windows DLLs the program calls: winmm.dll's mciSendString and user32.dll's
  * FindWindow, ShowWindow and SetForegroundWindow; Mono maps both DLL names here (App.config's
  * dllmap). The MCI devices play no sound: they keep a position in milliseconds that the clock
- * moves on while playing, and a WAV file's length from its header. FindWindow finds no window. */
+ * moves on while playing, and a WAV file's length from its header; like MCI, an open refuses an
+ * alias already open and a file it cannot read (a Windows path's backslashes are taken as
+ * slashes). FindWindow finds no window. */
 #include <stdint.h>
 #include <stdio.h>
 #include <stdlib.h>
@@ -12,6 +14,8 @@
 #define DEVICES 16
 #define MCIERR_INVALID_DEVICE_NAME 263
 #define MCIERR_UNRECOGNIZED_COMMAND 261
+#define MCIERR_FILE_NOT_FOUND 275
+#define MCIERR_DUPLICATE_ALIAS 289
 
 typedef struct {
     char alias[128];
@@ -131,9 +135,18 @@ int64_t mciSendString(const char *command, char *ret, int len, void *callback)
         return MCIERR_UNRECOGNIZED_COMMAND;
     if (strcasecmp(words[0], "open") == 0) {
         const char *alias = after(words, count, "alias");
+        FILE *f;
         if (!alias)
             alias = words[1];
-        d = find(alias);
+        if (find(alias))
+            return MCIERR_DUPLICATE_ALIAS;
+        for (p = words[1]; *p; p++)
+            if (*p == '\\')
+                *p = '/';
+        if (!(f = fopen(words[1], "rb")))
+            return MCIERR_FILE_NOT_FOUND;
+        fclose(f);
+        d = NULL;
         for (int i = 0; !d && i < DEVICES; i++)
             if (!devices[i].used)
                 d = &devices[i];
