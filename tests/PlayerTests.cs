@@ -148,5 +148,8 @@ public class PlayerTests : TempFolderFixture
             Assert.AreEqual(DialogResult.Cancel, form.ShowDialog());
         Assert.AreEqual(TaskState.Error, task.GetState());
         Assert.IsNull(AppState.cachedValue);
+
+        // An encoder that ends in an error gives no output file.
+        Assert.Throws<ApplicationException>(() => MediaConverter.RunProcess("false", wav));
     }
 }
