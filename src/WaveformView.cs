@@ -171,7 +171,7 @@ internal sealed class WaveformView : UserControl {
 			this.player.SubscribeStateChanged(new PositionCallback(HandleListener));
 			return;
 		}
-		if(startTime > 0.0) {
+		if(startTime >= 0.0) {
 			if(player.Duration() <= startTime) {
 				MessageBox.Show(StringResources.LookupString(1782622324));
 				return;
@@ -522,7 +522,7 @@ internal sealed class WaveformView : UserControl {
 		}
 		else if ((this.commandStartPoint * this.viSoFile.RateHz() - this.lastUpperLeftValue) / this.extraValue > graphics.VisibleClipBounds.Width) {
 			for (int j = scrollBar.Value + 1; j < scrollBar.Maximum; j++) {
-				if ((j * this.viSoFile.Samples().Length / (scrollBar.Maximum + 1) - this.lastUpperLeftValue)
+				if (((long)j * this.viSoFile.Samples().Length / (scrollBar.Maximum + 1) - this.lastUpperLeftValue)
 					/ this.extraValue > graphics.VisibleClipBounds.Width) {
 					scrollBar.Value = j;
 					break;
@@ -530,7 +530,7 @@ internal sealed class WaveformView : UserControl {
 			}
 		}
 		int xPosition = (int)((this.commandStartPoint * (int)this.viSoFile.RateHz()
-			- (long)(scrollBar.Value * this.viSoFile.Samples().Length) / (long)(scrollBar.Maximum + 1)) / this.extraValue);
+			- (long)scrollBar.Value * this.viSoFile.Samples().Length / (long)(scrollBar.Maximum + 1)) / this.extraValue);
 		if (xPosition > graphics.VisibleClipBounds.Width) {
 			return;
 		}

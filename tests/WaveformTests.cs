@@ -67,6 +67,14 @@ public class WaveformTests : TempFolderFixture
             mouseDown.Invoke(view, new object[] { new MouseEventArgs(MouseButtons.Left, 1, 200, 10, 0) });
             Assert.That(atHundred, Is.GreaterThan(0).And.LessThan(1));
             Assert.AreEqual(2 * atHundred, view.GetCursorSeconds(), 0.001);
+
+            // Play starts from the beginning again while the player is playing.
+            MenuItem play = Field<MenuItem>(view, "miPlay");
+            play.PerformClick();
+            System.Threading.Thread.Sleep(300);
+            play.PerformClick();
+            Assert.Less(Field<AudioPlayer>(view, "player").GetPosition(), 0.2);
+            view.ResetPlayback();
         }
     }
 
