@@ -731,7 +731,7 @@ struct MarkerSpan : IComparable<MarkerSpan> {
 								break;
 							}
 						}
-						if (separators == 0) {
+						if (!handled && separators == 0) {
 							MarkerSpan span = new MarkerSpan(text.Substring(i, j - i + 1), i, StringResources.LookupString(1782624616));
 							arrayList.Add(span);
 							if (firstOnly) return (MarkerSpan[])arrayList.ToArray(typeof(MarkerSpan));

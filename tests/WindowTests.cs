@@ -511,6 +511,8 @@ public class WindowTests : TempFolderFixture
             Assert.AreEqual(DialogResult.OK, wizard.DialogResult);
             text = wizard.GetContentText();
         }
+        // The result page of a text with tags lists a bracketed tag once.
+        Assert.AreEqual(new[] { "[ab]" }, MarkerSpan.ParseBracketTags("Q: [ab] x", false).Select(span => span.Text));
 
         // The editor aligns the text it loaded from the wizard, as after the conversion (whose
         // encoder program is hidden) left the 16 kHz audio.
