@@ -111,6 +111,7 @@ internal sealed class DownloadItem
           //everything worked as expected, multiple downloads supported therefore
           return true;
         }
+        return false;
       } 
       catch (System.Exception e) 
       {
@@ -434,16 +435,22 @@ internal sealed class DownloadItem
   // Continue downloading
   internal void Resume()
   {
-    // Acts only after Cancel. run keeps the current manifest, because it reloads saved state only
-    // when the manifest is null.
+    // Acts only after Cancel, once the stopped controller has ended, so that two never run at once.
+    // run keeps the current manifest, because it reloads saved state only when the manifest is
+    // null.
     if (stopRequested) 
     {
+      if (controllerThread != null)
+      {
+        controllerThread.Join();
+      }
       stopRequested = false;
       System.Threading.Thread worker = new System.Threading.Thread (
         new System.Threading.ThreadStart (this.run));
       worker.IsBackground = true;
       worker.Name = "FileDownloader";
       worker.Start();
+      controllerThread = worker;
     }
   }
   //
@@ -715,7 +722,7 @@ internal sealed class DownloadItem
     }
     else 
     {
-      return ((fileSize - GetCompletedBytes())/spd).ToString ("#.##%");
+      return ((fileSize - GetCompletedBytes())/spd).ToString ("0.##");
     }
   }
 

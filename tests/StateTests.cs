@@ -1,5 +1,8 @@
 using System;
+using System.Diagnostics;
 using System.IO;
+using System.Net;
+using System.Net.Sockets;
 using System.Threading;
 using System.Windows.Forms;
 using System.Xml;
@@ -77,6 +80,39 @@ public class StateTests : TempFolderFixture
         single.EnsureWorkerStarted();
         Assert.IsTrue(done.WaitOne(10000));
         Assert.AreEqual(one, File.ReadAllBytes(downloaded));
+
+        // A server that ignores ranges (Python's) answers the probe with the whole file, so the
+        // file comes in one piece.
+        string served = Path.Combine(folder, "served");
+        Directory.CreateDirectory(served);
+        File.WriteAllBytes(Path.Combine(served, "whole.bin"), data);
+        TcpListener free = new TcpListener(IPAddress.Loopback, 0);
+        free.Start();
+        int port = ((IPEndPoint)free.LocalEndpoint).Port;
+        free.Stop();
+        using (Process server = Process.Start(new ProcessStartInfo("python3", "-m http.server " + port + " --bind 127.0.0.1 --directory " + served) { UseShellExecute = false }))
+        {
+            string wholeUrl = "http://127.0.0.1:" + port + "/whole.bin";
+            for (int wait = 0; wait < 50; wait++)
+            {
+                try
+                {
+                    new WebClient().DownloadData(wholeUrl);
+                    break;
+                }
+                catch (WebException)
+                {
+                    Thread.Sleep(100);
+                }
+            }
+            DownloadItem whole = new DownloadItem(new DownloadSession(wholeUrl, folder, string.Empty), 3);
+            done.Reset();
+            whole.AddCompletedHandler(delegate(object sender, FileEntry e) { downloaded = e.GetText(); done.Set(); });
+            whole.EnsureWorkerStarted();
+            Assert.IsTrue(done.WaitOne(30000));
+            server.Kill();
+        }
+        Assert.AreEqual(data, File.ReadAllBytes(downloaded));
     }
 
     [Test]
