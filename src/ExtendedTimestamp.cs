@@ -44,21 +44,21 @@ internal sealed class ExtendedTimestamp : ExtraField {
       using (MemoryStream memory = new MemoryStream(buffer, index, count, false))
       using (LittleEndianStream br = new LittleEndianStream(memory)) {
          flags = (TimestampFlags)(byte)br.ReadByte();
-         // The flags byte is read first; the modification time is read only when the field is long
-         // enough, because a short field can carry the flag without the value.
+         // The flags byte is read first; each time is read only when the field is long enough for
+         // it, because a short (central directory) field can carry the flags without the values.
          if ((flags & TimestampFlags.ModificationTime) != 0 && count >= 5) {
             int seconds = br.ReadInt32();
             // Seconds are counted from 1970-01-01 UTC and shown in local time, so 86400 gives
             // 1970-01-02 00:00 UTC.
-            modifiedTime = (new DateTime(1970, 1, 1, 0, 0, 0).ToUniversalTime() + new TimeSpan(0, 0, 0, seconds, 0)).ToLocalTime();
+            modifiedTime = (new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc) + new TimeSpan(0, 0, 0, seconds, 0)).ToLocalTime();
          }
-         if ((flags & TimestampFlags.AccessTime) != 0) {
+         if ((flags & TimestampFlags.AccessTime) != 0 && count >= memory.Position + 4) {
             int seconds = br.ReadInt32();
-            accessedTime = (new DateTime(1970, 1, 1, 0, 0, 0).ToUniversalTime() + new TimeSpan(0, 0, 0, seconds, 0)).ToLocalTime();
+            accessedTime = (new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc) + new TimeSpan(0, 0, 0, seconds, 0)).ToLocalTime();
          }
-         if ((flags & TimestampFlags.CreateTime) != 0) {
+         if ((flags & TimestampFlags.CreateTime) != 0 && count >= memory.Position + 4) {
             int seconds = br.ReadInt32();
-            createdTime = (new DateTime(1970, 1, 1, 0, 0, 0).ToUniversalTime() + new TimeSpan(0, 0, 0, seconds, 0)).ToLocalTime();
+            createdTime = (new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc) + new TimeSpan(0, 0, 0, seconds, 0)).ToLocalTime();
          }
       }
    }
@@ -73,19 +73,19 @@ internal sealed class ExtendedTimestamp : ExtraField {
          bw.SetOwnsStream(false);
          bw.WriteByte((byte)flags);
          if ((flags & TimestampFlags.ModificationTime) != 0) {
-            TimeSpan span = modifiedTime.ToUniversalTime() - new DateTime(1970, 1, 1, 0, 0, 0).ToUniversalTime();
+            TimeSpan span = modifiedTime.ToUniversalTime() - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
             // The cast to int truncates fractional seconds, so a round trip loses sub-second
             // precision.
             int seconds = (int)span.TotalSeconds;
             bw.WriteInt32(seconds);
          }
          if ((flags & TimestampFlags.AccessTime) != 0) {
-            TimeSpan span = accessedTime.ToUniversalTime() - new DateTime(1970, 1, 1, 0, 0, 0).ToUniversalTime();
+            TimeSpan span = accessedTime.ToUniversalTime() - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
             int seconds = (int)span.TotalSeconds;
             bw.WriteInt32(seconds);
          }
          if ((flags & TimestampFlags.CreateTime) != 0) {
-            TimeSpan span = createdTime.ToUniversalTime() - new DateTime(1970, 1, 1, 0, 0, 0).ToUniversalTime();
+            TimeSpan span = createdTime.ToUniversalTime() - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
             int seconds = (int)span.TotalSeconds;
             bw.WriteInt32(seconds);
          }

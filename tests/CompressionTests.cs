@@ -111,6 +111,12 @@ public class CompressionTests : TempFolderFixture
         Assert.AreEqual(new string[] { "one.txt", "two.txt" }, names.ToArray());
         Assert.AreEqual(data, contents[0]);
         Assert.AreEqual(100, contents[1].Length);
+
+        // A central directory's time field carries the flags of all its times but only the
+        // modification time, in seconds from 1970-01-01 UTC: here 86400.
+        ExtendedTimestamp time = new ExtendedTimestamp();
+        time.Import(new byte[] { 3, 0x80, 0x51, 1, 0 }, 0, 5);
+        Assert.AreEqual(new DateTime(1970, 1, 2, 0, 0, 0, DateTimeKind.Utc), time.ModifiedTime().ToUniversalTime());
     }
 
     [Test]
