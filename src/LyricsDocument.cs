@@ -758,9 +758,8 @@ internal sealed class LyricsDocument
 								wordMatching.RemoveAt (i);
 								wordMatching.Insert (i, head);
 								wordMatching.Insert (i + 1, tail);
-								// After a split, the loop goes on with the tail line, which may be
-								// split again at its own next punctuation mark.
-								i++;
+								// After a split, the loop's own step goes on with the tail line, which
+								// may be split again at its own next punctuation mark.
 								break;
 							}
 						}
