@@ -437,13 +437,13 @@ internal sealed class SequenceEditor
                 } // if-else
             } // if
         } // if
-        else if (selected < current && GetStepIndex() > 0)
+        else if (selected < current && GetStepIndex() < list.GetLayout().GetLines().Length - 1)
             {
-            // A shorter prefix hands the trailing words current-selected to another row. This is
-            // never done for step 0.
+            // A shorter prefix hands the trailing words current-selected to the next row. This is
+            // never done for the last step.
             int count = (current - selected);
             string words = string.Join("_", this.menuWords, selected + 1, count);
-            if (MessageBox.Show("Do you want to remove the words  \"" + words + "\" and add them to the previous question?", "Beltebex Audio Media Tools", MessageBoxButtons.YesNo) == DialogResult.Yes)
+            if (MessageBox.Show("Do you want to remove the words  \"" + words + "\" and add them to the next question?", "Beltebex Audio Media Tools", MessageBoxButtons.YesNo) == DialogResult.Yes)
             {
                 SequenceEditor other = list.FindCell(GetStepIndex() + 1);
                 other.PrependWords(words);
