@@ -380,10 +380,11 @@ internal sealed class SettingsForm : Form
                 return;
             }
             // Directory.Move relocates the whole folder, so the old location no longer exists
-            // afterwards; storageFolder is updated only after the move returns, and a failed move
-            // leaves it pointing at the old path.
+            // afterwards; storageFolder and the path box, which OK saves, are updated only after the
+            // move returns, and a failed move leaves them pointing at the old path.
             System.IO.Directory.Move(AppState.settings.storageFolder, pathCloneDialog.SelectedPath);
             AppState.settings.storageFolder = pathCloneDialog.SelectedPath;
+            pathTextBox.Text = pathCloneDialog.SelectedPath;
         }
     }
 
