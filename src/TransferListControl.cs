@@ -86,14 +86,14 @@ internal sealed class TransferListControl : UserControl
 
     internal void SetDownloadLimit(uint value)
     {
-        uploadRateLimit = value;
-        ApplyUploadRateLimit();
+        downloadRateLimit = value;
+        ApplyDownloadRateLimit();
     }
 
     internal void SetUploadLimit(uint value)
     {
-        downloadRateLimit = value;
-        ApplyDownloadRateLimit();
+        uploadRateLimit = value;
+        ApplyUploadRateLimit();
     }
 
     /// <summary>
@@ -417,6 +417,8 @@ internal sealed class TransferListControl : UserControl
         {
             try
             {
+                // The rows are updated on the window's thread, where the lists and the grid change.
+                this.Invoke((MethodInvoker)delegate {
                 for (int i = 0; i < handles.Count; i++)
                 {
                     if (i >= handles.Count)
@@ -431,6 +433,7 @@ internal sealed class TransferListControl : UserControl
                     if (stopRequested)
                         return;
                 }
+                });
                 if (stopRequested)
                     return;
 
