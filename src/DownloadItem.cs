@@ -317,7 +317,7 @@ internal sealed class DownloadItem
             monitorCycles++;
             if ((monitorCycles % 5) == 0) 
             { //write log message every 5 seconds
-              LogWriter.WriteLog("Downloaded " + Path.GetFileName(session.GetHiddenPath()) + ": "+ GetPercentComplete().ToString ("#.##%") );
+              LogWriter.WriteLog("Downloaded " + Path.GetFileName(session.GetHiddenPath()) + ": "+ GetPercentComplete().ToString ("0.##") + "%");
             }
 
             if (stopRequested) 
