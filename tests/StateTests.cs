@@ -109,8 +109,9 @@ public class StateTests : TempFolderFixture
             done.Reset();
             whole.AddCompletedHandler(delegate(object sender, FileEntry e) { downloaded = e.GetText(); done.Set(); });
             whole.EnsureWorkerStarted();
-            Assert.IsTrue(done.WaitOne(30000));
+            bool finished = done.WaitOne(30000);
             server.Kill();
+            Assert.IsTrue(finished);
         }
         Assert.AreEqual(data, File.ReadAllBytes(downloaded));
     }
