@@ -89,7 +89,7 @@ internal sealed class MediaPlayer
 		if(GetPosition() >= GetLength())
 		{
 			//turn off timer
-			Stop();
+			Close();
 		}
 		if(notifyEvent != null)
 		{
@@ -99,18 +99,18 @@ internal sealed class MediaPlayer
 
 	internal void Stop()
 	{
-		mciCommand = "close avtSpeech";
-		mciSendString( mciCommand, null, 0, System.IntPtr.Zero);
-		timer.Enabled = false;
-		hasFile = false;
-	}
-
-	internal void Close()
-	{
 		Seek(0);
 		mciCommand = "stop avtSpeech";
 		mciSendString( mciCommand, null, 0, System.IntPtr.Zero);
 		timer.Enabled = false;
+	}
+
+	internal void Close()
+	{
+		mciCommand = "close avtSpeech";
+		mciSendString( mciCommand, null, 0, System.IntPtr.Zero);
+		timer.Enabled = false;
+		hasFile = false;
 	}
 	
 	/// <SUMMARY>
@@ -152,7 +152,7 @@ internal sealed class MediaPlayer
     {
     	if( hasFile )
 		{
-			Stop();
+			Close();
 		}
 		
 		
