@@ -80,7 +80,7 @@ internal sealed partial class AudioTextEditor : System.Windows.Forms.UserControl
 		InitializeComponent();
 
 		// Set some controls
-		inputListView.SetEditable(true);
+		inputListView.SetEditable(false);
 		inputListView.SetDirty(false);
 
 		// create a new media ticker progress timer
@@ -670,7 +670,7 @@ internal sealed partial class AudioTextEditor : System.Windows.Forms.UserControl
 					((Button)control).Enabled = true;
 			}
 			inputTextBox.Enabled = true;
-			inputListView.SetEditable(false);
+			inputListView.SetEditable(true);
 			PauseButton.Text = StringResources.LookupString(1782646769);
 			editState = EditState.Editing;
 			return;
@@ -685,7 +685,7 @@ internal sealed partial class AudioTextEditor : System.Windows.Forms.UserControl
 		PauseButton.Enabled = true;
 		newButton.Enabled = true;
 		inputTextBox.Enabled = false;
-		inputListView.SetEditable(true);
+		inputListView.SetEditable(false);
 		PauseButton.Text = StringResources.LookupString(1782666259);
 		editState = EditState.Loaded;
 	}

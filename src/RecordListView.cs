@@ -870,7 +870,7 @@ internal sealed class RecordListView : ListBaseControl
    }
 
    /// <summary>
-   /// Stores the flag; note that enable true sets editors read-only and false makes them writable.
+   /// Stores the flag; true makes the editors writable and false sets them read-only.
    /// </summary>
    internal void SetEditable(bool enable)
    {
@@ -882,7 +882,7 @@ internal sealed class RecordListView : ListBaseControl
             ItemPanel rowPanel = (ItemPanel)GetItem(PanelTag, i);
             foreach(SequenceEditor child in rowPanel.Controls)
             {
-               child.SetReadOnly(true);
+               child.SetReadOnly(false);
             }
          }
       }
@@ -893,7 +893,7 @@ internal sealed class RecordListView : ListBaseControl
             ItemPanel rowPanel = (ItemPanel)GetItem(PanelTag, i);
             foreach(SequenceEditor child in rowPanel.Controls)
             {
-               child.SetReadOnly(false);
+               child.SetReadOnly(true);
             }
          }      
       }
