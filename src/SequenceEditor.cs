@@ -1035,7 +1035,7 @@ internal sealed class SequenceEditor
         IndexedOption link;
         foreach (Control control in entriesPanel.Controls)
         {
-            if (control is EntryControl)
+            if (control is EntryControl && ((EntryControl)control).GetItem().GetOwner() == kind)
             {
                 link = (IndexedOption)((EntryControl)control).GetItem();
                 link.SetIndex2(value);
