@@ -40,6 +40,8 @@ internal sealed class SettingsForm : Form
         // Same rule applies here, with a range of 0 to 1000.
         silenceIntervalNumericUpDown.Value = settings.retries;
         testPortTextBox.Text = settings.port.ToString();
+        useHTTPRadioButton.Checked = settings.isEnabled;
+        useWMPortRadioButton.Checked = !settings.isEnabled;
         _mainForm = mainForm;
     }
 
@@ -379,12 +381,14 @@ internal sealed class SettingsForm : Form
                 MessageBox.Show("cannot operate in the same directory, it will erase your original data.");
                 return;
             }
-            // Directory.Move relocates the whole folder, so the old location no longer exists
+            // Directory.Move relocates the whole folder, under its own name, into the chosen one (which
+            // the dialog only picks when it exists), so the old location no longer exists
             // afterwards; storageFolder and the path box, which OK saves, are updated only after the
             // move returns, and a failed move leaves them pointing at the old path.
-            System.IO.Directory.Move(AppState.settings.storageFolder, pathCloneDialog.SelectedPath);
-            AppState.settings.storageFolder = pathCloneDialog.SelectedPath;
-            pathTextBox.Text = pathCloneDialog.SelectedPath;
+            string target = System.IO.Path.Combine(pathCloneDialog.SelectedPath, System.IO.Path.GetFileName(AppState.settings.storageFolder));
+            System.IO.Directory.Move(AppState.settings.storageFolder, target);
+            AppState.settings.storageFolder = target;
+            pathTextBox.Text = target;
         }
     }
 
