@@ -119,9 +119,9 @@ internal sealed class ThreadPostsControl : UserControl
     internal void RepeatSearch()
     {
         // FindNode resumes after foundNode's position, so repeated calls step through the matches
-        // in order.
+        // in order. Before any search there is nothing to find.
         string keepsearching = lastSearch;
-        foundNode = FindNode(keepsearching);
+        foundNode = keepsearching == null ? null : FindNode(keepsearching);
         if (foundNode == null)
             System.Windows.Forms.MessageBox.Show(keepsearching + " not found!");
     }
