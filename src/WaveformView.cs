@@ -156,6 +156,7 @@ internal sealed class WaveformView : UserControl {
 		// reuse the same player.
 		if(this.player==null) {
 			this.player = new AudioPlayer();
+			this.player.SubscribeStateChanged(new PositionCallback(HandleListener));
 			this.player.Open(GetSignal().GetPath());
 
 			// when a start time is given
@@ -168,8 +169,11 @@ internal sealed class WaveformView : UserControl {
 				this.player.SetPosition(startTime);
 			}
 			this.player.Play();
-			this.player.SubscribeStateChanged(new PositionCallback(HandleListener));
 			return;
+		}
+		// A file loaded since the last play is opened in place of the one the player holds.
+		if(player.CurrentUrl() != GetSignal().GetPath()) {
+			player.Open(GetSignal().GetPath());
 		}
 		if(startTime >= 0.0) {
 			if(player.Duration() <= startTime) {
@@ -569,7 +573,8 @@ internal sealed class WaveformView : UserControl {
 		int secondWidth = (int)this.viSoFile.RateHz() / this.extraValue;
 		int x = (int)(value - this.lastUpperLeftValue) / this.extraValue;
 		// drawing marks per seconds
-		while (x < graphics.VisibleClipBounds.Width) {
+		// When a second is narrower than a pixel, no second marks are drawn.
+		while (secondWidth > 0 && x < graphics.VisibleClipBounds.Width) {
 
 			graphics.DrawLine(pen, x, 5, x, 15);
 			graphics.DrawString(System.Convert.ToString(second), font, brush, x, 16f);
@@ -587,7 +592,7 @@ internal sealed class WaveformView : UserControl {
 		while (true) {
 			tickY -= tickSpacing;
 			tickCount++;
-			if (tickY <= 0) {
+			if (tickY <= 0 || tickSpacing == 0) {
 				break;
 			}
 			if ((tickCount % 2) == 0) {
@@ -603,7 +608,7 @@ internal sealed class WaveformView : UserControl {
 		while (true) {
 			tickY += tickSpacing;
 			tickCount++;
-			if (tickY >= visibleClipBounds.Height) {
+			if (tickY >= visibleClipBounds.Height || tickSpacing == 0) {
 				break;
 			}
 			if ((tickCount % 2) == 0) {
@@ -629,7 +634,10 @@ internal sealed class WaveformView : UserControl {
 			MessageBox.Show(StringResources.LookupString(1782621372));
 		}
 		this.xSelected = (long)(this.commandStartPoint * (int)this.viSoFile.RateHz());
-		this.fowardValue = (int)(this.xSelected - this.lastUpperLeftValue) / this.extraValue;
+		// With less than one sample a pixel the paint draws nothing, and the cursor is not placed.
+		if (this.extraValue != 0) {
+			this.fowardValue = (int)(this.xSelected - this.lastUpperLeftValue) / this.extraValue;
+		}
 		// Setting -1 hides the play line, because DrawPosition returns early for a negative value.
 		this.commandStartPoint = -1;
 	}
@@ -677,6 +685,10 @@ internal sealed class WaveformView : UserControl {
 
 	// file information
 	private void miInfo_Click(object sender, EventArgs e) {
+		if (GetSignal() == null) {
+			MessageBox.Show(StringResources.LookupString(1782621312));
+			return;
+		}
 		MessageBox.Show(GetSignal().Describe());
 	}
 
