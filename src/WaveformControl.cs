@@ -283,7 +283,9 @@ sealed class WaveformControl :  UserControl
          startSample = (long)(segment.StartTime() * segment.Audio().RateHz());
          axisPen=new Pen(Color.Black);
          bufferGraphics.DrawLine(axisPen, 0, bounds.Height / 2, bounds.Width, bounds.Height / 2);
-         // The buffer is flipped vertically so larger sample values are drawn higher.
+         // The buffer is flipped vertically so larger sample values are drawn higher; the flip of an
+         // earlier redraw is undone first.
+         bufferGraphics.ResetTransform();
          bufferGraphics.TranslateTransform(0, bounds.Height);
          bufferGraphics.ScaleTransform(1, -1);
          originPen=new Pen(Color.Red);
@@ -633,9 +635,8 @@ sealed class WaveformControl :  UserControl
       for (int j = segmentIndex; j <= lastIndex; j++) {
          SequenceEditor editor = control.FindCell(j);
          int length = (int)(editor.GetCurrentStep().Duration() * charsPerSecond);
-         // Stops once the next slice would reach the end of the text, and leaves the remaining
-         // lines unchanged.
-         if (offset + length > text.Length - 1) return;
+         // The slice that would reach the end of the text, and the last line, take the rest of it.
+         if (offset + length > text.Length - 1 || j == lastIndex) length = text.Length - (offset == 0 ? 0 : offset + 1);
          editor.ClearText();
          string part = "";
          if (offset == 0) {
@@ -739,7 +740,8 @@ struct MarkerSpan : IComparable<MarkerSpan> {
 							handled = true;
 							break;
 						} else {
-							if (handled) break;
+							// A timestamp ends the scan for this bracket too.
+							break;
 						}
 					}
 				}
