@@ -336,6 +336,7 @@ internal sealed partial class AudioConverter
 		FormatChunk tempFmt = (FormatChunk)fmt.Clone();
 		tempFmt.Channels = 1;
 		tempFmt.ByteRate = fmt.ByteRate / fmt.Channels;
+		tempFmt.BlockAlign = (ushort)(fmt.BlockAlign / fmt.Channels);
 		
 		DataChunk da = new DataChunk();
 		da.DataId=	(byte[])data.DataId.Clone();
