@@ -323,7 +323,7 @@ internal sealed class LyricsDocument
 				//If the last character found is not an underscore, extend the end over
 				//following letters that are joined by an underscore or a dash.
 				if (doublecheck.GetFirstText()[endIndex] != '_') {
-					for (; endIndex < doublecheck.GetSecondText().Length; endIndex++) {
+					for (; endIndex < doublecheck.GetSecondText().Length - 1; endIndex++) {
 						// The end is pushed over letters joined to the next one by '_' or '-' in
 						// the second text, so a word is not split across two lines.
 						if (!((doublecheck.GetSecondText()[endIndex + 1] == '_') && (char.IsLetter (doublecheck.GetFirstText()[endIndex + 1]))) &&
@@ -1512,10 +1512,10 @@ internal sealed class LyricsDocument
 				int[,] groupCoords = new int[groupMatches.Length, 2];
 				int[,] lineCoords = new int[lineMatches.Length, 2];
 				for (int j = 0; j < groupMatches.Length; j++) {
-					for (int g = 0; g < passages.Length; g++) {
+					for (int g = 0; g <= passages.Length; g++) {
 						// A flat word index is turned back into a group and word pair, using the
-						// first group whose start index is past it.
-						if (passages[g].FirstWordIndex() > groupMatches[j]) {
+						// first group whose start index is past it, or the end of the groups.
+						if (g == passages.Length || passages[g].FirstWordIndex() > groupMatches[j]) {
 							for (int prev = g - 1; prev >= 0; prev--) {
 								if (passages[prev].Words() != null) {
 									groupCoords[j,0] = prev;
@@ -1529,10 +1529,10 @@ internal sealed class LyricsDocument
 				}
 
 				for (int m = 0; m < lineMatches.Length; m++) {
-					for (int l = 0; l < lines.Length; l++) {
+					for (int l = 0; l <= lines.Length; l++) {
 						// Flat line word indices are turned back into a line and word pair the
 						// same way.
-						if (lines[l].Index () > lineMatches[m]) {
+						if (l == lines.Length || lines[l].Index () > lineMatches[m]) {
 							for (int prevLine = l - 1; prevLine >= 0; prevLine--) {
 								if (lines[prevLine].Words () != null) {
 									lineCoords[m,0] = prevLine;
