@@ -45,7 +45,7 @@ internal sealed class RangeDownloader : ByteRange
             // A range already past End makes no request at all, so finished stays false.
             if (tempPos <= End)
             {
-                if (this.taskFile.GetSourcePath().ToLower().StartsWith(@"http://"))
+                if (this.taskFile.GetSourcePath().ToLower().StartsWith(@"http"))
                 {
                     int slash = this.taskFile.GetSourcePath().LastIndexOf('/');
                     string url = this.taskFile.GetSourcePath().Substring(0, slash + 1) + this.taskFile.GetSourcePath().Substring(slash + 1);
