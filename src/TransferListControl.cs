@@ -529,6 +529,7 @@ internal sealed class TransferListControl : UserControl
             if (state == KernelApi.DownloaderState.Paused)
             {
                 KernelApi.FtkDownloaderResume(handle);
+                ApplyRateLimits();
                 return;
             }
         }
@@ -554,6 +555,7 @@ internal sealed class TransferListControl : UserControl
             fileSizes[selected] = size;
             transferStates[selected] = TransferState.Downloading;
             UpdateRow(selected, transferGrid.Rows[selected]);
+            ApplyRateLimits();
             return;
         }
 
