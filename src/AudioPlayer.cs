@@ -165,10 +165,10 @@ internal sealed class AudioPlayer : PlayerBase {
         mciSendString(this.m_sCommand, this.m_oStringBuilder, 128, IntPtr.Zero);
         int l_iPosition = 0;
         try {
-            // An empty reply is turned into an exception that the FormatException handler does not
-            // catch, so it reaches the caller.
+            // An empty reply, while the media is still loading, is handled as text that does not
+            // parse.
             if (this.m_oStringBuilder == null || this.m_oStringBuilder.Length == 0) {
-                throw new NullReferenceException(this.m_oStringBuilder.ToString());
+                throw new FormatException(this.m_oStringBuilder.ToString());
             }
             l_iPosition = int.Parse(this.m_oStringBuilder.ToString());
         } catch (FormatException) {
