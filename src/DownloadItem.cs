@@ -501,7 +501,8 @@ internal sealed class DownloadItem
         ftpsRequest.Method = WebRequestMethods.Ftp.GetFileSize;
         response = ftpsRequest.GetResponse();
       }
-      this.fileSize = (int)response.ContentLength;
+      // A size beyond the int ranges of the download fails here rather than wrapping around.
+      this.fileSize = checked((int)response.ContentLength);
     } 
     catch (System.Exception e) 
     {
