@@ -127,6 +127,7 @@ public class ModelTests : TempFolderFixture
         slice.SetPath(Path.Combine(folder, "slice.wav"));
         slice.Save();
         Assert.AreEqual("1 8000 16000", PythonWaveInfo(slice.GetPath()));
+        Assert.AreEqual(2, BitConverter.ToInt16(File.ReadAllBytes(slice.GetPath()), 32), "block align");
         Assert.AreEqual(16000, new AudioConverter(slice.GetPath()).Samples().Length);
 
         // A line's part starts at the line's time, and a join is as long as both parts.

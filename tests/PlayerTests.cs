@@ -107,6 +107,20 @@ public class PlayerTests : TempFolderFixture
             Field<MenuItem>(waveform, "playMenuItem").PerformClick();
             Assert.GreaterOrEqual(Field<AudioPlayer>(waveform, "player").GetPosition(), 1.0);
             waveform.StopPlayback();
+
+            // Louder samples are drawn above the middle line, on a redraw too.
+            string loud = Path.Combine(folder, "loud.wav");
+            WriteWav(loud, 1, Enumerable.Repeat((short)12000, 32000).ToArray());
+            for (int draw = 0; draw < 2; draw++)
+            {
+                waveform.SetSegment(new SubtitleLine(0.0, 1.0, 0.0, new AudioConverter(loud)));
+                using (System.Drawing.Bitmap bitmap = new System.Drawing.Bitmap(waveform.Width, waveform.Height))
+                {
+                    waveform.DrawToBitmap(bitmap, new System.Drawing.Rectangle(0, 0, waveform.Width, waveform.Height));
+                    Assert.Less(bitmap.GetPixel(40, waveform.Height / 4).GetBrightness(), 0.5);
+                    Assert.Greater(bitmap.GetPixel(40, waveform.Height * 3 / 4).GetBrightness(), 0.5);
+                }
+            }
         }
     }
 
@@ -138,6 +152,15 @@ public class PlayerTests : TempFolderFixture
         player.Open(wav);
         player.Dispose();
         other.Dispose();
+
+        // The wave player's Stop halts the file it keeps open; Close closes it.
+        MediaPlayer wave = MediaPlayer.GetInstance();
+        wave.Open(wav);
+        wave.Resume();
+        Assert.AreEqual("playing", wave.GetMode());
+        wave.Stop();
+        Assert.AreEqual("stopped", wave.GetMode());
+        wave.Close();
     }
 
     [Test]

@@ -42,9 +42,28 @@ public class WaveformTests : TempFolderFixture
         }
     }
 
+    /// <summary>
+    /// Draws the view on a thread of its own and tells whether the drawing ended within ten
+    /// seconds; a drawing that does not is aborted.
+    /// </summary>
+    private static bool DrawsInTime(WaveformView view)
+    {
+        System.Threading.Thread draw = new System.Threading.Thread(() =>
+        {
+            using (Bitmap bitmap = new Bitmap(view.Width, view.Height))
+                view.DrawToBitmap(bitmap, new Rectangle(0, 0, view.Width, view.Height));
+        });
+        draw.Start();
+        if (draw.Join(10000))
+            return true;
+        draw.Abort();
+        return false;
+    }
+
     [Test]
     public void TheWaveformShowsTheSamplesAndTheCursorTimeIsInSeconds()
     {
+        using (new WindowTests.ModalCloser())
         using (Form host = new Form())
         {
             ZoomableView zoom = new ZoomableView();
@@ -75,6 +94,44 @@ public class WaveformTests : TempFolderFixture
             play.PerformClick();
             Assert.Less(Field<AudioPlayer>(view, "player").GetPosition(), 0.2);
             view.ResetPlayback();
+
+            // A file opened after a close is the one played, and without a file the info item
+            // only says so.
+            Field<MenuItem>(view, "miClose").PerformClick();
+            Field<MenuItem>(view, "miInfo").PerformClick();
+            view.LoadFile(MakeWav("longer.wav", 3, 0));
+            play.PerformClick();
+            Assert.AreEqual(3.0, Field<AudioPlayer>(view, "player").Duration());
+            view.ResetPlayback();
+
+            // A view whose first play starts past the end follows the next play.
+            ZoomableView second = new ZoomableView();
+            host.Controls.Add(second);
+            second.GetWaveformView().LoadFile(MakeWav("third.wav", 2, 0));
+            second.GetWaveformView().StartPlayback(5.0);
+            second.GetWaveformView().StartPlayback(0.0);
+            for (int wait = 0; wait < 50 && second.GetWaveformView().GetSeekTime() <= 0; wait++)
+            {
+                Application.DoEvents();
+                System.Threading.Thread.Sleep(20);
+            }
+            Assert.Greater(second.GetWaveformView().GetSeekTime(), 0);
+            second.GetWaveformView().ResetPlayback();
+
+            // A file too short to give a sample a pixel takes a seek; a long one zoomed out, and a
+            // view too low for level ticks, are drawn (hidden, so that only DrawsInTime draws).
+            view.LoadFile(MakeWav("short.wav", 0.01, 0));
+            DarkPixelsAwayFromTheMiddle(view);
+            view.SetSeekTime(0.005);
+            view.CommitSeek();
+            string hours = Path.Combine(folder, "hours.wav");
+            WriteWav(hours, 1, new short[120000], 100);
+            view.Visible = false;
+            view.LoadFile(hours);
+            view.Zoom(0.1);
+            Assert.IsTrue(DrawsInTime(view), "zoomed out");
+            view.Height = 10;
+            Assert.IsTrue(DrawsInTime(view), "low");
         }
     }
 

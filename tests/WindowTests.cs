@@ -21,7 +21,7 @@ public class WindowTests : TempFolderFixture
     /// progress dialog (BackgroundTaskForm) closes itself when its job ends, and is left open. A
     /// form that the given answer handles (as a user fills it in) is left to it.
     /// </summary>
-    private sealed class ModalCloser : IDisposable
+    internal sealed class ModalCloser : IDisposable
     {
         internal readonly List<string> Closed = new List<string>();
         private readonly System.Threading.Timer timer;
@@ -327,12 +327,30 @@ public class WindowTests : TempFolderFixture
     public void SettingsOkAppliesAndSavesTheChangedFolder()
     {
         string changed = Path.Combine(folder, "elsewhere");
+        AppState.settings.isEnabled = true;
         int answered = 0;
+        string chosen = Path.Combine(folder, "chosen");
+        Directory.CreateDirectory(chosen);
         using (new ModalCloser(form =>
         {
-            if (!(form is SettingsForm) || answered++ > 0)
+            // The second time, Browse moves the folder into a chosen one: its question is answered
+            // Yes and its folder dialog OK.
+            if (form.GetType().Name == "MessageBoxForm" || form.GetType().Name == "DialogForm")
+            {
+                form.DialogResult = form.GetType().Name == "DialogForm" ? DialogResult.OK : DialogResult.Yes;
+                return true;
+            }
+            if (!(form is SettingsForm) || answered++ > 1)
                 return false;
-            Field<TextBox>(form, "pathTextBox").Text = changed;
+            if (answered == 1)
+                Field<TextBox>(form, "pathTextBox").Text = changed;
+            else
+            {
+                Directory.CreateDirectory(changed);
+                File.WriteAllText(Path.Combine(changed, "kept.txt"), "kept");
+                Field<FolderBrowserDialog>(form, "pathCloneDialog").SelectedPath = chosen;
+                Field<Button>(form, "playbackDir").PerformClick();
+            }
             Field<Button>(form, "saveButton").PerformClick();
             return true;
         }))
@@ -340,9 +358,13 @@ public class WindowTests : TempFolderFixture
         {
             Application.DoEvents();
             Field<MenuItem>(main, "menuItemSettings").PerformClick();
+            Assert.AreEqual(changed, AppState.settings.storageFolder);
+            StringAssert.Contains(changed, File.ReadAllText(AppSettings.settingsFilePath));
+            Field<MenuItem>(main, "menuItemSettings").PerformClick();
         }
-        Assert.AreEqual(changed, AppState.settings.storageFolder);
-        StringAssert.Contains(changed, File.ReadAllText(AppSettings.settingsFilePath));
+        Assert.AreEqual(Path.Combine(chosen, "elsewhere"), AppState.settings.storageFolder);
+        Assert.AreEqual("kept", File.ReadAllText(Path.Combine(chosen, "elsewhere", "kept.txt")));
+        Assert.IsTrue(AppState.settings.isEnabled);
     }
 
     [Test]
@@ -513,6 +535,7 @@ public class WindowTests : TempFolderFixture
         }
         // The result page of a text with tags lists a bracketed tag once.
         Assert.AreEqual(new[] { "[ab]" }, MarkerSpan.ParseBracketTags("Q: [ab] x", false).Select(span => span.Text));
+        Assert.AreEqual(new[] { "[ab]" }, MarkerSpan.ParseBracketTags("[00:12] words [ab]", false).Select(span => span.Text));
 
         // The editor aligns the text it loaded from the wizard, as after the conversion (whose
         // encoder program is hidden) left the 16 kHz audio.
@@ -545,6 +568,19 @@ public class WindowTests : TempFolderFixture
             string words = string.Join(" ", lines.Select(l => l.Annotation()));
             StringAssert.Contains("first line", words);
             StringAssert.Contains("second line", words);
+
+            // The rows are writable while editable, and a line's text spread over the blank lines
+            // after it keeps all of its words.
+            SequenceEditor first = list.FindCell(Array.IndexOf(lines, spoken[0]));
+            list.SetEditable(false);
+            Assert.IsTrue(Field<EntryTextBox>(first, "textBox").ReadOnly);
+            list.SetEditable(true);
+            Assert.IsFalse(Field<EntryTextBox>(first, "textBox").ReadOnly);
+            foreach (SubtitleLine line in lines)
+                list.FindCell(Array.IndexOf(lines, line)).ClearText();
+            first.SetTextIfAny("first line");
+            Field<MenuItem>(Field<WaveformControl>(first, "waveform"), "distributeTextMenuItem").PerformClick();
+            Assert.AreEqual("first line", string.Join("", lines.Select(l => l.Annotation())));
         }
     }
 
@@ -683,6 +719,8 @@ public class WindowTests : TempFolderFixture
             panel.SavePost(postsPanel.Controls.OfType<NodeLabel>().Single(n => n.GetItem().Subject == "reply A"));
 
             main.SelectTab(ViewState.Training);
+            Field<MenuItem>(main, "menuItemFindNext").PerformClick();
+            Assert.IsNull(Field<NodeLabel>(panel, "foundNode"));
             Field<MenuItem>(main, "menuItemFind").PerformClick();
             for (int step = 0; step < 4; step++)
             {
