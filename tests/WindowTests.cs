@@ -576,8 +576,8 @@ public class WindowTests : TempFolderFixture
             Assert.IsTrue(Field<EntryTextBox>(first, "textBox").ReadOnly);
             list.SetEditable(true);
             Assert.IsFalse(Field<EntryTextBox>(first, "textBox").ReadOnly);
-            foreach (SubtitleLine line in lines)
-                list.FindCell(Array.IndexOf(lines, line)).ClearText();
+            for (int line = 0; line < lines.Length; line++)
+                list.FindCell(line).ClearText();
             first.SetTextIfAny("first line");
             Field<MenuItem>(Field<WaveformControl>(first, "waveform"), "distributeTextMenuItem").PerformClick();
             Assert.AreEqual("first line", string.Join("", lines.Select(l => l.Annotation())));
