@@ -478,7 +478,9 @@ public class WindowTests : TempFolderFixture
                 Field<TextBox>(login, "txtAccount").Text = "carol";
                 Field<TextBox>(login, "txtPassword").Text = password;
                 Field<Button>(login, "okButton").PerformClick();
-                for (int wait = 0; wait < 300 && Field<System.Threading.Thread>(login, "loginThread").IsAlive; wait++)
+                // Read once: a login that succeeds closes the dialog, whose Dispose clears the field.
+                System.Threading.Thread worker = Field<System.Threading.Thread>(login, "loginThread");
+                for (int wait = 0; wait < 300 && worker.IsAlive; wait++)
                 {
                     Application.DoEvents();
                     System.Threading.Thread.Sleep(100);
