@@ -48,11 +48,7 @@ public class WaveformTests : TempFolderFixture
     /// </summary>
     private static bool DrawsInTime(WaveformView view)
     {
-        System.Threading.Thread draw = new System.Threading.Thread(() =>
-        {
-            using (Bitmap bitmap = new Bitmap(view.Width, view.Height))
-                view.DrawToBitmap(bitmap, new Rectangle(0, 0, view.Width, view.Height));
-        });
+        System.Threading.Thread draw = new System.Threading.Thread(() => DarkPixelsAwayFromTheMiddle(view));
         draw.Start();
         if (draw.Join(10000))
             return true;
